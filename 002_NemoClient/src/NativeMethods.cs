@@ -1,0 +1,49 @@
+using NemoClient.Common;
+using NemoClient.View;
+using NemoClient.View.Common;
+using NemoClient.View.Utils;
+using NemoClient.ViewModel;
+using NemoFramework.Module.DataCenter;
+using NemoFramework.Module.EnumConfig;
+using NemoFramework.Module.Log;
+using NemoFramework.Module.RestAPI;
+using NemoFramework.Module.RestAPI.Model;
+using NemoFramework.Module.WebSocket;
+using NemoFramework.Service;
+using NemoFramework.Service.Types;
+using NemoFramework.Utils.Common;
+using System;
+using System.Windows;
+using UICommons.Base;
+using WinXYSDK;
+
+
+using log4net;
+
+namespace NemoClient
+{
+    class NativeMethods
+    {
+        /// <summary>
+        /// Win32 show command that restores a minimized or maximized window to its normal size.
+        /// </summary>
+        private const int SW_RESTORE = 9;
+
+        /// <summary>
+        /// Un-minimizes the window first, then restores it; returns ShowWindow's result, which
+        /// reports whether the window was visible before the call.
+        /// </summary>
+        static public bool ShowMainWindow(IntPtr hWnd)
+        {
+            Win32.OpenIcon(hWnd);
+            return Win32.ShowWindow(hWnd, SW_RESTORE);
+        }
+    }
+
+
+
+
+
+
+
+}
