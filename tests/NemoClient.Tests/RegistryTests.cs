@@ -1,0 +1,13 @@
+using Xunit;
+
+namespace NemoClient.Tests
+{
+    public class RegistryTests
+    {
+        [Fact]
+        public void Placeholder()
+        {
+            Assert.True(true);
+        }
+    }
+}
