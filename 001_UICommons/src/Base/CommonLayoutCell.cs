@@ -21,11 +21,10 @@ namespace UICommons.Base
         public static bool DrawActiveSpeakerBorder { get; set; } = true;
 
         /// <summary>
-        /// Static, so setting it from one cell changes it for every cell. UpdateNotify sets it to
-        /// false and UpdateFrameworkElement sets it from its argument, so the last cell updated
-        /// decides it for all.
+        /// Per cell: UpdateNotify sets it to false and UpdateFrameworkElement sets it from its
+        /// argument.
         /// </summary>
-        public static bool ShowDisplayNamePopWin { get; set; } = true;
+        public bool ShowDisplayNamePopWin { get; set; } = true;
 
         public static double DisplayNameFontSize { get; set; } = 12;
         public static Brush DisplayNameBackground { get; set; } = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#2a2e33"));
@@ -137,8 +136,7 @@ namespace UICommons.Base
                 this.Child = new NotifyRenderSource(this);
             }
             (this.Child as NotifyRenderSource).UpdateNotifyInfo(title, notify,roundHead);
-            // The notify placeholder never shows the name popup. This writes the static flag
-            // shared by all cells.
+            // The notify placeholder never shows the name popup.
             ShowDisplayNamePopWin = false;
             ShowMutePic = isAudioMute;
             IsinSmallWindow = isinSmall;

@@ -237,15 +237,14 @@ namespace UICommons.Base
             }
         }
 
-        /// <summary>
-        /// The SizeChanged removal has no matching addition; the subscription added is
-        /// LayoutUpdated on the host's parent.
-        /// </summary>
         protected override void OnClosed(EventArgs e)
         {
             if (mParentFe != null)
             {
-                mParentFe.SizeChanged -= OnParentFeSizeChanged;
+                if (mParentFe.Parent != null)
+                {
+                    (mParentFe.Parent as FrameworkElement).LayoutUpdated -= OnParentFeSizeChanged;
+                }
                 mParentFe.Loaded -= OnParentFeLoaded;
                 mParentFe.Unloaded -= OnParentFeUnloaded;
                 mParentFe.IsVisibleChanged -= OnParentFeVisibleChanged;

@@ -11,28 +11,24 @@ namespace UICommons.CustomControl
     /// </summary>
     public class CommonToggle : System.Windows.Controls.Primitives.ToggleButton
     {
-        /// <summary>
-        /// The owner passed here is CommonButton. The property is still read and written on this
-        /// toggle through the wrappers below.
-        /// </summary>
         public static readonly DependencyProperty Normal_CommonToggle_Property =
-       DependencyProperty.Register("Normal_CommonToggle_Property", typeof(ImageSource), typeof(CommonButton),
+       DependencyProperty.Register("Normal_CommonToggle_Property", typeof(ImageSource), typeof(CommonToggle),
                                    new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty Hover_CommonToggle_Property =
-        DependencyProperty.Register("Hover_CommonToggle_Property", typeof(ImageSource), typeof(CommonButton),
+        DependencyProperty.Register("Hover_CommonToggle_Property", typeof(ImageSource), typeof(CommonToggle),
                                     new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty Pressed_CommonToggle_Property =
-        DependencyProperty.Register("Pressed_CommonToggle_Property", typeof(ImageSource), typeof(CommonButton),
+        DependencyProperty.Register("Pressed_CommonToggle_Property", typeof(ImageSource), typeof(CommonToggle),
                                     new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty PressedTbColor_CommonToggle_Property =
-        DependencyProperty.Register("PressedTbColor_CommonToggle_Property", typeof(Brush), typeof(CommonButton),
+        DependencyProperty.Register("PressedTbColor_CommonToggle_Property", typeof(Brush), typeof(CommonToggle),
                                     new FrameworkPropertyMetadata(null));
 
         public static readonly DependencyProperty HoverTbColor_CommonToggle_Property =
-        DependencyProperty.Register("HoverTbColor_CommonToggle_Property", typeof(Brush), typeof(CommonButton),
+        DependencyProperty.Register("HoverTbColor_CommonToggle_Property", typeof(Brush), typeof(CommonToggle),
                                new FrameworkPropertyMetadata(null));
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace UICommons.CustomControl
                 }
                 if (loadingImage != null)
                 {
-                    loadingImage.Visibility = System.Windows.Visibility.Visible;
+                    loadingImage.Visibility = System.Windows.Visibility.Collapsed;
                 }
                 if (notifyTextBlock != null)
                 {
@@ -128,11 +128,14 @@ namespace UICommons.CustomControl
             Grid mainGrid = new Grid();
             // This replaces any child set before loading.
             this.Child = mainGrid;
+            // A fresh name scope for each rebuild, so FindName finds the elements named below.
+            NameScope.SetNameScope(this, new NameScope());
 
             StackPanel spImage = new StackPanel();
 
             Image imgLoading = new Image();
             imgLoading.Name = "LoadingImage";
+            this.RegisterName(imgLoading.Name, imgLoading);
             imgLoading.Width = 20;
             imgLoading.Height = 20;
             imgLoading.Source = this.LoadingImage;
@@ -154,6 +157,7 @@ namespace UICommons.CustomControl
 
             Image imgSuccess = new Image();
             imgSuccess.Name = "SuccessImage";
+            this.RegisterName(imgSuccess.Name, imgSuccess);
             imgSuccess.Width = 20;
             imgSuccess.Height = 20;
             imgSuccess.Source = this.SuccessImage;
@@ -168,6 +172,7 @@ namespace UICommons.CustomControl
 
             TextBlock notifyText = new TextBlock();
             notifyText.Name = "NotifyText";
+            this.RegisterName(notifyText.Name, notifyText);
             notifyText.TextWrapping = TextWrapping.Wrap;
             notifyText.TextAlignment = TextAlignment.Center;
             notifyText.Foreground = new SolidColorBrush(Colors.White);
