@@ -4,7 +4,6 @@ using log4net;
 using Microsoft.Win32;
 using NemoClient.View;
 using NemoClient.View.Utils;
-using NemoFramework.Module.RestAPI.Model;
 using NemoFramework.Service;
 using NemoFramework.Service.Types;
 using NemoFramework.Utils.Common;

@@ -21,9 +21,7 @@ using NemoFramework.Service;
 using NemoFramework.Module.Log;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.WebSocket;
-using NemoFramework.Module.Whiteboard;
 using NemoFramework.Module.DataCenter;
-using NemoFramework.Utils.CfgKey;
 using NemoFramework.Utils.Common;
 using NemoFramework.Service.Types;
 

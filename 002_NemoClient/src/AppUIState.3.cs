@@ -1,14 +1,11 @@
 using log4net;
-using Microsoft.WindowsAPICodePack.Shell;
 using NemoClient.Controls;
-using NemoClient.Utils;
 using System;
 using NemoClient.View;
 using System.Windows;
 using WinXYSDK;
 using System.Windows.Threading;
 using System.Threading;
-using Common.Model;
 using NemoClient.ViewModel;
 using NemoFramework.Service;
 using NemoFramework.Module.Log;
@@ -17,19 +14,11 @@ using NemoFramework.Service.Types;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.DataCenter;
 using NemoFramework.Module.WebSocket;
-using NemoFramework.Utils.Net;
-using NemoFramework.Utils.Timer;
 using NemoClient.View.Utils;
 using NemoClient.View.CallWindows;
-using NemoClient.View.Controls;
 using NemoClient.Locator;
-using NemoClient.ViewModel.Langue;
-using NemoClient.View.Windows;
 using System.Windows.Forms;
 using System.Windows.Media.Imaging;
-using static NemoClient.Utils.Settings.SettingUtils;
-using NemoClient.Utils.Settings;
-using NemoClient.Controls.CallSession.Annotation;
 
 namespace NemoClient
 {

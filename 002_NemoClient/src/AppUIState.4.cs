@@ -11,13 +11,8 @@ using NemoFramework.Service.Types;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.WebSocket;
 using NemoFramework.Module.DataCenter;
-using NemoFramework.Module.Audio;
 using NemoFramework.Module.Log;
-using NemoFramework.Module.Meeting;
-using NemoFramework.Module.Util;
-using NemoClient.Event;
 using WinXYSDK;
-using NemoClient.Device;
 using System.Windows.Interop;
 using NemoClient.View;
 using NemoClient.ViewModel;
@@ -26,9 +21,6 @@ using System.Windows.Documents;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight;
 using System.Windows.Controls;
-using UICommons.Util;
-using UICommons.Http;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using System.Net.Sockets;
 
 

@@ -1,11 +1,9 @@
 using NemoClient.Locator;
 using NemoFramework.Module.DataCenter;
-using NemoFramework.Module.LogKit;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.WebSocket;
 using NemoFramework.Service;
 using NemoFramework.Service.Types;
-using melmerix;
 using NemoClient.View;
 using NemoClient.View.CallWindows;
 using NemoClient.ViewModel;
@@ -15,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Text.RegularExpressions;
 using WinXYSDK;
-using IWshRuntimeLibrary;
 using System.Net.Sockets;
 using System.Collections.ObjectModel;
 using System.Collections.Concurrent;
@@ -28,15 +25,10 @@ using System.Web.Script.Serialization;
 using System.Windows.Interop;
 using System.Threading;
 using Newtonsoft.Json;
-using MvvmFramework.Commands;
-using Microsoft.WindowsAPICodePack.Dialogs;
-using Microsoft.WindowsAPICodePack.Shell;
 using UICommons.Model;
-using NemoFramework.WebClient.RestAPI;
 using System.Security;
 using log4net;
 using NemoFramework.Module.Log;
-using NemoUpdater.Common;
 
 namespace NemoClient
 {
@@ -79,6 +71,8 @@ namespace NemoClient
         private ScheduleMeetingWindow mScheduleMeetingWindow = null;
         private WhiteboardWindow mWhiteboardWindow = null;
         private AnnotationWindow mAnnotationWindow = null;
+        // The annotation window is the window over the shared content that remote annotation modes switch.
+        private AnnotationWindow mSharedContentWindow { get { return mAnnotationWindow; } }
         private ContentRecvAnnotationMenu mAnnotationMenu = null;
         private RegisterWindow mRegisterWindow = null;
         private IncomingCallWindow mIncomingCallWindow = null;

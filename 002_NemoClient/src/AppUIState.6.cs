@@ -12,14 +12,12 @@ namespace NemoClient
     using System.Web;
     using Microsoft.Win32;
     using log4net;
-    using Nemo.Threads;
     using NemoFramework.Module.DataCenter;
     using NemoFramework.Module.Log;
     using NemoFramework.Module.RestAPI;
     using NemoFramework.Module.WebSocket;
     using NemoFramework.Service;
     using NemoFramework.Service.Types;
-    using NemoFramework.Service.Callbacks;
     using NemoFramework.Utils.Common;
     using NemoClient.Locator;
     using NemoClient.View;
@@ -191,10 +189,10 @@ namespace NemoClient
         /***********************      LoginWindow      **********************/
         public void SetAnonymousCallErrorHint(bool isLoginFailed)
         {
-            ((LoginViewModel)mLoginWindow.DataContext).AnonCallFailed(false);
+            ((LoginViewModel)mLoginWindow.DataContext).AnonCallFailed(isLoginFailed);
             mLoginWindow.Show();
         }
-        private void CheckProxyConfig()
+        public void CheckProxyConfig()
         {
             string proxyStr = NemoServiceFactory.getNemoService().dbGetProxyInfo();
             if (!string.IsNullOrEmpty(proxyStr))

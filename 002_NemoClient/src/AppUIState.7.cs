@@ -2,27 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows; 
-using NemoFramework.Service.MsgCenter;
 using NemoFramework.Service;
 using WinXYSDK;
-using IWinXYSDK;
 using NemoFramework.Service.Types;
-using NemoFramework.Module.MetaInfo;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.DataCenter;
 using NemoFramework.Module.WebSocket;
 using System.Net.WebSockets;
-using Nemo2301.NemoScreenGrabber;
 using NemoFramework.Utils.Common;
 using NemoClient.View;
 using NemoClient.ViewModel;
 using NemoFramework.Module.Log;
 using System.Windows.Controls;
-using StreamAppId = WinXYSDK.StreamAppId;
 using Brushes = System.Windows.Media.Brushes;
 using UICommons.Model;
 using System.Web;
-using NemoFramework.Utils.Util;
 using System.Text.RegularExpressions;
 
 namespace NemoClient

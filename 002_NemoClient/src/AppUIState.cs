@@ -2,14 +2,12 @@ namespace NemoClient
 {
     using NemoClient.View.Utils;
     using log4net;
-    using NemoClient.Base;
     using NemoClient.Controls;
     using NemoClient.View;
     using NemoClient.View.CallWindows;
     using NemoClient.ViewModel;
     using NemoFramework.Module.DataCenter;
     using NemoFramework.Module.Log;
-    using NemoFramework.Module.NNT;
     using NemoFramework.Module.RestAPI;
     using NemoFramework.Module.WebSocket;
     using NemoFramework.Service;

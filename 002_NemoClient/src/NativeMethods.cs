@@ -4,10 +4,8 @@ using NemoClient.View.Common;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using NemoFramework.Module.DataCenter;
-using NemoFramework.Module.EnumConfig;
 using NemoFramework.Module.Log;
 using NemoFramework.Module.RestAPI;
-using NemoFramework.Module.RestAPI.Model;
 using NemoFramework.Module.WebSocket;
 using NemoFramework.Service;
 using NemoFramework.Service.Types;
@@ -38,6 +36,31 @@ namespace NemoClient
             Win32.OpenIcon(hWnd);
             return Win32.ShowWindow(hWnd, SW_RESTORE);
         }
+
+        #region keyboard hook
+        [System.Runtime.InteropServices.DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr SetWindowsHookEx(int idHook, UICommons.Win32.HookHandlerDelegate lpfn, IntPtr hMod, uint dwThreadId);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll", SetLastError = true)]
+        public static extern bool UnhookWindowsHookEx(IntPtr hhk);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        public static extern int CallNextHookEx(IntPtr hhk, int nCode, int wParam, IntPtr lParam);
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        public static extern IntPtr GetModuleHandle(string lpModuleName);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        public static extern short GetKeyState(int nVirtKey);
+
+        /// <summary>
+        /// Error code left by the last call above that sets it (SetWindowsHookEx).
+        /// </summary>
+        public static uint GetLastError()
+        {
+            return (uint)System.Runtime.InteropServices.Marshal.GetLastWin32Error();
+        }
+        #endregion
     }
 
 

@@ -369,6 +369,7 @@ namespace NemoClient.View
 
 
             this.videoCell.Child = null;
+            StopTimer();
 
             // endCall runs only for content-only calls. For other call types this window closes
             // without ending the call.
@@ -387,6 +388,24 @@ namespace NemoClient.View
             {
                 this.DragMove();
             }
+        }
+
+        //共享按钮：与窗口加载时一样准备共享内容
+        private void BtnShareStart_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelLocator.Instance.ContentRecvVM.prepareContentExecute();
+        }
+
+        private void BtnShareStop_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().StopShare();
+        }
+
+        //会控按钮
+        private void MeetingMgrBtn_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().SetMeetingRoomNumber(ViewModelLocator.Instance.ContentRecvVM.UserNumber);
+            AppUIState.getIntance().OpenMeetingMgrWindow(false);
         }
 
         //关闭按钮
@@ -746,6 +765,7 @@ namespace NemoClient.View
 
         public void UpdateShareButtonState(bool isShareStarted)
         {
+            shareStopBtn.Visibility = isShareStarted ? Visibility.Visible : Visibility.Collapsed;
             if (isShareStarted)
             {
                 ViewModelLocator.Instance.ContentRecvVM.ContentOnlyShareBtnVisible = Visibility.Collapsed;

@@ -21,7 +21,6 @@ using UICommons.Win32;
 using NemoClient.Controls.UserControl;
 using System.Timers;
 using GalaSoft.MvvmLight.Ioc;
-using NemoClient.ViewModel.Contents;
 using NemoFramework.Utils.Common;
 using System.Security.Policy;
 
@@ -259,7 +258,7 @@ namespace NemoClient.View
         {
             log.Info("StopSendingContentExecute");
             StopSending();
-            this.Close();
+            AppUIState.getIntance().CloseContentSendWindow();
         }
         private void ManagerBar_MouseEnter(object sender, RoutedEventArgs e)
         {
@@ -274,7 +273,9 @@ namespace NemoClient.View
         /// call is active, the companion windows are closed and capture and dual stream are
         /// stopped. Then both timers are stopped, the main toolbar is restored and the hook is
         /// released. The timers are stopped here, so a tick already queued through
-        /// Dispatcher.Invoke can still run once.
+        /// Dispatcher.Invoke can still run once. The window is closed through
+        /// AppUIState.CloseContentSendWindow, which also drops its reference, so this handler does
+        /// not call it again.
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
@@ -300,7 +301,6 @@ namespace NemoClient.View
             AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.NONE;
             this.managerBarTimer.Stop();
             this.checkMouseTimer.Stop();
-            AppUIState.getIntance().CloseContentSendWindow();
             AppUIState.getIntance().CloseAnnotationWindow();
             //关闭内容窗口时，显示主界面工具栏
             if (IsContentOnly)
@@ -423,11 +423,13 @@ namespace NemoClient.View
 
         /// <summary>
         /// Categories 0 and 4 show the pause button, and every other category hides it. The toolbar
-        /// is then reset so the new layout takes effect.
+        /// is then reset so the new layout takes effect. Only a whole-screen share (0) is framed,
+        /// in the colour the toolbar gives ContentSendBorderBrush.
         /// </summary>
         public void SetShareCategory(int category)
         {
             uc_toolbar.shareCategory = category;
+            bdContentSend.Visibility = category == 0 ? Visibility.Visible : Visibility.Collapsed;
             switch (category)
             {
                 //得到当前（category）共享类型布局，与云屏云白板不走右侧退出按钮

@@ -3,7 +3,6 @@ using NemoClient.Locator;
 using NemoClient.ViewModel;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Service;
-using PopupNotify;
 using System;
 using System.ComponentModel;
 using System.Windows;
@@ -26,6 +25,10 @@ namespace NemoClient.View
         public CallSessionWindow()
         {
             InitializeComponent();
+            // The history must exist before the first Topmost, Left or Top change reaches the view
+            // model; an incoming call sets Topmost right after Show, before Loaded.
+            ViewModelLocator.Instance.CallSessionVM.InitWindowsHistory();
+            tb_MeetingMgrPeopleNumber.DataContext = DataManager.GetInstance();
         }
 
         /// <summary>
@@ -342,6 +345,7 @@ namespace NemoClient.View
         private void Window_Unloaded(object sender, RoutedEventArgs e)
         {
             var vmLoca = ViewModelLocator.Instance;
+            vmLoca.CallSessionVM.UnLoadedCommand.Execute(null);
             // Clearing the locator's view model means later calls through the forwarding methods
             // in this class will see a null CallSessionVM.
             vmLoca.CallSessionVM = null;
@@ -362,12 +366,19 @@ namespace NemoClient.View
 
         protected override void OnSourceInitialized(EventArgs e)
         {
+            CallSessionViewModel vm = ViewModelLocator.Instance.CallSessionVM;
             // The resizer is created once per view model and needs the window handle, which exists
             // only from OnSourceInitialized onward; an existing resizer is kept.
-            if (ViewModelLocator.Instance.CallSessionVM.mResizer == null)
+            if (vm.mResizer == null)
             {
-                ViewModelLocator.Instance.CallSessionVM.mResizer = new WindowResizer(this);
+                vm.mResizer = new WindowResizer(this);
             }
+            // The view model's window handlers use the named controls and the handle (its
+            // WM_GETMINMAXINFO hook sizes maximize and full screen), so they join from here on.
+            vm.setSrcWin(this);
+            vm.Window_SourceInitialized.Execute(null);
+            SizeChanged += (s, args) => vm.Window_SizeChanged.Execute(args);
+            LocationChanged += (s, args) => vm.Window_LocationChanged.Execute(args);
             base.OnSourceInitialized(e);
         }
 
@@ -375,13 +386,19 @@ namespace NemoClient.View
         {
         }
 
+        /// <summary>
+        /// A close by the user ends the call; a close from AppUIState enters endCallExecute again,
+        /// where every window is already gone or closing.
+        /// </summary>
         private void root_Closed(object sender, EventArgs e)
         {
+            ViewModelLocator.Instance.CallSessionVM.Window_Closed.Execute(e);
         }
 
         private void root_StateChanged(object sender, EventArgs e)
         {
             WindowStateUpdated();
+            ViewModelLocator.Instance.CallSessionVM.window_StateChangeed.Execute(null);
         }
 
         private void root_Activated(object sender, EventArgs e)
@@ -409,15 +426,26 @@ namespace NemoClient.View
         #region Pip小窗口
         private void root_Loaded(object sender, RoutedEventArgs e)
         {
-            // InitWindowsHistory is called before the null check below, so a null CallSessionVM
-            // throws here rather than returning.
-            ViewModelLocator.Instance.CallSessionVM.InitWindowsHistory();
             if (ViewModelLocator.Instance.CallSessionVM == null)
             { return; }
             // The subscription is added on every Loaded event; if the window is loaded more than
             // once, CreateSmallwindow runs once per subscription.
             ViewModelLocator.Instance.CallSessionVM.showSmallwindow += new CallSessionViewModel.UpdateSmallWindow<WindowPositionStatus>(CreateSmallwindow);
+            ViewModelLocator.Instance.CallSessionVM.PropertyChanged += CallSessionVM_PropertyChanged;
+            ViewModelLocator.Instance.CallSessionVM.LoadedCommand.Execute(this);
+        }
 
+        /// <summary>
+        /// The in-call hint (HintMessageShow) shows as a toast; a long hint stays twice as long.
+        /// </summary>
+        private void CallSessionVM_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            CallSessionViewModel vm = sender as CallSessionViewModel;
+            if (e.PropertyName == "MsgIncallState" && IsVisible)
+            {
+                int timeout = vm.MsgIncallState == MsgIncallShowState.MsgIncallLongInfoShow ? 6000 : 3000;
+                new PopupNotify().SetParameter(vm.MsgString, this, 300, timeout, null, 14, 0.8);
+            }
         }
 
         private void CreateSmallwindow(WindowPositionStatus wps, bool defaultHolding = false)
@@ -455,6 +483,44 @@ namespace NemoClient.View
                     vm.BtnMainMaximize_Click.Execute(null);
                 }
             }
+        }
+
+        private void TitleBar_MouseMove(object sender, MouseEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.TitleBar_MouseMove.Execute(e);
+        }
+
+        private void layoutGrid_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.LayoutGrid_SizeChanged.Execute(null);
+        }
+
+        private void screenListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.ScreenListBox_selete.Execute(e);
+        }
+
+        /// <summary>
+        /// A PasswordBox cannot be bound, so the typed meeting password is handed on here.
+        /// </summary>
+        private void passwordBox_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.Password = passwordBox.Password;
+        }
+
+        private void DisplayResizeCursor(object sender, MouseEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.DisplayResizeCursor.Execute(e);
+        }
+
+        private void ResetCursor(object sender, MouseEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.ResetCursor.Execute(e);
+        }
+
+        private void Resize(object sender, MouseButtonEventArgs e)
+        {
+            ViewModelLocator.Instance.CallSessionVM.Resize.Execute(e);
         }
 
     }

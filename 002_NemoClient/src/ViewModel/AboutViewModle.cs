@@ -1,10 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using NemoClient.Utils.i18n;
 using NemoClient.View.Utils;
-using NemoFramework.Framework.NemoApp;
 using NemoFramework.Utils.Common;
-using NemoFramework.Utils.Debug;
 using System;
 using System.Windows;
 using System.Windows.Input;

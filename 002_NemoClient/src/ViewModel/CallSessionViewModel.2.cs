@@ -5,24 +5,18 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using UICommons.Base;
 using NemoClient.View.CallWindows;
-using NemoClient.Utils.Log;
 using GalaSoft.MvvmLight.Command;
 using NemoFramework.Service;
 using WinXYSDK;
 using NemoFramework.Utils.Common;
-using NemoFramework.Model;
 using NemoClient.View;
-using NemoClient.Utils;
 using NemoClient.Locator;
 using System.IO.Packaging;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using Microsoft.WindowsAPICodePack.Dialogs;
 using NemoClient.View.Utils;
-using NemoClient.ViewModel.Utils;
 using System.Windows.Forms.Integration;
-using NemoClient.View.SharingCameraSettingCsWins;
 
 
 

@@ -220,7 +220,7 @@ namespace NemoClient.ViewModel
         #region window size init
         public ICommand Window_SourceInitialized
         {
-            get { return window_SourceInitialized ?? (window_SourceInitialized = new GalaSoft.MvvmLight.Command.RelayCommand(hm)); }
+            get { return window_SourceInitialized ?? (window_SourceInitialized = new GalaSoft.MvvmLight.Command.RelayCommand(AddWindowProcHook)); }
         }
         #endregion
 

@@ -9,14 +9,10 @@ using System.Windows.Media.Animation;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using PlaneCtrl.Helper;
-using CallEnv = UICommons.Call.Manager.CallEnv;
 using log4net;
 using System.Linq;
-using UICommons.Layout;
 using GalaSoft.MvvmLight.Messaging;
 using System.Windows.Controls.Primitives;
-using UICommons.ViewModel;
 
 namespace NemoClient.ViewModel
 {

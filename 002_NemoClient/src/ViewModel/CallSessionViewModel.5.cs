@@ -5,28 +5,17 @@ using System.Windows.Controls;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Threading;
 using log4net;
-using NemoClient.Network;
 using UICommons;
-using UICommons.Configuration;
-using UkeyServiceDemo;
-using UnifyIconPresenter.View;
-using UnifyIconPresenter.ViewModel;
 using WinXYSDK;
 using Newtonsoft.Json;
 using UICommons.Base;
-using UICommons.Interface;
-using UIComponent;
 using System.Windows.Forms;
 using System.Windows.Interop;
 using NemoClient.View.Utils;
 using GalaSoft.MvvmLight;
 using System.Diagnostics;
-using UICommons.AI;
 using NemoFramework.Service;
-using UICommons.PubMsg;
-using UITools;
 using System.Security.Cryptography;
-using NemoService;
 
 namespace NemoClient.ViewModel
 {

@@ -17,10 +17,7 @@ using NemoClient.Locator;
 
 using WinXYSDK;
 using NemoFramework.Service;
-using NemoFramework.Module.Utils;
 using NemoFramework.Utils.Common;
-using NemoFramework.Data.DFont;
-using NemoFramework.Module.ErrorManager;
 
 namespace NemoClient.ViewModel
 {
@@ -784,28 +781,5 @@ namespace NemoClient.ViewModel
                 }
             }
         }
-
-        #region  private Methods 
-        //存储LayoutElem区域的类
-        private class LayoutElemArea
-        {
-            public int top;
-            public int left;
-            public int width;
-            public int height;
-            public LayoutElemArea(int a, int b, int c, int d)
-            {
-                top = a;
-                left = b;
-                width = c;
-                height = d;
-            }
-            public LayoutElemArea()
-            {
-                top = left = width = height = 0;
-            }
-        }
-
-        #endregion
     }
 }

@@ -16,15 +16,11 @@ using GalaSoft.MvvmLight.Command;
 
 
 
-using UICommons.Comm;
 using UICommons.Base;
 
-using NemoClient.Model;
-using NemoClient.Command;
 using NemoClient.Controls;
 using NemoClient.View.Utils;
 using NemoClient.View;
-using NemoClient.Resource;
 using NemoClient.Locator;
 
 
@@ -32,7 +28,6 @@ using NemoFramework.Service;
 using NemoFramework.Utils.Common;
 using WinXYSDK;
 using NemoClient.Controls.Animation;
-using NemoClient.AppData;
 
 
 namespace NemoClient.ViewModel
@@ -925,6 +920,19 @@ namespace NemoClient.ViewModel
         {
             SwitchLayoutModeBtnVisible = Visibility.Collapsed;
             SwitchLayoutModeForbiddenBtnVisible = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Conference management sets the microphone buttons directly; the small window reads the
+        /// bound visibilities, so they are copied over.
+        /// </summary>
+        private void UpdateConfMgrState()
+        {
+            MuteMicVisible = Mute.Visibility;
+            UnMuteVisible = UnMute.Visibility;
+            HandsUpBtnVisible = HandsUpBtn.Visibility;
+            HandsDownBtnVisible = HandsDownBtn.Visibility;
+            EndSpeakerBtnVisible = EndSpeakerBtn.Visibility;
         }
 
         private void EnableSwitchLayoutModeBtn()

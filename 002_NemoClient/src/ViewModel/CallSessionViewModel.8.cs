@@ -2,11 +2,9 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using NemoClient.View;
 using NemoClient.View.Utils;
-using NemoClient.Utils;
 using NemoFramework;
 using NemoFramework.Service;
 using UICommons.Base;
-using UICommons.KeyboardMap;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,9 +16,7 @@ using System.Windows.Shell;
 using System.Windows.Threading;
 using WinXYSDK;
 using System.Windows.Input;
-using DataBaseManager;
 using UICommons;
-using melmerix.View;
 using log4net;
 
 namespace NemoClient.ViewModel

@@ -254,7 +254,7 @@ namespace NemoClient.ViewModel
 
             FrameworkElement cameraElem = NemoServiceFactory.getNemoService().getVideoElement4Camera(VideoCaptureOrdinalManaged.eVCM_Direct_Show);
             // Every mode other than normal counts as full screen for the local preview.
-            bool isFullScreen = (WindowShowMode != WindowsShowMode.EWSM_normal);
+            bool isFullScreen = (WindowShowMode != WindowMode.NormalWindow);
             cell.UpdateLocalPreview(cameraElem, AppUIState.getIntance().DisplayName, mAudioMuteState, mVideoMuteState, true, isFullScreen);
         }
 
@@ -767,7 +767,7 @@ namespace NemoClient.ViewModel
                 {
                     this.SetHoldHeaderImage(userProf.profilePicture);
 
-                    if (WindowShowMode != WindowsShowMode.EWSM_normal)
+                    if (WindowShowMode != WindowMode.NormalWindow)
                     {
                         updateSmallVideo?.Invoke(null, mIsOnholdState);
                     }

@@ -8,41 +8,20 @@ using NemoClient.View;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using GalaSoft.MvvmLight.Command;
-using NemoClient.Command;
 using System.Threading;
 using System.Windows.Media.Imaging;
 using NemoClient.View.Utils;
 using System.Timers;
 using UICommons.Base;
-using NemoFramework.Utils.DataPersist.PersistInfo;
-using NemoFramework.Utils.DataPersist;
-using NemoFramework.Utils.CallUrlUtils;
 using NemoFramework.Module.RestAPI;
-using NemoFramework.ServiceEvent;
 using NemoFramework.Service;
-using NemoClient.View.Utils.Device;
 using NemoFramework.Utils.Common;
-using UICommons.Comm.Notification;
-using NemoFramework.Service.DataManager;
 using System.Windows.Media;
 
 namespace NemoClient.ViewModel
 {
     public partial class CallSessionViewModel : CommonViewModel
     {
-        // 界面多画面的布局处理
-        public class LayoutElemArea
-        {
-            public double X { get; set; }
-            public double Y { get; set; }
-            public double Width { get; set; }
-            public double Height { get; set; }
-            public Nullable<uint> LectureParticipantId { get; set; }
-
-            public uint? SpeakerParticipantId { set; get; } = null;
-
-        }
-
         #region Public Fields
 
         /// <summary>
@@ -259,7 +238,6 @@ namespace NemoClient.ViewModel
         /// These public delegate fields are null until assigned from outside. Invoking one that is
         /// still unassigned throws NullReferenceException.
         /// </summary>
-        public delegate void UpdateSmallWindow<T>(T FrameworkElement);
         public UpdateSmallWindow<FrameworkElement> updateSmallVideo;
         public UpdateSmallWindow<WindowPositionStatus> showSmallwindow;
 

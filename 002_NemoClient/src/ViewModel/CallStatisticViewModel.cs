@@ -2,12 +2,8 @@ using GalaSoft.MvvmLight;
 using System.Collections.ObjectModel;
 using System.Windows;
 using WinXYSDK;
-using NemoFramework.Framework;
 using NemoFramework.Service;
 using NemoFramework.Service.Types;
-using NemoFramework.Utils.Debug;
-using NemoFramework.Framework.NemoApp;
-using NemoFramework.Utils.Http;
 using GalaSoft.MvvmLight.Threading;
 using log4net.Util;
 

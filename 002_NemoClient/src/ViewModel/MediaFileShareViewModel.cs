@@ -4,7 +4,6 @@ namespace NemoClient.ViewModel
     using GalaSoft.MvvmLight.Command;
     using Microsoft.Win32;
     using NemoClient.View;
-    using NemoClient.View.Component;
     using NemoClient.View.Utils;
     using NemoFramework.Service;
     using System.Windows;

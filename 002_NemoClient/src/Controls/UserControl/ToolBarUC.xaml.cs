@@ -9,7 +9,6 @@ using System.Windows.Input;
 using NemoClient.View;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using NemoCoreStack.Type;
 
 
 namespace NemoClient.Controls.UserControl
@@ -94,8 +93,9 @@ namespace NemoClient.Controls.UserControl
             log.Info("BtnAnnotationBoard_Click");
 
             // The annotation overlay follows whichever monitor holds the shared app's main window;
-            // ShareAppSelectedItem must be set or this line throws.
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(AppUIState.getIntance().ShareAppSelectedItem.HAppMainWnd);
+            // with no app selected (a screen or whiteboard share) the handle is zero and the
+            // primary monitor is taken.
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromHandle(AppUIState.getIntance().ShareAppSelectedItem?.HAppMainWnd ?? IntPtr.Zero);
             System.Drawing.Rectangle rect = screen.Bounds;
 
             // When the monitor has changed, annotation is restarted and resized to the new bounds;

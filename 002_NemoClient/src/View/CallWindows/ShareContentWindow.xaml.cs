@@ -86,8 +86,12 @@ namespace NemoClient.View.CallWindows
             AppUIState.getIntance().CloseShareContentWindow();
         }
 
+        /// <summary>
+        /// Share button: shares the selected item, as a double click in the list does.
+        /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            HandleListBoxItem_MouseDoubleClick(sender, e);
         }
         #endregion
         #region Thumbnail button

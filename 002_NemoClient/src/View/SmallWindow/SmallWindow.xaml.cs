@@ -44,6 +44,8 @@ namespace NemoClient.View.SmallWindow {
 
         public SmallWindow() {
             InitializeComponent();
+            // The toolbar inside the ElementHost is a tree of its own and inherits nothing.
+            DataContext = minigrid.DataContext = vm;
         }
 
         /// <summary>
@@ -74,6 +76,7 @@ namespace NemoClient.View.SmallWindow {
         }
 
         private void root_Loaded( object sender, RoutedEventArgs e ) {
+            vm.SmallwindowLoadedCommand.Execute( this );
             this.InitToolBarState();
             // Subscribed on every Loaded, so the view model may hold more than one subscription to
             // these handlers.

@@ -1,0 +1,32 @@
+using System.Windows;
+using System.Windows.Input;
+using NemoClient.ViewModel;
+
+namespace NemoClient.View
+{
+    /// <summary>
+    /// The meeting's invitation details: DataManager.SharedConfInfo, which onRestShareConferenceInfo
+    /// fills before AppUIState.OpenInviteCallWindow shows this window over the call window.
+    /// </summary>
+    public partial class InviteCallWindow : Window
+    {
+        public InviteCallWindow()
+        {
+            InitializeComponent();
+            DataContext = DataManager.GetInstance().SharedConfInfo;
+        }
+
+        private void TitleBar_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
+        }
+
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseInviteCallWindow();
+        }
+    }
+}

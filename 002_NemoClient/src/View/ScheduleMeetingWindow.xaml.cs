@@ -1,0 +1,47 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using NemoClient.View.Utils;
+
+namespace NemoClient.View
+{
+    /// <summary>
+    /// The server's schedule-meeting page (Html5Urls.scheduleMeetingUrl plus the locale), shown by
+    /// AppUIState.OpenScheduleMeetingWindow over the dimmed main window.
+    /// </summary>
+    public partial class ScheduleMeetingWindow : Window
+    {
+        public ScheduleMeetingWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Called by OpenScheduleMeetingWindow before each show.
+        /// </summary>
+        public void Init()
+        {
+            string url = AppUIState.getIntance().Html5Urls.scheduleMeetingUrl;
+            if (!string.IsNullOrEmpty(url))
+            {
+                web.Source = new Uri(url + "&locale=" + AppUtils.sH5Locale);
+            }
+        }
+
+        private void TitleBar_MouseMove(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed)
+            {
+                this.DragMove();
+            }
+        }
+
+        /// <summary>
+        /// CloseScheduleMeetingWindow also lifts the main window's dim.
+        /// </summary>
+        private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseScheduleMeetingWindow();
+        }
+    }
+}

@@ -1,0 +1,542 @@
+// Stands in for the maker's meeting SDK.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Web;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using NemoFramework.Module.RestAPI;
+using NemoFramework.Module.WebSocket;
+using NemoFramework.Service.Types;
+using NemoFramework.Utils.Common;
+using WinXYSDK;
+
+namespace NemoFramework.Service
+{
+    public class ProvisionInfo { public string uri; }
+
+    /// <summary>
+    /// The meeting service. Local data is kept for real; the servers and the media engine are not
+    /// rebuilt: requests the program waits on are answered with values computed from the request,
+    /// in order, on the service's own callback thread.
+    /// </summary>
+    public class NemoService
+    {
+        private readonly INemoServiceObserver mObserver;
+        private readonly LocalStore mStore;
+        private readonly BlockingCollection<Action> mCallbacks = new BlockingCollection<Action>();
+        private UserProfile mProfile;
+        private bool mAnonymous;
+        private DBAddressInfo mServerAddress;
+        private int mLastCallIndex;
+        private readonly ConcurrentDictionary<int, string> mCallNumbers = new ConcurrentDictionary<int, string>();
+        private int mWhiteboardCallIndex = -1;
+
+        internal NemoService(INemoServiceObserver observer, string appDataPath)
+        {
+            mObserver = observer;
+            mStore = LocalStore.Load(appDataPath);
+            new Thread(() =>
+            {
+                foreach (Action callback in mCallbacks.GetConsumingEnumerable())
+                {
+                    try { callback(); }
+                    catch (Exception e) { Trace.TraceError(e.ToString()); }
+                }
+            }) { IsBackground = true, Name = "NemoService callbacks" }.Start();
+        }
+
+        private void post(Action callback)
+        {
+            if (!mCallbacks.IsAddingCompleted)
+                mCallbacks.Add(callback);
+        }
+
+        public void shutdown()
+        {
+            mCallbacks.CompleteAdding();
+        }
+
+        #region local storage
+        public List<DBLoginUserInfo> dbSyncGetLoginUserList()
+        {
+            lock (mStore) return mStore.loginUsers.OrderByDescending(u => u.date).Select(LocalStore.Copy).ToList();
+        }
+
+        public void dbGetLoginUserList()
+        {
+            List<DBLoginUserInfo> users = dbSyncGetLoginUserList();
+            post(() => mObserver.onDBGetLoginUserListResult(users));
+        }
+
+        public void dbGetLoginUser(string userID)
+        {
+            DBLoginUserInfo user;
+            lock (mStore) user = LocalStore.Copy(mStore.loginUsers.Find(u => u.userID == userID));
+            if (user != null)
+                post(() => mObserver.onDBGetLoginUserResult(user));
+        }
+
+        public void dbUpdateLoginUser(DBLoginUserInfo user)
+        {
+            lock (mStore)
+            {
+                mStore.loginUsers.RemoveAll(u => u.userID == user.userID);
+                mStore.loginUsers.Add(LocalStore.Copy(user));
+                mStore.Save();
+            }
+        }
+
+        public void dbDeleteLoginUser(string userID)
+        {
+            lock (mStore) { mStore.loginUsers.RemoveAll(u => u.userID == userID); mStore.Save(); }
+        }
+
+        public void dbClearAllLoginUser()
+        {
+            lock (mStore) { mStore.loginUsers.Clear(); mStore.Save(); }
+        }
+
+        public DBAppSettingsInfo dbGetAppSettings(string userId)
+        {
+            lock (mStore)
+                return mStore.appSettings.TryGetValue(userId, out DBAppSettingsInfo row) ? LocalStore.Copy(row) : new DBAppSettingsInfo { userId = userId };
+        }
+
+        public void dbUpdateAppSettings(DBAppSettingsInfo settings)
+        {
+            lock (mStore) { mStore.appSettings[settings.userId ?? ""] = LocalStore.Copy(settings); mStore.Save(); }
+        }
+
+        /// <summary>
+        /// The proxy settings as the JSON text the program stored.
+        /// </summary>
+        public string dbGetProxyInfo()
+        {
+            lock (mStore) return mStore.proxyInfo;
+        }
+
+        public void dbUpdateProxyInfo(string proxyJson)
+        {
+            lock (mStore) { mStore.proxyInfo = proxyJson; mStore.Save(); }
+        }
+
+        public DBAddressInfo dbGetServerAddress()
+        {
+            lock (mStore) return LocalStore.Copy(mStore.serverAddress) ?? new DBAddressInfo { mServerAddress = GlobalDefs.ServerHost };
+        }
+
+        public void dbUpdateServerAddress(DBAddressInfo address)
+        {
+            lock (mStore) { mStore.serverAddress = LocalStore.Copy(address); mStore.Save(); }
+        }
+
+        public DBServerRouteConfig dbGetServerRouteInfo()
+        {
+            lock (mStore) return LocalStore.Copy(mStore.routeConfig);
+        }
+
+        public void dbDeleteServerRouteInfo()
+        {
+            lock (mStore) { mStore.routeConfig = new DBServerRouteConfig(); mStore.Save(); }
+        }
+
+        public void dbGetCallRecordInfoList(string userID)
+        {
+            List<DBCallRecordInfo> records;
+            lock (mStore) records = mStore.callRecords.TryGetValue(userID ?? "", out List<DBCallRecordInfo> list) ? list.Select(LocalStore.Copy).ToList() : new List<DBCallRecordInfo>();
+            post(() => mObserver.onDBGetCallRecordInfoListResult(records));
+        }
+
+        public DBAutoRecallInfo dbGetAutoRecallInfo()
+        {
+            lock (mStore) return LocalStore.Copy(mStore.autoRecall);
+        }
+
+        public void dbUpdateAutoRecallInfo(DBAutoRecallInfo info)
+        {
+            lock (mStore) { mStore.autoRecall = LocalStore.Copy(info); mStore.Save(); }
+        }
+
+        public void dbAddCallRecordInfo(string userID, DBCallRecordInfo record)
+        {
+            lock (mStore)
+            {
+                if (!mStore.callRecords.TryGetValue(userID ?? "", out List<DBCallRecordInfo> list))
+                    mStore.callRecords[userID ?? ""] = list = new List<DBCallRecordInfo>();
+                list.Add(LocalStore.Copy(record));
+                mStore.Save();
+            }
+        }
+        #endregion
+
+        #region settings handed to the engine
+        public void setServerAddress(DBAddressInfo address) { mServerAddress = LocalStore.Copy(address); }
+        public void setWebProxy(string host, int port, int flags) { }
+        public void setMediaProxy(string host, int port) { }
+        public void setSOCKS5ProxyParm(string host, int port, string user, string password) { }
+        public void setCustomerKey(string key) { }
+        public void setAudioPeakMeterEnabled(bool enabled) { }
+        public void SetJsonConfig(string json) { }
+        public void setDeviceConfig(DeviceConfigs config) { }
+        public void setDisplayName(string name) { }
+        public void setAudioInDRCParam(int gain) { }
+        public void notifyCallMsgReceived(string msg, bool isSurv) { }
+        public void notifyNetworkChanged(string ip, NetworkTypeManaged type, string tag) { }
+        public void accessServerConnect() { }
+        public void accessServerDisconnect() { }
+        public void logMgrUpdateLogServer() { }
+        #endregion
+
+        #region server requests
+        public void restGetCustomConfig()
+        {
+            post(() => mObserver.onRestCustomConfigResponse(new CustomConfigs()));
+        }
+
+        /// <summary>
+        /// The latest version is the one the program has.
+        /// </summary>
+        public void restGetLatestVersion(string platform)
+        {
+            VersionResponse version = new VersionResponse { versionName = VersionUtil.getSoftwareVersion(), appUrl = "" };
+            post(() => mObserver.onRestUpgradeEvent(version, RestAPIResults.OK));
+        }
+
+        public void restLogin(string account, string password)
+        {
+            login(account, false);
+        }
+
+        /// <summary>
+        /// Guest sign-in under the name given; call look-ups then answer as anonymous calls.
+        /// </summary>
+        public void restAnonymousLogin(string displayName)
+        {
+            login(displayName, true);
+        }
+
+        /// <summary>
+        /// The account given becomes the profile, then the access server reports connected.
+        /// </summary>
+        private void login(string account, bool anonymous)
+        {
+            long id = account.Aggregate(17L, (h, c) => h * 31 + c) & 0xFFFFFFFFFFFL;
+            UserProfile profile = new UserProfile
+            {
+                id = id, displayName = account,
+                cellPhone = account.All(c => char.IsDigit(c) || c == '-' || c == '+') ? account : null,
+                email = account.Contains("@") ? account : null
+            };
+            UserDevice device = new UserDevice { id = id, displayName = account };
+            LoginResponse response = new LoginResponse { userProfile = profile };
+            string securityKey = Guid.NewGuid().ToString("N");
+            mProfile = profile;
+            mAnonymous = anonymous;
+            post(() =>
+            {
+                mObserver.onRestLoginResult(response, RestAPIResults.OK);
+                mObserver.onRestUserProfileChanged(profile, false, device, securityKey);
+                mObserver.onAccessServerConnChanged(new WSConnectionStatus { IsConnected = true, LocalIP = localIP() });
+            });
+        }
+
+        public void restLogout(string account) { mProfile = null; }
+        public void restAnonymousLogout() { mProfile = null; mAnonymous = false; }
+
+        public ProvisionInfo restGetProvision()
+        {
+            return new ProvisionInfo { uri = mProfile == null ? "" : mProfile.id + "@DESK" };
+        }
+
+        public void restGetCallUrlInfo(string number)
+        {
+            CallUrlInfoResponse info = callUrlInfo(number);
+            CallInfoType type = mAnonymous ? CallInfoType.ANONYMOUS_CALL : CallInfoType.NORMAL_CALL;
+            post(() => mObserver.onRestCallUrlInfo(type, info, RestAPIResults.OK));
+        }
+
+        public void restGetUserIdCallUrlInfo(string userId)
+        {
+            CallUrlInfoResponse info = callUrlInfo(userId);
+            post(() => mObserver.onRestCallUrlInfo(CallInfoType.NORMAL_CALL, info, RestAPIResults.OK));
+        }
+
+        public void restGetIncomingCallUrlInfo(string uri, bool isReplace)
+        {
+            CallUrlInfoResponse info = callUrlInfo(uri);
+            post(() => mObserver.onRestCallUrlInfo(CallInfoType.INCOMING_CALL, info, RestAPIResults.OK));
+        }
+
+        public void restGetMeetingUserUrlInfo(string userId)
+        {
+            CallUrlInfoResponse info = callUrlInfo(userId);
+            post(() => mObserver.onRestMeetingUserUrlInfo(info, RestAPIResults.OK));
+        }
+
+        /// <summary>
+        /// The number dialled (URL-encoded in GB2312 by the program) becomes the meeting to call:
+        /// "1234" gives the call URL "1234@" + the server address.
+        /// </summary>
+        private CallUrlInfoResponse callUrlInfo(string number)
+        {
+            string text = HttpUtility.UrlDecode(number ?? "", Encoding.GetEncoding("GB2312"));
+            string plain = text.Split('@')[0];
+            string host = (mServerAddress ?? dbGetServerAddress()).mServerAddress;
+            return new CallUrlInfoResponse
+            {
+                number = plain, callNumber = plain, dialNumber = plain, displayName = plain, numberType = "CONFERENCE",
+                callUrl = text.Contains("@") ? text : plain + "@" + host, alias = new string[0]
+            };
+        }
+
+        public void RestSetCallHistory2Server(CallHistory history) { }
+        public void restSetCloudMeetingConfig(CloudMeetingRoom room) { }
+
+        public void restSetRouteSelectedOption(string sitePathId)
+        {
+            post(() => mObserver.onRestSetRouteSelectedOption(sitePathId));
+        }
+
+        public void restCheckWssTime() { }
+        public void restGetDefaultSite(string userName) { }
+        public void restGetcloudMeetingNum(string meetingNumber) { }
+        public void restGetRouteOptions() { }
+        public void restSetDefaultRouteOption() { }
+        public void restSetDeviceConfig(string config) { }
+        public void restSetDisplayName(string name) { }
+        public void restBindEmail(string email) { }
+        public void restCheckRegisterFormat(int type, string value) { }
+        public void restVerficationCode(string account, bool isRegister) { }
+        public void restVerifyVerficationCode(string account, string code) { }
+        public void restModifyPassword(string oldPassword, string newPassword, string account, string code) { }
+        public void restRegisterAccountCode(string account, string name, string password, string email, string code) { }
+        public void restUploadLog(string comment) { }
+        public void restUploadAudioEnhancement(string path, string type) { }
+        public void restGetAiUserInfo(int faceId) { }
+        public void restGetShareConference(string number) { }
+        public void restCheckChargeStorage(string recordingUrl) { }
+        public void restCheckRecordAuth(string number) { }
+        public void restHandsup(string meetingId) { }
+        public void restHandsdown(string meetingId) { }
+        public void restEndSpeaking(string meetingId) { }
+        public void restValidateCalleePassword(string number, string password) { }
+        #endregion
+
+        #region calls
+        /// <summary>
+        /// The call goes connecting, then connected, to the number in the callee address.
+        /// </summary>
+        public void startCall(MakeCallInfo info)
+        {
+            connect(Interlocked.Increment(ref mLastCallIndex), info.callee_uri);
+        }
+
+        public void acceptCall(AcceptCallInfo info)
+        {
+            connect(info.call_index, info.callee_uri);
+        }
+
+        private void connect(int callIndex, string uri)
+        {
+            string number = Regex.Replace((uri ?? "").Split('@')[0], @"\*\*.*$", "");
+            mCallNumbers[callIndex] = number;
+            post(() => mObserver.onCallStateUpdated(new CallStateChangedInfoManaged { callIndex = callIndex, state = CallStateManaged.CALL_STATE_CONNECTING, vcnumber = number, meetingId = number }));
+            post(() => Thread.Sleep(500));
+            post(() => mObserver.onCallStateUpdated(new CallStateChangedInfoManaged { callIndex = callIndex, state = CallStateManaged.CALL_STATE_CONNECTED, vcnumber = number, meetingId = number }));
+        }
+
+        /// <summary>
+        /// The call is released as a normal end ("STATUS_OK"); an open whiteboard closes with it.
+        /// </summary>
+        public void hangup(int callIndex, string reason)
+        {
+            closeWhiteboard(callIndex);
+            mCallNumbers.TryRemove(callIndex, out string number);
+            post(() => mObserver.onCallStateUpdated(new CallStateChangedInfoManaged { callIndex = callIndex, state = CallStateManaged.CALL_STATE_RELEASED, reason = "STATUS_OK", vcnumber = number, meetingId = number }));
+        }
+        #endregion
+
+        #region content
+        public void dualStreamStart(int callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type)
+        {
+            post(() => mObserver.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STARTING, mode, default(DualStreamReasonManaged)));
+            post(() => mObserver.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_SENDING, mode, default(DualStreamReasonManaged)));
+        }
+
+        public void dualStreamStop(int callIndex, DualStreamModeManaged mode, DualStreamTypeManaged type)
+        {
+            closeWhiteboard(callIndex);
+            post(() => mObserver.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STOPPING, mode, default(DualStreamReasonManaged)));
+            post(() => mObserver.onDualStreamStateChanged(callIndex, DualStreamStateManaged.DUAL_STREAM_STOPPED, mode, default(DualStreamReasonManaged)));
+        }
+
+        /// <summary>
+        /// The whiteboard opens at the size of the primary screen.
+        /// </summary>
+        public void startWhiteboard(int callIndex, string name)
+        {
+            mWhiteboardCallIndex = callIndex;
+            int width = (int)SystemParameters.PrimaryScreenWidth, height = (int)SystemParameters.PrimaryScreenHeight;
+            post(() => mObserver.onWhiteboardOpened(width, height));
+        }
+
+        private void closeWhiteboard(int callIndex)
+        {
+            if (mWhiteboardCallIndex != callIndex)
+                return;
+            mWhiteboardCallIndex = -1;
+            post(() => mObserver.onWhiteboardClosed());
+        }
+
+        public void startAnnotation(int callIndex)
+        {
+            int width = (int)SystemParameters.PrimaryScreenWidth, height = (int)SystemParameters.PrimaryScreenHeight;
+            post(() => mObserver.onAnnotationOpened(width, height));
+        }
+
+        public void stopAnnotation(int callIndex)
+        {
+            post(() => mObserver.onAnnotationClosed());
+        }
+
+        public void annotationDrawLine(DrawLineResponseData line) { }
+        public void whiteboardDrawLine(DrawLineResponseData line) { }
+
+        public void startScreenCapture() { }
+        public void stopScreenCapture() { }
+        public void pauseScreenCapture() { }
+        public void SelectAppWindowToShare(IntPtr hwnd) { }
+        public void AppSharingIgnoreCoveredWindow(IntPtr hwnd, bool ignore) { }
+        public void setSeleteScreenRect(System.Drawing.Rectangle rect) { }
+
+        /// <summary>
+        /// The kind of a media file, by its extension.
+        /// </summary>
+        public MediaFileInfoManaged getMediaFileType(string path)
+        {
+            string[] audio = { ".mp3", ".wav", ".wma", ".aac", ".m4a", ".flac" };
+            bool isAudio = audio.Contains((Path.GetExtension(path) ?? "").ToLowerInvariant());
+            return new MediaFileInfoManaged { type = isAudio ? MediaFileTypeManaged.SDK_M_F_T_AUDIO : MediaFileTypeManaged.SDK_M_F_T_BOTH };
+        }
+
+        public void mediaFilePrepare(string path, float volume) { }
+        public void mediaFileAdjustVolume(float volume) { }
+        #endregion
+
+        #region media
+        public FrameworkElement getVideoElement(string dataSourceID)
+        {
+            return new Border { Background = Brushes.Black };
+        }
+
+        public FrameworkElement getVideoElement4Camera(VideoCaptureOrdinalManaged ordinal)
+        {
+            return new Border { Background = Brushes.Black };
+        }
+
+        public MediaDevInfoManaged[] GetMediaDevList(MediaDevTypeManaged type) { return new MediaDevInfoManaged[0]; }
+        public AudioMeterInfoManaged[] GetRemoteAudioMeters() { return new AudioMeterInfoManaged[0]; }
+        public void ChooseMediaDev(ChooseDevParamManaged param) { }
+        public void StartCamera(VideoCaptureOrdinalManaged ordinal) { }
+        public void StopCamera(VideoCaptureOrdinalManaged ordinal) { }
+        public void SetVideoMute(int callIndex, bool mute) { }
+        public void SetMicMute(int callIndex, bool mute) { }
+        public void SetSpeakerMute(bool mute) { }
+        public void SetSpeakerVolume(int volume) { }
+        public void StartPlayRing(string file, int loop) { }
+        public void StopPlayRing() { }
+        public void setLayoutForceTarget(int target) { }
+        public void requestLayoutInfo() { }
+        public void requestStartRecording(int callIndex, string url, bool isAudioOnly) { }
+        public void requestStopRecording(int callIndex, string url) { }
+        public void markAEDumper() { }
+        public void sendDTMF(int callIndex, string key) { }
+        public void farEndHardwareControl(int callIndex, int participantId, string command) { }
+        public void enableAEDumper(string path, int size) { }
+        public void disableAEDumper() { }
+        #endregion
+
+        #region proxy check
+        /// <summary>
+        /// Connects to the SOCKS5 proxy, greets it and signs in when a user is given; the answer
+        /// is "SOCKS_ERROR_OK" or the SOCK_ERROR_* code of the step that failed.
+        /// </summary>
+        public void validateSocksProxy(string host, int port, string user, string password)
+        {
+            Task.Run(() =>
+            {
+                string code = socksCheck(host, port, user, password);
+                post(() => mObserver.onSocksProxyValidateCompleted(code));
+            });
+        }
+
+        private static string socksCheck(string host, int port, string user, string password)
+        {
+            try
+            {
+                using (TcpClient client = new TcpClient())
+                {
+                    if (!client.ConnectAsync(host, port).Wait(5000))
+                        return "SOCK_ERROR_TIMEOUT";
+                    NetworkStream stream = client.GetStream();
+                    stream.ReadTimeout = stream.WriteTimeout = 5000;
+                    bool withUser = !string.IsNullOrEmpty(user);
+                    byte[] greeting = withUser ? new byte[] { 5, 2, 0, 2 } : new byte[] { 5, 1, 0 };
+                    stream.Write(greeting, 0, greeting.Length);
+                    byte[] reply = readReply(stream);
+                    if (reply[0] != 5 || reply[1] == 0xFF)
+                        return "SOCK_ERROR_AUTH_METHOD";
+                    if (reply[1] == 2)
+                    {
+                        byte[] name = Encoding.UTF8.GetBytes(user ?? ""), pass = Encoding.UTF8.GetBytes(password ?? "");
+                        byte[] auth = new byte[] { 1, (byte)name.Length }.Concat(name).Concat(new[] { (byte)pass.Length }).Concat(pass).ToArray();
+                        stream.Write(auth, 0, auth.Length);
+                        if (readReply(stream)[1] != 0)
+                            return "SOCK_ERROR_USER_PASSWORD";
+                    }
+                    return "SOCKS_ERROR_OK";
+                }
+            }
+            catch (Exception e)
+            {
+                SocketException se = e.GetBaseException() as SocketException;
+                if (se?.SocketErrorCode == SocketError.ConnectionRefused)
+                    return "SOCK_ERROR_SERVER_REFUSED";
+                if (se?.SocketErrorCode == SocketError.TimedOut)
+                    return "SOCK_ERROR_TIMEOUT";
+                return "SOCK_ERROR_NETWORK";
+            }
+        }
+
+        private static byte[] readReply(NetworkStream stream)
+        {
+            byte[] reply = new byte[2];
+            for (int read = 0; read < 2;)
+            {
+                int n = stream.Read(reply, read, 2 - read);
+                if (n == 0)
+                    throw new IOException("closed");
+                read += n;
+            }
+            return reply;
+        }
+        #endregion
+
+        private static string localIP()
+        {
+            IPAddress address = Dns.GetHostAddresses(Dns.GetHostName()).FirstOrDefault(a => a.AddressFamily == AddressFamily.InterNetwork);
+            return address == null ? "" : address.ToString();
+        }
+    }
+}
