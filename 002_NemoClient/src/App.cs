@@ -58,6 +58,15 @@ namespace NemoClient
             setup_crash_handler(logpath);
             //check path
             CheckLogPath(logpath);
+            // log4net writes into that folder, a file per day.
+            var appender = new log4net.Appender.RollingFileAppender
+            {
+                File = Path.Combine(logpath, "NemoClient.log"),
+                RollingStyle = log4net.Appender.RollingFileAppender.RollingMode.Date,
+                Layout = new log4net.Layout.PatternLayout("%date [%thread] %-5level %logger - %message%newline")
+            };
+            appender.ActivateOptions();
+            log4net.Config.BasicConfigurator.Configure(appender);
             
             // Runs before any window is created so resource lookups find the language
             // dictionaries.
@@ -100,7 +109,7 @@ namespace NemoClient
 
                     // Any argument containing the scheme keyword counts as a link; "joinMeeting"
                     // links join a meeting, others start an anonymous login with the full string
-                    // kept.
+                    // kept (private joinMeeting links are left to the block below).
                     if (strCallInfo.IndexOf(ANONYMOUS_KEYWORD) > -1)
                     {
 
@@ -133,7 +142,7 @@ namespace NemoClient
                                 AppUIState.getIntance().SchemeCall(strCallInfo, true, true);
                             }
                         }
-                        else
+                        else if (strCallInfo.IndexOf("torrera-private://joinMeeting") < 0)
                         {
                             AppUIState.getIntance().mAnonymousLogin = true;
                             AppUIState.getIntance().mAnonFulllStr = strCallInfo;

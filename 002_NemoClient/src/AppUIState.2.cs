@@ -256,6 +256,11 @@ namespace NemoClient
         public void onDBGetCallRecordInfoListResult(List<DBCallRecordInfo> callRecordList)
         {
             log.Info("onGetCallRecordInfoListResult size: " + callRecordList.Count);
+            mAppDispatcher.BeginInvoke(new Action(() =>
+            {
+                if (null != mMainCtlWindow)
+                    mMainCtlWindow.onCallRecordListChanged(callRecordList);
+            }));
         }
 
         /**
@@ -480,10 +485,10 @@ namespace NemoClient
             {
                 if (isStart)
                 {
-                    // Any state other than START counts as not sharing, so a start notice makes
+                    // Neither starting nor sending counts as not sharing, so a start notice makes
                     // this client begin sharing with a category 0 app item. The call window takes
                     // precedence over the content-only window.
-                    if (!(mDualStreamState == DualStreamStateManaged.START))  //接收方,自己没有在启动也没有在发送，此时收到通知，发起分享 
+                    if (mDualStreamState != DualStreamStateManaged.DUAL_STREAM_STARTING && mDualStreamState != DualStreamStateManaged.DUAL_STREAM_SENDING)  //接收方,自己没有在启动也没有在发送，此时收到通知，发起分享 
                     {
                         if (mCallSessionWindow != null)
                         {

@@ -569,6 +569,8 @@ namespace NemoClient
             {
                 mContentOnlyWindow?.UpdateShareButtonState(false);
                 CloseWhiteboardWindow();
+                // The next whiteboard is the far end's until this client opens one.
+                WhiteboardOpenBySelf = false;
                 // When another share type (app, screen, media URL, local media or camera) is
                 // active, the content send window stays open. Only the whiteboard window is
                 // closed.
@@ -606,8 +608,16 @@ namespace NemoClient
         {
         }
 
+        /// <summary>
+        /// The overlay opens over the shared content; the sender's, which has the sending toolbar,
+        /// over the screen of the shared app.
+        /// </summary>
         public void onAnnotationOpened(int width, int height)
         {
+            mAppDispatcher.BeginInvoke(new Action(() =>
+            {
+                OpenAnnotationWindow(width, height, mContentSendWindow != null);
+            }), new object[] { });
         }
 
         public void onAnnotationClosed()
@@ -721,10 +731,6 @@ namespace NemoClient
         }
 
         #endregion
-
-        internal void popupNotify(object msgString, MediaFileShareViewModel mediaFileShareViewModel, int v1, int v2, object p)
-        {
-        }
 
         #region Properties
         public ScheduledEvent ScheduledEvent

@@ -141,11 +141,10 @@ namespace NemoClient
         private ObservableCollection<SiteItem> mSiteItemList = new ObservableCollection<SiteItem>();
         private ObservableCollection<string> mLanguageList = new ObservableCollection<string>();
         /// <summary>
-        /// Read from the application resources when the singleton is built, so Application.Current
-        /// must already exist and hold "workingScreen". WPF's FindResource throws if the key is
-        /// missing.
+        /// Read from the application resources when used: the singleton is built (App.SetLanguageDictionary)
+        /// before the string dictionaries are merged.
         /// </summary>
-        private string mWorkingScreen = (string)System.Windows.Application.Current.FindResource("workingScreen");
+        private string mWorkingScreen => (string)System.Windows.Application.Current.FindResource("workingScreen");
         public bool mNoCallFunction = false;
         public bool EnableContentAudio = false;
         public string CallMeetingId = string.Empty;
@@ -868,6 +867,10 @@ namespace NemoClient
             {
                 // The layout is cleared before Close, while the window still exists.
                 mCallSessionWindow.InitClearLayout();
+                // Owned windows close with their owner; these two are not cleared by their own
+                // Closed handler, so they are closed here before a closed one could stay cached.
+                CloseInviteCallWindow();
+                CloseShareContentWindow();
                 mCallSessionWindow.Close();
                 mCallSessionWindow = null;
             }

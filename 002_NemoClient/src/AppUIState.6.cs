@@ -878,6 +878,10 @@ namespace NemoClient
 
             if (mUpgradeCkeckAuto)
                 ((LoginViewModel)LoginWindow.DataContext).triggerAutoLogin();
+            // A web link given at start for a stored account (App.OnStartup) logs that account in
+            // here instead; onRestLoginResult_priv then joins the link's meeting.
+            if (mUpgradeCkeckAuto && IsSchemeCallAutoLogin && latestVersionUrl.Length <= 0)
+                ((LoginViewModel)LoginWindow.DataContext).reLogin();
 
             mUpgradeCkeckAuto = false;
         }

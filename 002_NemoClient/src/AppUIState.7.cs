@@ -752,6 +752,14 @@ namespace NemoClient
                 {
                     OpenMainControlWindow();
                 }
+                // A web link given at start for a stored account (App.OnStartup) joins once, after
+                // LoginViewModel.triggerAutoLogin has logged that account in. The flag stays until
+                // logout, so the call's end does not quit the program (quitWhenCallFinish).
+                if (IsSchemeCallAutoLogin && mSchemeCallURLStr.Length > 0)
+                {
+                    SchemeCall(mSchemeCallURLStr, true, false);
+                    mSchemeCallURLStr = string.Empty;
+                }
             }
 
             ((LoginViewModel)mLoginWindow.DataContext).onLoginResult(result);

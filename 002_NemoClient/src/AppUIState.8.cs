@@ -490,6 +490,10 @@ namespace NemoClient
                 if (state == DualStreamStateManaged.DUAL_STREAM_RECVING)//you're receiving content
                 {
                     CloseContentSendWindow();
+                    // The receiver of a call annotates from this menu; a layout without content
+                    // video closes it (LayoutInfo).
+                    if (CallType == UIDialType.AudioVideo)
+                        OpenContentRecvAnnotationMenu();
                     // 禁止自己看到别人共享的窗口,下面的代码主要是为了快速关闭别人的内容界面
                     if ((mode == DualStreamModeManaged.DUAL_STREAM_MODE_CONTENT_ONLY || mode == DualStreamModeManaged.DUAL_STREAM_MODE_BOTH))
                     {

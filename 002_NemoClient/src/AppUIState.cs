@@ -402,6 +402,8 @@ namespace NemoClient
                     case CallInfoType.NORMAL_CALL:
                         onCallUrlInfo_priv(urlInfo, result);
                         break;
+                    // An H323 invitation is reported as a conference and is shown as incoming.
+                    case CallInfoType.Conference:
                     case CallInfoType.INCOMING_CALL:
                         CallSession incomeSession = ViewModel.DataManager.GetInstance().IncomingCallSession;
 
@@ -707,13 +709,13 @@ namespace NemoClient
                 if (result == RestAPIResults.OK)
                     LoginPassword = newPass;
 
-                // Only the active window gets the result. If neither the login nor the main window
-                // is active, the result is only logged.
-                if (null != mLoginWindow && mLoginWindow.IsActive)
+                // The shown window gets the result (its password dialog is the active one). If
+                // neither the login nor the main window is shown, the result is only logged.
+                if (null != mLoginWindow && mLoginWindow.IsVisible)
                 {
                     mLoginWindow.onRestChangedPasswordResult(result);
                 }
-                else if (null != mMainCtlWindow && mMainCtlWindow.IsActive)
+                else if (null != mMainCtlWindow && mMainCtlWindow.IsVisible)
                 {
                     mMainCtlWindow.onRestChangedPasswordResult(result);
                 }
@@ -775,9 +777,9 @@ namespace NemoClient
             // Send the request to the main UI thread
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
-                // The main window takes the format check first, and the login window gets it only
-                // when no main window exists.
-                if (null != mMainCtlWindow)
+                // The main window takes the format check first while it is shown (an anonymous
+                // session leaves a hidden one), otherwise the login window gets it.
+                if (null != mMainCtlWindow && mMainCtlWindow.IsVisible)
                     mMainCtlWindow.onRestCheckRegisterFormatResult(result);
                 else if (null !=mLoginWindow)
                     mLoginWindow.onRestCheckRegisterFormatResult(result);

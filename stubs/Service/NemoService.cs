@@ -15,6 +15,7 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using NemoFramework.Module.Log;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.WebSocket;
 using NemoFramework.Service.Types;
@@ -41,6 +42,9 @@ namespace NemoFramework.Service
         private int mLastCallIndex;
         private readonly ConcurrentDictionary<int, string> mCallNumbers = new ConcurrentDictionary<int, string>();
         private int mWhiteboardCallIndex = -1;
+        private string mAEDumperPath;
+        private CloudMeetingRoom mRoom;
+        private string mSitePathId = "";
 
         internal NemoService(INemoServiceObserver observer, string appDataPath)
         {
@@ -174,7 +178,10 @@ namespace NemoFramework.Service
             {
                 if (!mStore.callRecords.TryGetValue(userID ?? "", out List<DBCallRecordInfo> list))
                     mStore.callRecords[userID ?? ""] = list = new List<DBCallRecordInfo>();
-                list.Add(LocalStore.Copy(record));
+                // Text columns hold "" where the record gives none, as NOT NULL columns would.
+                DBCallRecordInfo row = LocalStore.Copy(record);
+                row.id = row.id ?? ""; row.displayName = row.displayName ?? ""; row.dialNumber = row.dialNumber ?? ""; row.portrailUrl = row.portrailUrl ?? "";
+                list.Add(row);
                 mStore.Save();
             }
         }
@@ -235,8 +242,8 @@ namespace NemoFramework.Service
             UserProfile profile = new UserProfile
             {
                 id = id, displayName = account,
-                cellPhone = account.All(c => char.IsDigit(c) || c == '-' || c == '+') ? account : null,
-                email = account.Contains("@") ? account : null
+                cellPhone = account.All(c => char.IsDigit(c) || c == '-' || c == '+') ? account : "",
+                email = account.Contains("@") ? account : "", profilePicture = ""
             };
             UserDevice device = new UserDevice { id = id, displayName = account };
             LoginResponse response = new LoginResponse { userProfile = profile };
@@ -248,6 +255,38 @@ namespace NemoFramework.Service
                 mObserver.onRestLoginResult(response, RestAPIResults.OK);
                 mObserver.onRestUserProfileChanged(profile, false, device, securityKey);
                 mObserver.onAccessServerConnChanged(new WSConnectionStatus { IsConnected = true, LocalIP = localIP() });
+            });
+            mRoom = anonymous ? null : new CloudMeetingRoom { displayName = account, meetingNumber = id.ToString(), password = "", hostPassword = "" };
+            if (!anonymous)
+                postAccountData(profile);
+        }
+
+        /// <summary>
+        /// What the servers send a signed-in account: every feature of the UI on, its cloud
+        /// meeting room (numbered by the account id), the web pages of the server it uses, and
+        /// the enterprise contacts, which hold the account itself.
+        /// </summary>
+        private void postAccountData(UserProfile profile)
+        {
+            UICustomizationConfigs ui = new UICustomizationConfigs();
+            foreach (System.Reflection.FieldInfo field in typeof(UICustomizationConfigs).GetFields().Where(f => f.FieldType == typeof(bool)))
+                field.SetValue(ui, true);
+            List<CloudMeetingRoom> rooms = new List<CloudMeetingRoom> { LocalStore.Copy(mRoom) };
+            DBAddressInfo server = mServerAddress ?? dbGetServerAddress();
+            string web = "https://" + server.mServerAddress + ":" + server.mHttpsPort;
+            Html5Urls urls = new Html5Urls
+            {
+                liveInfoUrl = web + "/live/info?{0}", conferenceJoinUrl = web + "/conference", shareCenterUrl = web + "/sharecenter",
+                hostLiveUrl = web + "/live/host?{0}", meetingControlUrl = web + "/meeting/control?number={0}&live={1}&host={2}",
+                scheduleMeetingUrl = web + "/meeting/schedule?number=" + mRoom.meetingNumber
+            };
+            EntContResponse contacts = new EntContResponse { contacts = new List<EntContact> { new EntContact { displayName = profile.displayName, number = mRoom.meetingNumber } } };
+            post(() =>
+            {
+                mObserver.onRestUICustomConfigResponsse(ui);
+                mObserver.onRestCloudMeetingListChanged(rooms, RestAPIResults.OK);
+                mObserver.onRestHtml5UrlChanged(urls);
+                mObserver.onRestEnterpriseContactsResult(contacts, RestAPIResults.OK);
             });
         }
 
@@ -296,41 +335,145 @@ namespace NemoFramework.Service
             return new CallUrlInfoResponse
             {
                 number = plain, callNumber = plain, dialNumber = plain, displayName = plain, numberType = "CONFERENCE",
-                callUrl = text.Contains("@") ? text : plain + "@" + host, alias = new string[0]
+                callUrl = text.Contains("@") ? text : plain + "@" + host, alias = new string[0],
+                enablePwd = mRoom != null && mRoom.meetingNumber == plain && !string.IsNullOrEmpty(mRoom.password)
             };
         }
 
         public void RestSetCallHistory2Server(CallHistory history) { }
-        public void restSetCloudMeetingConfig(CloudMeetingRoom room) { }
+        public void restSetCloudMeetingConfig(CloudMeetingRoom room) { mRoom = LocalStore.Copy(room); }
 
         public void restSetRouteSelectedOption(string sitePathId)
         {
+            mSitePathId = sitePathId;
             post(() => mObserver.onRestSetRouteSelectedOption(sitePathId));
+        }
+
+        /// <summary>
+        /// The one route is the server in use, by its one path; its network test server is that
+        /// server's HTTPS port.
+        /// </summary>
+        public void restGetRouteOptions()
+        {
+            DBAddressInfo server = mServerAddress ?? dbGetServerAddress();
+            SiteItem site = new SiteItem
+            {
+                enterpriseId = "default", displayName = server.mServerAddress, locationOfSiteCode = server.mServerAddress,
+                pathList = new List<PathItem> { new PathItem { networkType = "1", sitePathId = server.mServerAddress } }
+            };
+            RouteOptionsResponse options = new RouteOptionsResponse { siteList = new List<SiteItem> { site }, currentSitePathId = mSitePathId };
+            NetToolServerResponse testServer = new NetToolServerResponse { netTestServer = server.mServerAddress + ":" + server.mHttpsPort };
+            post(() => mObserver.onRestGetRouteOptions(options));
+            post(() => mObserver.onRestGetNetTestServer(testServer));
+        }
+
+        public void restGetcloudMeetingNum(string meetingNumber)
+        {
+            CloudMeetingNum number = new CloudMeetingNum { number = meetingNumber };
+            post(() => mObserver.onRestGetMeetingNum(number, RestAPIResults.OK));
         }
 
         public void restCheckWssTime() { }
         public void restGetDefaultSite(string userName) { }
-        public void restGetcloudMeetingNum(string meetingNumber) { }
-        public void restGetRouteOptions() { }
-        public void restSetDefaultRouteOption() { }
+        public void restSetDefaultRouteOption() { mSitePathId = ""; }
         public void restSetDeviceConfig(string config) { }
         public void restSetDisplayName(string name) { }
-        public void restBindEmail(string email) { }
-        public void restCheckRegisterFormat(int type, string value) { }
-        public void restVerficationCode(string account, bool isRegister) { }
-        public void restVerifyVerficationCode(string account, string code) { }
-        public void restModifyPassword(string oldPassword, string newPassword, string account, string code) { }
-        public void restRegisterAccountCode(string account, string name, string password, string email, string code) { }
         public void restUploadLog(string comment) { }
-        public void restUploadAudioEnhancement(string path, string type) { }
-        public void restGetAiUserInfo(int faceId) { }
-        public void restGetShareConference(string number) { }
-        public void restCheckChargeStorage(string recordingUrl) { }
-        public void restCheckRecordAuth(string number) { }
+
+        /// <summary>
+        /// The upload of the given folder (or file) goes through at once; one that is not there
+        /// fails. The result carries the log type it was sent as.
+        /// </summary>
+        public void restUploadAudioEnhancement(string path, string type)
+        {
+            LogType logType = (LogType)Enum.Parse(typeof(LogType), type);
+            bool sent = Directory.Exists(path) || File.Exists(path);
+            if (sent)
+                post(() => mObserver.onLogUploadProgress(logType, 100));
+            post(() => mObserver.onLogUploadResult(logType, sent, sent ? 0 : -1));
+        }
+
+        /// <summary>
+        /// The face service is not rebuilt: a face is known by its id.
+        /// </summary>
+        public void restGetAiUserInfo(int faceId)
+        {
+            AiUserInfoResponse info = new AiUserInfoResponse { userId = faceId, userName = faceId.ToString() };
+            post(() => mObserver.onRestAiUserInfo(info, RestAPIResults.OK));
+        }
+
+        /// <summary>
+        /// The invitation to a meeting is its name, its number and its call URL.
+        /// </summary>
+        public void restGetShareConference(string number)
+        {
+            CallUrlInfoResponse call = callUrlInfo(number);
+            ShareConferenceInfoResponse info = new ShareConferenceInfoResponse { displayName = call.displayName, number = call.number, inviteUrl = call.callUrl, shareUrl = call.callUrl };
+            post(() => mObserver.onRestShareConferenceInfo(info));
+        }
+
+        /// <summary>
+        /// A signed-in (not anonymous) user may record a meeting; it is recorded at its call URL,
+        /// where storage is then available.
+        /// </summary>
+        public void restCheckRecordAuth(string number)
+        {
+            RecordAuthor author = new RecordAuthor { authorize = mProfile != null && !mAnonymous, recordingUrl = callUrlInfo(number).callUrl };
+            post(() => mObserver.onRestRecordAuthResult(author, RestAPIResults.OK));
+        }
+
+        public void restCheckChargeStorage(string recordingUrl)
+        {
+            ChargeStorage storage = new ChargeStorage { available = !string.IsNullOrEmpty(recordingUrl) };
+            post(() => mObserver.onRestChargeStorageResult(storage, RestAPIResults.OK));
+        }
+
         public void restHandsup(string meetingId) { }
         public void restHandsdown(string meetingId) { }
         public void restEndSpeaking(string meetingId) { }
-        public void restValidateCalleePassword(string number, string password) { }
+
+        /// <summary>
+        /// Only the signed-in account's cloud meeting room has a password: the one set last.
+        /// </summary>
+        public void restValidateCalleePassword(string number, string password)
+        {
+            bool right = mRoom == null || mRoom.meetingNumber != number || mRoom.password == password;
+            post(() => mObserver.onRestValidatePasswordResult(right ? RestAPIResults.OK : RestAPIResults.PwdError));
+        }
+        #endregion
+
+        #region account requests
+        // The sign-in service accepts each account request as it is asked: the code is sent and
+        // right, the e-mail well formed and bound, the account registered, the password changed.
+        public void restVerficationCode(string account, bool isRegister)
+        {
+            post(() => mObserver.onRestGetVerficationCodeResult(RestAPIResults.OK));
+        }
+
+        public void restVerifyVerficationCode(string account, string code)
+        {
+            post(() => mObserver.onRestVerifyVerficationCodeResult(RestAPIResults.OK));
+        }
+
+        public void restCheckRegisterFormat(int type, string value)
+        {
+            post(() => mObserver.onRestCheckRegisterFormatResult(RestAPIResults.OK));
+        }
+
+        public void restRegisterAccountCode(string account, string name, string password, string email, string code)
+        {
+            post(() => mObserver.onRestRegisterResult(RestAPIResults.OK));
+        }
+
+        public void restModifyPassword(string oldPassword, string newPassword, string account, string code)
+        {
+            post(() => mObserver.onRestChangedPasswordResult(newPassword, RestAPIResults.OK));
+        }
+
+        public void restBindEmail(string email)
+        {
+            post(() => mObserver.onRestBindEmailResult(RestAPIResults.OK));
+        }
         #endregion
 
         #region calls
@@ -354,6 +497,24 @@ namespace NemoFramework.Service
             post(() => mObserver.onCallStateUpdated(new CallStateChangedInfoManaged { callIndex = callIndex, state = CallStateManaged.CALL_STATE_CONNECTING, vcnumber = number, meetingId = number }));
             post(() => Thread.Sleep(500));
             post(() => mObserver.onCallStateUpdated(new CallStateChangedInfoManaged { callIndex = callIndex, state = CallStateManaged.CALL_STATE_CONNECTED, vcnumber = number, meetingId = number }));
+            postLayout();
+        }
+
+        /// <summary>
+        /// The layout shows the far end of each call in progress: the call index is its
+        /// participant id, the number its name (Base64 UTF-8, as the engine names participants),
+        /// the call URL its id; its camera can be steered.
+        /// </summary>
+        private void postLayout()
+        {
+            SDKLayoutInfoManaged[] tiles = mCallNumbers.OrderBy(c => c.Key).Select(c => new SDKLayoutInfoManaged
+            {
+                participantId = (uint)c.Key, remoteName = Convert.ToBase64String(Encoding.UTF8.GetBytes(c.Value)),
+                remoteID = callUrlInfo(c.Value).callUrl, dataSourceID = "video" + c.Key, isActiveSpeaker = true, feccOri = 1,
+                layoutVideoState = LayoutVideoStateManaged.SDK_VIDEO_STATE_RECEIVING_AND_DECODED
+            }).ToArray();
+            LayoutChangedInfoManaged layout = new LayoutChangedInfoManaged { layoutInfos = tiles, participantsCount = tiles.Length };
+            post(() => mObserver.onVideoStreamChanged(layout));
         }
 
         /// <summary>
@@ -416,7 +577,19 @@ namespace NemoFramework.Service
         public void startScreenCapture() { }
         public void stopScreenCapture() { }
         public void pauseScreenCapture() { }
-        public void SelectAppWindowToShare(IntPtr hwnd) { }
+
+        /// <summary>
+        /// A window that is gone cannot be captured: the capture reports it closed.
+        /// </summary>
+        public void SelectAppWindowToShare(IntPtr hwnd)
+        {
+            if (!IsWindow(hwnd))
+                post(() => mObserver.OnAppWindowCaptureState(true, false));
+        }
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool IsWindow(IntPtr hWnd);
+
         public void AppSharingIgnoreCoveredWindow(IntPtr hwnd, bool ignore) { }
         public void setSeleteScreenRect(System.Drawing.Rectangle rect) { }
 
@@ -430,7 +603,10 @@ namespace NemoFramework.Service
             return new MediaFileInfoManaged { type = isAudio ? MediaFileTypeManaged.SDK_M_F_T_AUDIO : MediaFileTypeManaged.SDK_M_F_T_BOTH };
         }
 
-        public void mediaFilePrepare(string path, float volume) { }
+        public void mediaFilePrepare(string path, float volume)
+        {
+            post(() => mObserver.onMediaFileEvent(new MediaFileEventArgMananged()));
+        }
         public void mediaFileAdjustVolume(float volume) { }
         #endregion
 
@@ -445,7 +621,14 @@ namespace NemoFramework.Service
             return new Border { Background = Brushes.Black };
         }
 
-        public MediaDevInfoManaged[] GetMediaDevList(MediaDevTypeManaged type) { return new MediaDevInfoManaged[0]; }
+        /// <summary>
+        /// The engine has one device of each kind, named after the kind.
+        /// </summary>
+        public MediaDevInfoManaged[] GetMediaDevList(MediaDevTypeManaged type)
+        {
+            string name = type.ToString();
+            return new[] { new MediaDevInfoManaged { symbolicLink = name, deviceId = name, devFriendlyName = name, audioDevInfo = new AudioDevInfoManaged { bCommunicationsRole = true } } };
+        }
         public AudioMeterInfoManaged[] GetRemoteAudioMeters() { return new AudioMeterInfoManaged[0]; }
         public void ChooseMediaDev(ChooseDevParamManaged param) { }
         public void StartCamera(VideoCaptureOrdinalManaged ordinal) { }
@@ -456,15 +639,36 @@ namespace NemoFramework.Service
         public void SetSpeakerVolume(int volume) { }
         public void StartPlayRing(string file, int loop) { }
         public void StopPlayRing() { }
-        public void setLayoutForceTarget(int target) { }
-        public void requestLayoutInfo() { }
-        public void requestStartRecording(int callIndex, string url, bool isAudioOnly) { }
-        public void requestStopRecording(int callIndex, string url) { }
-        public void markAEDumper() { }
+        public void setLayoutForceTarget(int target) { postLayout(); }
+        public void requestLayoutInfo() { postLayout(); }
+
+        /// <summary>
+        /// Recording starts and stops as asked; a stop gives "recordStop" as its reason.
+        /// </summary>
+        public void requestStartRecording(int callIndex, string url, bool isAudioOnly)
+        {
+            post(() => mObserver.onRecordingStateChanged(new RecordStateChangedManaged { isRecorded = true, state = RecordingStateManaged.AV_STREAM_RECORD_START, reason = "" }));
+        }
+
+        public void requestStopRecording(int callIndex, string url)
+        {
+            post(() => mObserver.onRecordingStateChanged(new RecordStateChangedManaged { isRecorded = false, state = RecordingStateManaged.AV_STREAM_RECORD_STOP, reason = "recordStop" }));
+        }
+
+        /// <summary>
+        /// A marked dump is saved in the audiodump.save folder of the dump folder, where the call
+        /// window takes it from for upload.
+        /// </summary>
+        public void markAEDumper()
+        {
+            if (mAEDumperPath != null)
+                Directory.CreateDirectory(Path.Combine(mAEDumperPath, "audiodump.save"));
+        }
+
         public void sendDTMF(int callIndex, string key) { }
         public void farEndHardwareControl(int callIndex, int participantId, string command) { }
-        public void enableAEDumper(string path, int size) { }
-        public void disableAEDumper() { }
+        public void enableAEDumper(string path, int size) { mAEDumperPath = path; }
+        public void disableAEDumper() { mAEDumperPath = null; }
         #endregion
 
         #region proxy check

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
 using log4net;
 
 namespace NemoClient.Common
@@ -106,6 +108,12 @@ namespace NemoClient.Common
             else if (data.IndexOf("://joinMeeting") > -1)
             {
                 state.SchemeCall(data, true, !state.mIsLoginSuccessed);
+                if (!state.mIsLoginSuccessed)
+                {
+                    // SchemeCall prepares the guest join at Render priority; the login window,
+                    // already loaded, starts it after that.
+                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() => state.LoginWindow.JoinFromLink()));
+                }
             }
             else if (data.Length > 0)
             {

@@ -69,10 +69,16 @@ namespace NemoClient.View
             AnonymousJoin();
         }
 
-        /// <summary>
-        /// A link given at start (App.OnStartup, SchemeCall) leaves the guest join to this window.
-        /// </summary>
         private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            JoinFromLink();
+        }
+
+        /// <summary>
+        /// A link given at start (App.OnStartup, SchemeCall) or handed over later by a second
+        /// launch (AppNamedPipes) leaves the guest join to this window.
+        /// </summary>
+        public void JoinFromLink()
         {
             AppUIState state = AppUIState.getIntance();
             if (state.StraightJoinAnonMeeting || (state.mAnonymousLogin && state.mAnonFulllStr.Length > 0))

@@ -359,9 +359,8 @@ namespace NemoClient.View
             String defaultRote = null;
             try
             {
-                // The saved route is looked up by login Name, but RouteChangedEventHandle reads it
-                // with "CountryCode-Name". A missing key throws and is caught below, which leads
-                // to index 0.
+                // The saved route is looked up by login Name. A missing key throws and is caught
+                // below, which leads to index 0.
                 if (dbConfig != null && dbConfig.mUserSelectedSiteCode.Count > 0 && AppUIState.getIntance().LoginUserInfo != null)
                 {
                     // The saved route record is deleted before it is read; dbConfig already holds
@@ -451,9 +450,9 @@ namespace NemoClient.View
                     {
                         if (dbConfig.mUserSelectedSiteCode != null && AppUIState.getIntance().LoginUserInfo != null)
                         {
-                            // Key is "CountryCode-Name". If there is no entry it throws; the error
-                            // is logged, and the route is still applied below.
-                            oldSiteCode = dbConfig.mUserSelectedSiteCode[AppUIState.getIntance().LoginUserInfo.CountryCode + "-" + AppUIState.getIntance().LoginUserInfo.Name];
+                            // Key is the login Name. If there is no entry it throws; the error is
+                            // logged, and the route is still applied below.
+                            oldSiteCode = dbConfig.mUserSelectedSiteCode[AppUIState.getIntance().LoginUserInfo.Name];
                             // if select a new route ,then clear config file
                             foreach (RouteItem item in AppUIState.getIntance().RouteItemList)
                             {

@@ -161,8 +161,9 @@ namespace NemoClient.ViewModel
                     Action_SmallMiniWindowChange();
                 }
                 // The Topmost flag saved for the normal window is restored, because the small
-                // window forces Topmost to true.
+                // window forces Topmost to true. The resizing switched off for small mode comes back.
                 srcWin.Topmost = status.Topmost;
+                srcWin.ResizeMode = ResizeMode.CanResize;
 
                 // 退出小窗模式
                 WindowShowMode = WindowMode.NormalWindow;

@@ -149,7 +149,8 @@ namespace NemoClient.ViewModel
         {
             // An incoming call that arrives while the meeting manager window is active closes the
             // incoming-call window.
-            if (AppUIState.getIntance().MeetingManagerWindow.IsActive)
+            // The window is looked for, not taken from AppUIState's getter, which would make one.
+            if (Application.Current.Windows.OfType<MeetingManagerWindow>().Any(w => w.IsActive))
             {
                 AppUIState.getIntance().CloseIncomingCallWindow();
             }
@@ -182,7 +183,7 @@ namespace NemoClient.ViewModel
                     }
                     Directory.Move(DataManager.GetInstance().AEDumperSavePath, DataManager.GetInstance().AEDumperUploadPath);                    
                     Directory.Delete(DataManager.GetInstance().AEDumperPath, true);
-                    NemoServiceFactory.getNemoService().restUploadAudioEnhancement(DataManager.GetInstance().AEDumperUploadPath, LogType.eAudioEnhancement.ToString());
+                    NemoServiceFactory.getNemoService().restUploadAudioEnhancement(DataManager.GetInstance().AEDumperUploadPath, LogType.AE_RESULT.ToString());
                     DataManager.GetInstance().LogUploadProgress = (string)Application.Current.FindResource("PrepareZipLog");
                     PopupUpload pop = AppUIState.getIntance().PopUploadUC;
                     pop.SetParameter(Application.Current.FindResource("PrepareZipLog").ToString(), AppUIState.getIntance().MainControlWindow, 250, 6 * 1000, null, 14, 0.8);
@@ -304,6 +305,11 @@ namespace NemoClient.ViewModel
                 return;
             }
 
+            // The images every cell shares: the mute icon, the round head of a cell without video
+            // and the background behind it.
+            LayoutCell.MicMuteImage = (BitmapImage)Application.Current.FindResource("imgMicMute");
+            LayoutCell.DefaultRoundHeadImage = (BitmapImage)Application.Current.FindResource("imageDefaulContact");
+            LayoutCell.LayoutCellBgImage = (BitmapImage)Application.Current.FindResource("imgLayoutCellBg");
             // Ten cells are prebuilt. Cell 0 is the local camera with pid 0, and cells 1 to 9 are
             // keyed videoCell0 to videoCell8.
             for (int i = 0; i < 10; i++)

@@ -180,13 +180,18 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// Lists the whole screen (category 0) and every top-level window of the other running
-        /// programs (category 4).
+        /// Lists the whole screen (category 0), the whiteboard where the server enables it (1), a
+        /// media file (2), a camera (3) and every top-level window of the other running programs
+        /// (category 4).
         /// </summary>
         public void DetermineApplist()
         {
             AppList.Clear();
             AppList.Add(new AppInfoManagedWrapped { AppName = (string)Application.Current.FindResource("workingScreen"), category = 0 });
+            if (DataManager.GetInstance().ClientConfigs.enableWhiteboard && DataManager.GetInstance().ShowWhiteboard)
+                AppList.Add(new AppInfoManagedWrapped { AppName = (string)Application.Current.FindResource("WHITE_BOARD"), category = 1 });
+            AppList.Add(new AppInfoManagedWrapped { AppName = (string)Application.Current.FindResource("MEDIA_SHARING_FILE"), category = 2 });
+            AppList.Add(new AppInfoManagedWrapped { AppName = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO"), category = 3 });
             int ownId = Process.GetCurrentProcess().Id;
             foreach (Process process in Process.GetProcesses())
             {
@@ -217,6 +222,30 @@ namespace NemoClient.ViewModel
             if (app == null || callIndex == -1)
             {
                 log.Warn("Action_SelectAppToShare no app selected or no call, callIndex: " + callIndex);
+                return;
+            }
+            // The whiteboard, a media file and a camera start as the call window's share menu
+            // starts them (CallSessionViewModel.Action_ScreenListBox_selete).
+            if (app.category >= 1 && app.category <= 3)
+            {
+                AppUIState.getIntance().CloseShareContentWindow();
+                if (app.category == 1)
+                {
+                    NemoServiceFactory.getNemoService().startWhiteboard(callIndex, "whiteboard");
+                    AppUIState.getIntance().WhiteboardOpenBySelf = true;
+                }
+                else if (app.category == 2)
+                {
+                    OpenMediaFile();
+                }
+                else
+                {
+                    SetWindowEnableStatus(false);
+                    if (AppUIState.getIntance().CallType == UIDialType.ContentOnly)
+                        AppUIState.getIntance().OpenSharingCameraSettingWindow_ContentOnly();
+                    else
+                        AppUIState.getIntance().OpenSharingCameraSettingWindow_CallSession();
+                }
                 return;
             }
             UIDualStreamSharingType type = app.category == (int)ShareCategory.ShareAppWindow ? UIDualStreamSharingType.App : UIDualStreamSharingType.Screen;

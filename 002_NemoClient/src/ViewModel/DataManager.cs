@@ -1926,6 +1926,8 @@ namespace NemoClient.ViewModel
 
         public void onCallUrlInfo(NemoFramework.Module.RestAPI.CallUrlInfoResponse info, UIDialType dialType, NemoFramework.Module.RestAPI.RestAPIResults err)
         {
+            // MakeCall sends the aliases of the number looked up last.
+            CallUrlInfo = info;
             if (info == null)
             {
                 log.Error("onCallUrlInfo info is null, err: " + err);

@@ -123,8 +123,8 @@ namespace NemoClient.ViewModel
 
         private void MessageHint(string v)
         {
-            // Shows the hint for 3000 ms, which is three seconds.
-            AppUIState.getIntance().popupNotify(v, this, 224, 3000, null);
+            // Shows the hint over the media window for 3000 ms, which is three seconds.
+            AppUIState.getIntance().popupNotify(v, AppUIState.getIntance().ShareMediaWindow, 224, 3000, null);
         }
 
         public ICommand LoadedCommand

@@ -12,7 +12,7 @@ namespace NemoFramework.Module.RestAPI
     }
 
     /// <summary>
-    /// Which request a call-URL answer belongs to. An incoming call from a conference takes the incoming path.
+    /// Which request a call-URL answer belongs to.
     /// </summary>
-    public enum CallInfoType { NORMAL_CALL, INCOMING_CALL, Conference = INCOMING_CALL, ANONYMOUS_CALL }
+    public enum CallInfoType { NORMAL_CALL, INCOMING_CALL, ANONYMOUS_CALL, Conference }
 }

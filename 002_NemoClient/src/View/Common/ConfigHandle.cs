@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using log4net;
 using NemoClient.Common;
+using NemoFramework.Service.Types;
 using NemoFramework.Utils.Common;
 
 namespace NemoClient.View.Common
