@@ -20,6 +20,7 @@ using NemoFramework.Module.RestAPI;
 using NemoFramework.Module.WebSocket;
 using NemoFramework.Service.Types;
 using NemoFramework.Utils.Common;
+using Newtonsoft.Json;
 using WinXYSDK;
 
 namespace NemoFramework.Service
@@ -45,6 +46,7 @@ namespace NemoFramework.Service
         private string mAEDumperPath;
         private CloudMeetingRoom mRoom;
         private string mSitePathId = "";
+        private readonly DeviceConfig mDeviceConfig = new DeviceConfig { enableWhiteboard = true };
 
         internal NemoService(INemoServiceObserver observer, string appDataPath)
         {
@@ -262,15 +264,21 @@ namespace NemoFramework.Service
         }
 
         /// <summary>
-        /// What the servers send a signed-in account: every feature of the UI on, its cloud
-        /// meeting room (numbered by the account id), the web pages of the server it uses, and
-        /// the enterprise contacts, which hold the account itself.
+        /// What the servers send a signed-in account: the UI features the stand-in serves (the
+        /// live, schedule and share-centre pages below, recording and the room's HD recording
+        /// choice, the whiteboard, face labels), the device settings as the program last set
+        /// them, its cloud meeting room (numbered by the account id), the web pages of the server
+        /// it uses, and the enterprise contacts, which hold the account itself.
         /// </summary>
         private void postAccountData(UserProfile profile)
         {
-            UICustomizationConfigs ui = new UICustomizationConfigs();
-            foreach (System.Reflection.FieldInfo field in typeof(UICustomizationConfigs).GetFields().Where(f => f.FieldType == typeof(bool)))
-                field.SetValue(ui, true);
+            UICustomizationConfigs ui = new UICustomizationConfigs
+            {
+                showLive = true, enableCreateLive = true, showScheduleMeeting = true, enableCreateMeeting = true, showShareCenter = true,
+                showRecordInCall = true, enableHrRecord = true, showInviteCall = true, showFaceDetect = true
+            };
+            DeviceConfigs device;
+            lock (mDeviceConfig) device = new DeviceConfigs { config = LocalStore.Copy(mDeviceConfig) };
             List<CloudMeetingRoom> rooms = new List<CloudMeetingRoom> { LocalStore.Copy(mRoom) };
             DBAddressInfo server = mServerAddress ?? dbGetServerAddress();
             string web = "https://" + server.mServerAddress + ":" + server.mHttpsPort;
@@ -284,6 +292,7 @@ namespace NemoFramework.Service
             post(() =>
             {
                 mObserver.onRestUICustomConfigResponsse(ui);
+                mObserver.onRestDeviceConfigResponse(device);
                 mObserver.onRestCloudMeetingListChanged(rooms, RestAPIResults.OK);
                 mObserver.onRestHtml5UrlChanged(urls);
                 mObserver.onRestEnterpriseContactsResult(contacts, RestAPIResults.OK);
@@ -376,7 +385,7 @@ namespace NemoFramework.Service
         public void restCheckWssTime() { }
         public void restGetDefaultSite(string userName) { }
         public void restSetDefaultRouteOption() { mSitePathId = ""; }
-        public void restSetDeviceConfig(string config) { }
+        public void restSetDeviceConfig(string config) { lock (mDeviceConfig) JsonConvert.PopulateObject(config, mDeviceConfig); }
         public void restSetDisplayName(string name) { }
         public void restUploadLog(string comment) { }
 

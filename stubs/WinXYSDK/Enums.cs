@@ -37,9 +37,8 @@ namespace WinXYSDK
     {
         VID_CAP_TYPE_LOCAL, MAIN_CAPTURE_INDEX = VID_CAP_TYPE_LOCAL, eCameraMain = VID_CAP_TYPE_LOCAL, LocalPreview = VID_CAP_TYPE_LOCAL,
         eVCM_Direct_Show = VID_CAP_TYPE_LOCAL, CAMERA_OUTSIDE = VID_CAP_TYPE_LOCAL, MEDIADEVIDX_REALCAPTURE = VID_CAP_TYPE_LOCAL,
-        VideoCaptureOrdinalManaged_LOCAL_CAMERA_CONTENT1 = VID_CAP_TYPE_LOCAL,
-        VID_CAP_TYPE_CONTENT, VICE_CAPTURE_INDEX = VID_CAP_TYPE_CONTENT, VideoCaptureOrdinal_SecondaryPrimary = VID_CAP_TYPE_CONTENT,
-        VideoCaptureOrdinalManaged_Back2 = VID_CAP_TYPE_CONTENT
+        VideoCaptureOrdinalManaged_LOCAL_CAMERA_CONTENT1 = VID_CAP_TYPE_LOCAL, VideoCaptureOrdinal_SecondaryPrimary = VID_CAP_TYPE_LOCAL,
+        VID_CAP_TYPE_CONTENT, VICE_CAPTURE_INDEX = VID_CAP_TYPE_CONTENT, VideoCaptureOrdinalManaged_Back2 = VID_CAP_TYPE_CONTENT
     }
 
     public enum AudioEndpointOrdinalManaged { AUDIO_DEVICE_CONSOLE }

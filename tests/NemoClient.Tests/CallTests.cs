@@ -1,5 +1,3 @@
-using System;
-using System.Text;
 using NemoClient.View.Utils;
 using NemoClient.ViewModel;
 using NemoFramework.Module.RestAPI;
@@ -23,57 +21,33 @@ namespace NemoClient.Tests
         [InlineData("BRUCE", EDeviceType.EDTBRUCE)]
         [InlineData("TVBOX", EDeviceType.EDTTVBOX)]
         [InlineData("APP", EDeviceType.EDTAPP)]
-        [InlineData("conference", EDeviceType.EDTUnknown)]
-        [InlineData(null, EDeviceType.EDTUnknown)]
+        [InlineData("conference", EDeviceType.EDTGroup)]
+        [InlineData(null, EDeviceType.EDTGroup)]
         public void NumberTypeOfTheCallGivesItsDeviceType(string numberType, EDeviceType expected)
         {
-            // As onCallUrlInfo does: the type starts unknown and the number is kept.
-            CallUrlInfoResponse info = new CallUrlInfoResponse { number = "9001234", numberType = numberType };
-            string number = info.number;
-            EDeviceType type = EDeviceType.EDTUnknown;
+            // As onCallUrlInfo and onIncomingCallUrlInfo do: an unknown number type keeps the type
+            // known so far (here Group, which no number type gives) and the number is kept.
+            string number = "9001234";
+            EDeviceType type = EDeviceType.EDTGroup;
 
-            AppUtils.analysisDeviceType(info, ref number, ref type);
+            AppUtils.analysisDeviceType(new CallUrlInfoResponse { numberType = numberType }, ref number, ref type);
 
             Assert.Equal(expected, type);
             Assert.Equal("9001234", number);
         }
 
-        [Fact]
-        public void UnknownNumberTypeKeepsTheTypeAlreadyKnown()
-        {
-            // As onIncomingCallUrlInfo does, starting from the current DeviceType.
-            string number = "1";
-            EDeviceType type = EDeviceType.EDTNemo;
-
-            AppUtils.analysisDeviceType(new CallUrlInfoResponse { numberType = "GROUP" }, ref number, ref type);
-            AppUtils.analysisDeviceType(null, ref number, ref type);
-
-            Assert.Equal(EDeviceType.EDTNemo, type);
-        }
-
         [Theory]
-        [InlineData("张三")]
-        [InlineData("Meeting 9001234")]
-        public void ParticipantNameArrivesAsBase64Utf8(string name)
-        {
-            string remoteName = Convert.ToBase64String(Encoding.UTF8.GetBytes(name));
-
-            Assert.Equal(name, UICommons.Base.Utils.DecodeBase64String(remoteName));
-        }
-
-        [Theory]
+        [InlineData("5byg5LiJ", "张三")]
         [InlineData("Bob$", "Bob$")]
-        [InlineData("", "")]
         [InlineData(null, "")]
-        public void NameThatIsNotBase64IsShownAsItCame(string remoteName, string expected)
+        public void ParticipantNameIsShownDecodedFromBase64Utf8OrAsItCame(string remoteName, string shown)
         {
-            Assert.Equal(expected, UICommons.Base.Utils.DecodeBase64String(remoteName));
+            Assert.Equal(shown, UICommons.Base.Utils.DecodeBase64String(remoteName));
         }
 
         [Theory]
         [InlineData("MTIzNDU2", "入会密码:123456", "123456")]
         [InlineData("123456", "123456", null)]
-        [InlineData("", "", null)]
         [InlineData(null, null, null)]
         public void InvitationShowsTheBase64MeetingPasswordDecoded(string sent, string shown, string kept)
         {

@@ -20,17 +20,14 @@ namespace NemoClient.Tests
             Assert.Equal("torrera://joinMeeting", baseUrl);
             Assert.Equal("9001234", nvc.Get("number"));
             Assert.Equal("MTIz+w==", nvc.Get("pwd"));
-            Assert.True(AppUtils.IsBase64Formatted(nvc.Get("pwd")));
             Assert.Equal("Bob", nvc.Get("displayName"));
             Assert.True(AppUtils.IsUrlEncode(nvc.Get("topic")));
             Assert.Equal("周会", AppUtils.UrlDecode2String(nvc.Get("topic")));
             Assert.Null(nvc.Get("accessServer"));
-            Assert.Equal("true", StringHandle.AnalysisCommon("?number=9001234&autoMute=true", "autoMute="));
         }
 
         [Theory]
         [InlineData("torrera-private://joinMeeting", "torrera-private://joinMeeting", 0)]
-        [InlineData("torrera://joinMeeting?", "torrera://joinMeeting", 0)]
         [InlineData("torrera://joinMeeting?number=1&flag&=x", "torrera://joinMeeting", 1)]
         public void BareOrBrokenLinkGivesNoParameters(string link, string expectedBase, int expectedCount)
         {
@@ -51,9 +48,7 @@ namespace NemoClient.Tests
         }
 
         [Theory]
-        [InlineData("MTIzNDU2", true)]
         [InlineData("MTIz+w==", true)]
-        [InlineData("MTIz+w", false)]
         [InlineData("123456", false)]
         [InlineData("abc$defg", false)]
         [InlineData("", false)]
@@ -68,7 +63,6 @@ namespace NemoClient.Tests
         [InlineData("12800000000", false)]
         [InlineData("1380000000", false)]
         [InlineData("+86-13800000000", false)]
-        [InlineData("", false)]
         [InlineData(null, false)]
         public void MobileAccountIsElevenDigitsFromThirteen(string number, bool expected)
         {

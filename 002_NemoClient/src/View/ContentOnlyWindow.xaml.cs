@@ -9,6 +9,7 @@ using log4net ;
 
 using NemoClient.Locator;
 using NemoClient.ViewModel;
+using NemoClient.ViewModel.Enums;
 
 using NemoFramework.Service;
 

@@ -258,7 +258,7 @@ namespace NemoClient.View
         {
             log.Info("StopSendingContentExecute");
             StopSending();
-            AppUIState.getIntance().CloseContentSendWindow();
+            this.Close();
         }
         private void ManagerBar_MouseEnter(object sender, RoutedEventArgs e)
         {
@@ -273,9 +273,7 @@ namespace NemoClient.View
         /// call is active, the companion windows are closed and capture and dual stream are
         /// stopped. Then both timers are stopped, the main toolbar is restored and the hook is
         /// released. The timers are stopped here, so a tick already queued through
-        /// Dispatcher.Invoke can still run once. The window is closed through
-        /// AppUIState.CloseContentSendWindow, which also drops its reference, so this handler does
-        /// not call it again.
+        /// Dispatcher.Invoke can still run once.
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
@@ -301,6 +299,7 @@ namespace NemoClient.View
             AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.NONE;
             this.managerBarTimer.Stop();
             this.checkMouseTimer.Stop();
+            AppUIState.getIntance().CloseContentSendWindow();
             AppUIState.getIntance().CloseAnnotationWindow();
             //关闭内容窗口时，显示主界面工具栏
             if (IsContentOnly)

@@ -350,6 +350,8 @@ namespace NemoClient.View
 
         /// <summary>
         /// Closing by the user only hides the window to the tray; the tray icon shows it again.
+        /// A real close counts as closed from here on, so the dialogs it owns, which close with it,
+        /// do not show it again (SetMainWindowShadow).
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
@@ -358,6 +360,10 @@ namespace NemoClient.View
                 e.Cancel = true;
                 AppUIState.getIntance().ClientWindowStat = ClientWindowState.MainwindowHide;
                 Hide();
+            }
+            else
+            {
+                mIsClosed = true;
             }
         }
 

@@ -36,10 +36,16 @@ namespace NemoClient.View
             }
         }
 
-        /// <summary>
-        /// CloseScheduleMeetingWindow also lifts the main window's dim.
-        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        /// <summary>
+        /// Also reached when it closes with its owner, the main window; CloseScheduleMeetingWindow
+        /// drops it and lifts the main window's dim.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseScheduleMeetingWindow();
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
@@ -65,6 +66,14 @@ namespace NemoClient.View
             {
                 AppUIState.getIntance().CloseUpgradeWindow();
             }
+        }
+
+        /// <summary>
+        /// It also closes with its owner, the main window at logout; the next check makes a new one.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            AppUIState.getIntance().CloseUpgradeWindow();
         }
     }
 }

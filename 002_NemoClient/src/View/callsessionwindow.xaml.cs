@@ -1,6 +1,7 @@
 using log4net;
 using NemoClient.Locator;
 using NemoClient.ViewModel;
+using NemoClient.ViewModel.Enums;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Service;
 using System;
@@ -444,7 +445,7 @@ namespace NemoClient.View
             if (e.PropertyName == "MsgIncallState" && IsVisible)
             {
                 int timeout = vm.MsgIncallState == MsgIncallShowState.MsgIncallLongInfoShow ? 6000 : 3000;
-                new PopupNotify().SetParameter(vm.MsgString, this, 300, timeout, null, 14, 0.8);
+                AppUIState.getIntance().popupNotify(vm.MsgString, this, 300, timeout);
             }
         }
 

@@ -17,6 +17,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using NemoClient.View.Utils;
 using System.Windows.Forms.Integration;
+using NemoClient.ViewModel.Enums;
 
 
 

@@ -28,6 +28,7 @@ using NemoFramework.Service;
 using NemoFramework.Utils.Common;
 using WinXYSDK;
 using NemoClient.Controls.Animation;
+using NemoClient.ViewModel.Enums;
 
 
 namespace NemoClient.ViewModel

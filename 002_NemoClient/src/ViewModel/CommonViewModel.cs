@@ -8,6 +8,7 @@ using GalaSoft.MvvmLight;
 using log4net;
 using NemoFramework.Service;
 using WinXYSDK;
+using NemoClient.ViewModel.Enums;
 
 namespace NemoClient.ViewModel
 {
@@ -170,12 +171,12 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// Builds the list of the share picker and opens it.
+        /// Opens the share picker, which has the list built once it has a window handle
+        /// (OnWindowHandleAvailable).
         /// </summary>
         public void prepareContentExecute()
         {
             CurrentPage = 1;
-            DetermineApplist();
             AppUIState.getIntance().OpenShareContentWindow();
         }
 

@@ -1,6 +1,3 @@
-// The view models name this enum both as Enums.MsgIncallShowState and unqualified.
-global using MsgIncallShowState = NemoClient.ViewModel.Enums.MsgIncallShowState;
-
 namespace NemoClient.ViewModel.Enums
 {
     /// <summary>

@@ -8,16 +8,7 @@ namespace NemoFramework.Service.Types
 
     public class DBAppSettingsInfo { public string userId, videoInID, audioInID, audioOutID; }
 
-    public class DBAddressInfo
-    {
-        public string mServerAddress;
-        public int mHttpPort = 80, mHttpsPort = 443;
-
-        public override string ToString()
-        {
-            return string.Format("{0} http:{1} https:{2}", mServerAddress, mHttpPort, mHttpsPort);
-        }
-    }
+    public class DBAddressInfo { public string mServerAddress; public int mHttpPort = 80, mHttpsPort = 443; }
 
     public class DBProxyInfo
     {

@@ -14,7 +14,7 @@ using NemoFramework.Utils.Common;
 namespace NemoClient.View.Utils
 {
     /// <summary>
-    /// Static helpers shared by the windows and view models: UI-thread dispatch, link parsing,
+    /// Static methods shared by the windows and view models: UI-thread dispatch, link parsing,
     /// text checks, the browser proxy and the language and build settings.
     /// </summary>
     public static class AppUtils

@@ -3,7 +3,7 @@ using System.Linq;
 namespace NemoClient.View.Utils
 {
     /// <summary>
-    /// String helpers for links and device ids.
+    /// String functions for links and device ids.
     /// </summary>
     public static class StringHandle
     {
