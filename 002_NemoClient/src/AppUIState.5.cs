@@ -867,9 +867,8 @@ namespace NemoClient
             {
                 // The layout is cleared before Close, while the window still exists.
                 mCallSessionWindow.InitClearLayout();
-                // Owned windows close with their owner; these two are not cleared by their own
-                // Closed handler, so they are closed here before a closed one could stay cached.
-                CloseInviteCallWindow();
+                // Owned windows close with their owner; the share picker is not cleared by its own
+                // Closed handler, so it is closed here before a closed one could stay cached.
                 CloseShareContentWindow();
                 mCallSessionWindow.Close();
                 mCallSessionWindow = null;

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Input;
 using NemoClient.ViewModel;
@@ -25,6 +26,14 @@ namespace NemoClient.View
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        /// <summary>
+        /// Also reached when it closes with its owner, the call window; CloseInviteCallWindow drops it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseInviteCallWindow();
         }
