@@ -298,6 +298,15 @@ namespace NemoClient
                         }
                     }));
                 }
+
+                // The logs sent from the feedback page show their result there.
+                if (type == LogType.LOG)
+                {
+                    mAppDispatcher.BeginInvoke(new Action(() =>
+                    {
+                        DataManager.GetInstance().LogUploadProgress = GetStringFromResource(result ? "feedbackSent" : "feedbackSendFailed");
+                    }));
+                }
             }
             catch (Exception e)
             {

@@ -46,11 +46,13 @@ namespace NemoFramework.Service
         private string mAEDumperPath;
         private CloudMeetingRoom mRoom;
         private string mSitePathId = "";
+        private readonly string mAppDataPath;
         private readonly DeviceConfig mDeviceConfig = new DeviceConfig { enableWhiteboard = true };
 
         internal NemoService(INemoServiceObserver observer, string appDataPath)
         {
             mObserver = observer;
+            mAppDataPath = appDataPath;
             mStore = LocalStore.Load(appDataPath);
             new Thread(() =>
             {
@@ -352,9 +354,14 @@ namespace NemoFramework.Service
         public void RestSetCallHistory2Server(CallHistory history) { }
         public void restSetCloudMeetingConfig(CloudMeetingRoom room) { mRoom = LocalStore.Copy(room); }
 
+        /// <summary>
+        /// The route chosen is also stored, under the account signed in, as the program reads it
+        /// back from dbGetServerRouteInfo.
+        /// </summary>
         public void restSetRouteSelectedOption(string sitePathId)
         {
             mSitePathId = sitePathId;
+            lock (mStore) { mStore.routeConfig.mUserSelectedSiteCode[mProfile.displayName] = sitePathId; mStore.Save(); }
             post(() => mObserver.onRestSetRouteSelectedOption(sitePathId));
         }
 
@@ -384,10 +391,28 @@ namespace NemoFramework.Service
 
         public void restCheckWssTime() { }
         public void restGetDefaultSite(string userName) { }
-        public void restSetDefaultRouteOption() { mSitePathId = ""; }
+
+        public void restSetDefaultRouteOption()
+        {
+            mSitePathId = "";
+            lock (mStore) { mStore.routeConfig.mUserSelectedSiteCode.Remove(mProfile.displayName); mStore.Save(); }
+        }
+
         public void restSetDeviceConfig(string config) { lock (mDeviceConfig) JsonConvert.PopulateObject(config, mDeviceConfig); }
         public void restSetDisplayName(string name) { }
-        public void restUploadLog(string comment) { }
+
+        /// <summary>
+        /// The logs are the files of the program's log folder (the "log" folder under appDataPath);
+        /// with none there the upload fails. Nothing is packed, and the comment is not kept.
+        /// </summary>
+        public void restUploadLog(string comment)
+        {
+            string logDir = Path.Combine(mAppDataPath, "log");
+            bool sent = Directory.Exists(logDir) && Directory.GetFiles(logDir).Length > 0;
+            if (sent)
+                post(() => mObserver.onLogUploadProgress(LogType.LOG, 100));
+            post(() => mObserver.onLogUploadResult(LogType.LOG, sent, sent ? 0 : -1));
+        }
 
         /// <summary>
         /// The upload of the given folder (or file) goes through at once; one that is not there

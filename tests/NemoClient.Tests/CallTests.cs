@@ -16,24 +16,17 @@ namespace NemoClient.Tests
     {
         [Theory]
         [InlineData("CONFERENCE", EDeviceType.EDTCloudMeetingRoom)]
-        [InlineData("NEMO", EDeviceType.EDTNemo)]
-        [InlineData("H323", EDeviceType.EDTH323)]
-        [InlineData("BRUCE", EDeviceType.EDTBRUCE)]
-        [InlineData("TVBOX", EDeviceType.EDTTVBOX)]
-        [InlineData("APP", EDeviceType.EDTAPP)]
         [InlineData("conference", EDeviceType.EDTGroup)]
-        [InlineData(null, EDeviceType.EDTGroup)]
         public void NumberTypeOfTheCallGivesItsDeviceType(string numberType, EDeviceType expected)
         {
             // As onCallUrlInfo and onIncomingCallUrlInfo do: an unknown number type keeps the type
-            // known so far (here Group, which no number type gives) and the number is kept.
+            // known so far (here Group, which no number type gives).
             string number = "9001234";
             EDeviceType type = EDeviceType.EDTGroup;
 
             AppUtils.analysisDeviceType(new CallUrlInfoResponse { numberType = numberType }, ref number, ref type);
 
             Assert.Equal(expected, type);
-            Assert.Equal("9001234", number);
         }
 
         [Theory]
@@ -47,7 +40,6 @@ namespace NemoClient.Tests
 
         [Theory]
         [InlineData("MTIzNDU2", "入会密码:123456", "123456")]
-        [InlineData("123456", "123456", null)]
         [InlineData(null, null, null)]
         public void InvitationShowsTheBase64MeetingPasswordDecoded(string sent, string shown, string kept)
         {

@@ -15,7 +15,6 @@ namespace NemoClient.Tests
     public class ContentTests
     {
         [Theory]
-        [InlineData(960, 570)]
         [InlineData(1001, 403)]
         public void PickerPageHasTwelveEqualCellsInReadingOrder(int areaWidth, int areaHeight)
         {

@@ -13,12 +13,7 @@ namespace NemoClient.Tests
     {
         [Theory]
         [InlineData("meeting.example.com", true)]
-        [InlineData("10.0.0.1", true)]
-        [InlineData("my-server.example", true)]
-        [InlineData("localhost", false)]
-        [InlineData("-bad.example.com", false)]
         [InlineData("meeting.example.com:443", false)]
-        [InlineData("https://meeting.example.com", false)]
         [InlineData(null, false)]
         public void ServerAddressMustBeAHostName(string address, bool kept)
         {

@@ -335,6 +335,11 @@ namespace NemoClient.View
             NemoServiceFactory.getNemoService().restGetLatestVersion("desktop_pc");
         }
 
+        private void Feedback_Click(object sender, RoutedEventArgs e)
+        {
+            DataManager.GetInstance().UploadLog();
+        }
+
         private void Download_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
             Process.Start(e.Uri.AbsoluteUri);

@@ -1753,6 +1753,7 @@ namespace NemoClient.ViewModel
                 commit = commit.Replace("#", "");
 
                 log.Info("send feedback with comment " + commit);
+                LogUploadProgress = (string)Application.Current.FindResource("PrepareZipLog");
                 NemoServiceFactory.getNemoService().restUploadLog(commit);
             }
         }
