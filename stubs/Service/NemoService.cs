@@ -437,12 +437,15 @@ namespace NemoFramework.Service
         }
 
         /// <summary>
-        /// The invitation to a meeting is its name, its number and its call URL.
+        /// The invitation to a meeting is its name, its number and its call URL, and for the
+        /// account's own room the password set last; name and password are Base64 UTF-8, as the
+        /// program reads them (DataManager.ShareConfInfo).
         /// </summary>
         public void restGetShareConference(string number)
         {
             CallUrlInfoResponse call = callUrlInfo(number);
-            ShareConferenceInfoResponse info = new ShareConferenceInfoResponse { displayName = call.displayName, number = call.number, inviteUrl = call.callUrl, shareUrl = call.callUrl };
+            string password = mRoom != null && mRoom.meetingNumber == call.number ? Convert.ToBase64String(Encoding.UTF8.GetBytes(mRoom.password)) : null;
+            ShareConferenceInfoResponse info = new ShareConferenceInfoResponse { displayName = Convert.ToBase64String(Encoding.UTF8.GetBytes(call.displayName)), number = call.number, inviteUrl = call.callUrl, shareUrl = call.callUrl, password = password };
             post(() => mObserver.onRestShareConferenceInfo(info));
         }
 

@@ -145,6 +145,9 @@ namespace NemoClient.ViewModel
                     return;
                 }
                 srcWin.ResizeMode = ResizeMode.NoResize;
+                // The call window is minimized before the small window shows (its StateChanged
+                // exits a visible small window), so only the small window stays on screen.
+                WindowState = WindowState.Minimized;
                 showSmallwindow(status, mIsOnholdState);
             }
             else if (WindowShowMode == WindowMode.SmallWindow || WindowShowMode == WindowMode.MiniWindow)
@@ -167,7 +170,8 @@ namespace NemoClient.ViewModel
 
                 // 退出小窗模式
                 WindowShowMode = WindowMode.NormalWindow;
-                SmallwindowVisibility = Visibility.Collapsed;   //close window
+                SmallwindowVisibility = Visibility.Collapsed;
+                srcSmallWin.Hide();   //close window
                 removeChild();
                 RedrawVideoLayoutInSmallWindow();
                 UpdateMic_Displayname();

@@ -41,8 +41,8 @@ namespace NemoClient.View.CallWindows
             }
             ObservableCollection<CallStatictisLineItems> network = new ObservableCollection<CallStatictisLineItems>();
             BwTestResultManaged netTest = NetTestData.GetInstance().NetTestResult;
-            AddNetworkLines(network, "statisticsRecv", netTest.recvDetail);
-            AddNetworkLines(network, "statisticsSend", netTest.sendDetail);
+            AddNetworkLines(network, "statisticsRecv", netTest?.recvDetail);
+            AddNetworkLines(network, "statisticsSend", netTest?.sendDetail);
             mStatistics.ContentStatictis = content;
             mStatistics.ParticipantStatictis = participants;
             mStatistics.NetworkDetectStatictis = network;

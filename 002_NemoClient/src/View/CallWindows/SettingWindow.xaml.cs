@@ -16,6 +16,7 @@ namespace NemoClient.View.CallWindows
         private MediaDevInfoManaged[] mCameras;
         private MediaDevInfoManaged[] mMicrophones;
         private MediaDevInfoManaged[] mSpeakers;
+        private bool mFillingDevices = false;
 
         public SettingWindow()
         {
@@ -34,9 +35,11 @@ namespace NemoClient.View.CallWindows
         private void LoadDevices()
         {
             DBAppSettingsInfo settings = AppUIState.getIntance().AppSettingsInfo;
+            mFillingDevices = true;
             mCameras = FillList(cbCamera, MediaDevTypeManaged.MDT_VIDEO_CAPTURE, settings.videoInID);
             mMicrophones = FillList(cbMicrophone, MediaDevTypeManaged.INPUT, settings.audioInID);
             mSpeakers = FillList(cbSpeaker, MediaDevTypeManaged.OUTPUT, settings.audioOutID);
+            mFillingDevices = false;
         }
 
         private MediaDevInfoManaged[] FillList(ComboBox box, MediaDevTypeManaged type, string selectedLink)
@@ -55,7 +58,7 @@ namespace NemoClient.View.CallWindows
         {
             ComboBox box = (ComboBox)sender;
             MediaDevInfoManaged[] list = box == cbCamera ? mCameras : box == cbMicrophone ? mMicrophones : mSpeakers;
-            if (list == null || box.SelectedIndex < 0)
+            if (mFillingDevices || list == null || box.SelectedIndex < 0)
             {
                 return;
             }

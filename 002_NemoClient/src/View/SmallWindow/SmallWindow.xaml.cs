@@ -171,14 +171,9 @@ namespace NemoClient.View.SmallWindow {
         private void exitSmallWindow_Click( object sender, RoutedEventArgs e ) {
 
             ExitSmallWindow();
-            // Window state is restored from the entry saved under the "N" key. With no entry, the
-            // main window is left as it is.
-            WindowPositionStatus windowPositionStatus = new WindowPositionStatus();
-            if ( !vm.windowHistoryStatus.TryGetValue( "N", out windowPositionStatus ) ) {
-                return;
-            }
-            // Matches any state name containing "max", ignoring case.
-            if ( windowPositionStatus.WindowState.ToLower().Contains( "max" ) ) {
+            // The call window gets back the state it had before it was minimized into the small
+            // window; full screen is Maximized with its full-screen flag still set.
+            if ( vm.LastWindowState == WindowState.Maximized ) {
                 // Going through Normal first makes the view model see a change, even when it
                 // already holds Maximized, so the main window is maximized again.
                 vm.WindowState = WindowState.Normal;

@@ -9,7 +9,8 @@ namespace NemoClient.View.Utils
 {
     /// <summary>
     /// AI face label glued over a video tile: a frame round a recognised face and, under it, the
-    /// person's name and details. The face position is taken in the tile's own units.
+    /// person's name and details. The face box comes in a 0..10000 span of the tile and is scaled
+    /// to the tile's ActualWidth/ActualHeight each time the label is placed, so it follows a resize.
     /// DataManager.CheckAiParamExpire hides the label once its face has not been reported for a
     /// few seconds.
     /// </summary>
@@ -59,10 +60,19 @@ namespace NemoClient.View.Utils
         {
             FaceAreaPostion = info;
             expire = 3;
-            mFaceBorder.Width = Math.Max(0, info.right - info.left);
-            mFaceBorder.Height = Math.Max(0, info.bottom - info.top);
-            mMargin2ParentFe = new Thickness(info.left, info.top, 0, 0);
             UpdataPopWinDisplayname();
+        }
+
+        public override void OnParentFeSizeChanged(object sender, EventArgs e)
+        {
+            if (FaceAreaPostion != null && mParentFe != null)
+            {
+                double scaleX = mParentFe.ActualWidth / 10000, scaleY = mParentFe.ActualHeight / 10000;
+                mFaceBorder.Width = Math.Max(0, FaceAreaPostion.right - FaceAreaPostion.left) * scaleX;
+                mFaceBorder.Height = Math.Max(0, FaceAreaPostion.bottom - FaceAreaPostion.top) * scaleY;
+                mMargin2ParentFe = new Thickness(FaceAreaPostion.left * scaleX, FaceAreaPostion.top * scaleY, 0, 0);
+            }
+            base.OnParentFeSizeChanged(sender, e);
         }
 
         public void UpdateUserInfo(string name, string details)
