@@ -876,8 +876,9 @@ namespace NemoClient
                 {
                     // The current colour and widths are saved here and put back after the tool
                     // switch. Color is set to Transparent and the widths to the remote mark size
-                    // while SwitchTool runs, so a new tool picks up those values instead of the
-                    // user's choices.
+                    // while SwitchTool runs, so a new tool picks up those widths instead of the
+                    // user's choices; a tool takes the colour only when a line starts, so its
+                    // lines have the colour put back.
                     Color colorBefore = AnnotationPropViewModel.GetInstance().Color;
                     int widthBefore = AnnotationPropViewModel.GetInstance().PenWidth;
                     int markWidthBefore = AnnotationPropViewModel.GetInstance().MarkWidth;
@@ -922,7 +923,7 @@ namespace NemoClient
 
                     // Puts back the user's own colour and widths once the tool has been created.
                     // Moving this above the switch would let the new tool start with the user's
-                    // settings rather than the remote ones.
+                    // widths rather than the remote ones.
                     AnnotationPropViewModel.GetInstance().Color = colorBefore;
                     AnnotationPropViewModel.GetInstance().PenWidth = widthBefore;
                     AnnotationPropViewModel.GetInstance().MarkWidth = markWidthBefore;

@@ -68,12 +68,14 @@ namespace NemoClient
                 {
                     IsNeedRestartTag = 1;
                     getIntance().CloseShareCameraWindow();
+                    NemoServiceFactory.getNemoService().dualStreamStop(getIntance().CallIndex, getIntance().DualStreamMode, DualStreamTypeManaged.SCREEN);
                     return false;
                 }
                 if ((getIntance().UIDualStreamSharingType == UIDualStreamSharingType.MediaLocal) || (getIntance().UIDualStreamSharingType == UIDualStreamSharingType.MediaUrl))
                 {
                     IsNeedRestartTag = 1;
                     getIntance().CloseShareMediaWindow();
+                    NemoServiceFactory.getNemoService().dualStreamStop(getIntance().CallIndex, getIntance().DualStreamMode, DualStreamTypeManaged.FILE);
                     return false;
                 }
             }

@@ -402,6 +402,12 @@ namespace NemoClient.View
             AppUIState.getIntance().StopShare();
         }
 
+        //会议密码确认按钮
+        private void BtnPasswordConfirm_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModelLocator.Instance.ContentRecvVM.ValidatePassword(pbPassword.Password);
+        }
+
         //会控按钮
         private void MeetingMgrBtn_Click(object sender, RoutedEventArgs e)
         {

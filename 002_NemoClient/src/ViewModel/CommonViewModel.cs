@@ -225,6 +225,7 @@ namespace NemoClient.ViewModel
                 log.Warn("Action_SelectAppToShare no app selected or no call, callIndex: " + callIndex);
                 return;
             }
+            currentShareCategory = app.category;
             // The whiteboard, a media file and a camera start as the call window's share menu
             // starts them (CallSessionViewModel.Action_ScreenListBox_selete).
             if (app.category >= 1 && app.category <= 3)
@@ -254,7 +255,6 @@ namespace NemoClient.ViewModel
             bool canStart = AppUIState.getIntance().PrePlayDualStream(type, mode);
 
             ShareAppSelectedItem = app;
-            currentShareCategory = app.category;
             mIsSharing = true;
             DataManager.GetInstance().Rect = System.Windows.Forms.Screen.FromHandle(app.HAppMainWnd).Bounds;
             NemoServiceFactory.getNemoService().setSeleteScreenRect(DataManager.GetInstance().Rect);
@@ -286,6 +286,11 @@ namespace NemoClient.ViewModel
             AppUIState.getIntance().MediaSharingFileName = dialog.SafeFileName;
             AppUIState.getIntance().MediaSharingFilePath = dialog.FileName;
             AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.MediaLocal;
+            // The stream mode follows the file's type, as ContentOnlyWindow.SetDualStreamMode sets
+            // it; a type it does not list is shared as audio and video.
+            AppUIState.getIntance().DualStreamMode = info.type == MediaFileTypeManaged.SDK_M_F_T_AUDIO ? DualStreamModeManaged.SDK_DUAL_STREAM_AUDIO
+                : info.type == MediaFileTypeManaged.SDK_M_F_T_VEDIO ? DualStreamModeManaged.SDK_DUAL_STREAM_VIDEO
+                : info.type == MediaFileTypeManaged.SDK_M_F_T_NONE ? DualStreamModeManaged.SDK_DUAL_STREAM_NONE : DualStreamModeManaged.SDK_DUAL_STREAM_BOTH;
             NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, AppUIState.getIntance().DualStreamMode, DualStreamTypeManaged.SDK_DUAL_STREAM_LOCAL_FILE);
         }
     }

@@ -1,8 +1,10 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using GalaSoft.MvvmLight.Command;
 using log4net;
 using NemoClient.Controls.Animation;
 using NemoClient.Locator;
@@ -36,6 +38,9 @@ namespace NemoClient.ViewModel
         /// </summary>
         private bool mIsInCall = false;
         private int mPasswordRetryCount = 0;
+        private string mPassword = string.Empty;
+        private ICommand mPrepareContent;
+        private ICommand mOpenMeetingMgr;
 
         /// <summary>
         /// Set by the window when it is built. When the window closes, AppUIState drops it, so a
@@ -106,6 +111,54 @@ namespace NemoClient.ViewModel
             }
         }
 
+        /// <summary>
+        /// The sending toolbar's share button opens the share picker, as this window's own share
+        /// buttons do.
+        /// </summary>
+        public ICommand PrepareContent
+        {
+            get { return mPrepareContent ?? (mPrepareContent = new RelayCommand(prepareContentExecute)); }
+        }
+
+        /// <summary>
+        /// The sending toolbar's meeting manager button, as this window's own
+        /// (ContentOnlyWindow.MeetingMgrBtn_Click).
+        /// </summary>
+        public ICommand OpenMeetingMgr
+        {
+            get
+            {
+                return mOpenMeetingMgr ?? (mOpenMeetingMgr = new RelayCommand(() =>
+                {
+                    AppUIState.getIntance().SetMeetingRoomNumber(UserNumber);
+                    AppUIState.getIntance().OpenMeetingMgrWindow(false);
+                }));
+            }
+        }
+
+        public Visibility MeetingMgrBtnVisible { get; } = Visibility.Visible;
+        public Visibility MeetingMgrForbiddenBtn { get; } = Visibility.Collapsed;
+
+        /// <summary>
+        /// A content-only call has no recording, speaker, camera, microphone or hands buttons, so
+        /// the sending toolbar keeps them collapsed.
+        /// </summary>
+        public Visibility StartRecordBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility StartRecordForbiddenBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility StopRecordBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility StopRecordForbiddenBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility CloseVolumeBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility OpenVolumnBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility CloseCameraVisible { get; } = Visibility.Collapsed;
+        public Visibility OpenCameraVisible { get; } = Visibility.Collapsed;
+        public Visibility disableCameraVisible { get; } = Visibility.Collapsed;
+        public Visibility MuteMicVisible { get; } = Visibility.Collapsed;
+        public Visibility UnMuteVisible { get; } = Visibility.Collapsed;
+        public Visibility HandsUpBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility HandsDownBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility EndSpeakerBtnVisible { get; } = Visibility.Collapsed;
+        public Visibility HandsUpDisableBtnVisible { get; } = Visibility.Collapsed;
+
         public void Action_SelectAppToShare()
         {
             Action_SelectAppToShare(ShareAppSelectedItem);
@@ -152,8 +205,8 @@ namespace NemoClient.ViewModel
         }
 
         /// <summary>
-        /// A password given with a web link is checked at once; the answer comes to
-        /// onPasswordResult.
+        /// A password given with a web link is checked at once; otherwise the window asks for it.
+        /// The answer comes to onPasswordResult.
         /// </summary>
         public void onValidatPassword(DeviceInfo target, string callUrl)
         {
@@ -162,8 +215,22 @@ namespace NemoClient.ViewModel
             ToolBarTitle = target.Number;
             if (AppUIState.getIntance().SchemeCallHasPwd)
             {
-                NemoServiceFactory.getNemoService().restValidateCalleePassword(UserNumber, AppUIState.getIntance().SchemeCallPwd);
+                ValidatePassword(AppUIState.getIntance().SchemeCallPwd);
             }
+            else
+            {
+                Window.spPassword.Visibility = Visibility.Visible;
+            }
+        }
+
+        /// <summary>
+        /// As in the call window, an empty password sends no request.
+        /// </summary>
+        public void ValidatePassword(string password)
+        {
+            mPassword = password;
+            if (password.Length > 0)
+                NemoServiceFactory.getNemoService().restValidateCalleePassword(UserNumber, password);
         }
 
         /// <summary>
@@ -174,7 +241,8 @@ namespace NemoClient.ViewModel
             if (succeed)
             {
                 mPasswordRetryCount = 0;
-                AppUIState.getIntance().MakeCall(mCallUrl, CallModeManaged.CallModeManaged_Audio, "", "", "", "", AppUIState.getIntance().SchemeCallPwd);
+                Window.spPassword.Visibility = Visibility.Collapsed;
+                AppUIState.getIntance().MakeCall(mCallUrl, CallModeManaged.CallModeManaged_Audio, "", "", "", "", mPassword);
                 return true;
             }
             if (++mPasswordRetryCount >= 3)
@@ -182,6 +250,7 @@ namespace NemoClient.ViewModel
                 mPasswordRetryCount = 0;
                 return false;
             }
+            Window.spPassword.Visibility = Visibility.Visible;
             AppUIState.getIntance().popupNotify((string)Application.Current.FindResource("MeetingPasswordError"), Window, 224, FAILURE_CLEAN_INTERVAL);
             return true;
         }

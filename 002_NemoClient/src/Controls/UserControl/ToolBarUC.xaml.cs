@@ -71,16 +71,16 @@ namespace NemoClient.Controls.UserControl
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             pop_more.IsOpen = false;
-            // Turns off the call-session view model before opening the keypad window, after
+            // Disables the call window, if there is one, before opening the keypad window, after
             // closing the popup so it does not stay over the new window.
-            NemoClient.Locator.ViewModelLocator.Instance.CallSessionVM.IsEnabled = false;
+            AppUIState.getIntance().SetCallWindowEnableStatus(false);
             AppUIState.getIntance().OpenDTMFBoardWindow();
         }
 
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             pop_more.IsOpen = false;
-            NemoClient.Locator.ViewModelLocator.Instance.CallSessionVM.IsEnabled = false;
+            AppUIState.getIntance().SetCallWindowEnableStatus(false);
             AppUIState.getIntance().OpenSettingWindow();
         }
 

@@ -101,11 +101,11 @@ namespace NemoClient.View.CallSessionComponents
 
     /// <summary>
     /// Base of the annotation tools: the brush and width a new line takes; a tool with no brush
-    /// draws nothing.
+    /// draws nothing. The brush is read when a line starts, so it has the colour set then.
     /// </summary>
     public class DrawingTools
     {
-        public Brush Brush { get; protected set; }
+        public virtual Brush Brush => null;
         public double Width { get; protected set; }
 
         public static bool isFixedMark(AnnotationModeManaged mode)
@@ -122,15 +122,16 @@ namespace NemoClient.View.CallSessionComponents
     }
 
     /// <summary>
-    /// Pen in the colour and pen width set when the tool is made.
+    /// Pen in the current colour, in the pen width set when the tool is made.
     /// </summary>
     public class DrawTool : DrawingTools
     {
         public DrawTool(DrawObject.DrawObjectTools shape)
         {
-            Brush = new SolidColorBrush(AnnotationPropViewModel.GetInstance().Color);
             Width = AnnotationPropViewModel.GetInstance().PenWidth;
         }
+
+        public override Brush Brush => new SolidColorBrush(AnnotationPropViewModel.GetInstance().Color);
     }
 
     /// <summary>
@@ -140,9 +141,16 @@ namespace NemoClient.View.CallSessionComponents
     {
         public MarkTool()
         {
-            Color c = AnnotationPropViewModel.GetInstance().Color;
-            Brush = new SolidColorBrush(Color.FromArgb((byte)(c.A / 2), c.R, c.G, c.B));
             Width = AnnotationPropViewModel.GetInstance().MarkWidth;
+        }
+
+        public override Brush Brush
+        {
+            get
+            {
+                Color c = AnnotationPropViewModel.GetInstance().Color;
+                return new SolidColorBrush(Color.FromArgb((byte)(c.A / 2), c.R, c.G, c.B));
+            }
         }
     }
 

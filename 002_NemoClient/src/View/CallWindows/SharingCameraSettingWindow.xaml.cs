@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using NemoClient.ViewModel;
 using NemoFramework.Service;
@@ -14,6 +15,7 @@ namespace NemoClient.View.CallWindows
     public partial class SharingCameraSettingWindow : Window
     {
         private bool mStarted = false;
+        private MediaDevInfoManaged[] mCameras;
 
         public SharingCameraSettingWindow()
         {
@@ -22,7 +24,8 @@ namespace NemoClient.View.CallWindows
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            cbCamera.ItemsSource = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MDT_VIDEO_CAPTURE);
+            mCameras = NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MDT_VIDEO_CAPTURE) ?? new MediaDevInfoManaged[0];
+            cbCamera.ItemsSource = mCameras.Select(dev => dev.devFriendlyName).ToList();
             cbCamera.SelectedIndex = 0;
         }
 
@@ -33,7 +36,7 @@ namespace NemoClient.View.CallWindows
         /// </summary>
         private void btnConfirm_Click(object sender, RoutedEventArgs e)
         {
-            MediaDevInfoManaged camera = cbCamera.SelectedItem as MediaDevInfoManaged;
+            MediaDevInfoManaged camera = mCameras.ElementAtOrDefault(cbCamera.SelectedIndex);
             if (camera == null) return;
             ChooseDevParamManaged param = new ChooseDevParamManaged();
             param.devType = MediaDevTypeManaged.MDT_VIDEO_CAPTURE;
