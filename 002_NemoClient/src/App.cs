@@ -109,7 +109,7 @@ namespace NemoClient
 
                     // Any argument containing the scheme keyword counts as a link; "joinMeeting"
                     // links join a meeting, others start an anonymous login with the full string
-                    // kept (private joinMeeting links are left to the block below).
+                    // kept (a bare private joinMeeting link is left to the block below).
                     if (strCallInfo.IndexOf(ANONYMOUS_KEYWORD) > -1)
                     {
 
@@ -142,7 +142,7 @@ namespace NemoClient
                                 AppUIState.getIntance().SchemeCall(strCallInfo, true, true);
                             }
                         }
-                        else if (strCallInfo.IndexOf("torrera-private://joinMeeting") < 0)
+                        else if (!strCallInfo.Equals("torrera-private://joinMeeting"))
                         {
                             AppUIState.getIntance().mAnonymousLogin = true;
                             AppUIState.getIntance().mAnonFulllStr = strCallInfo;

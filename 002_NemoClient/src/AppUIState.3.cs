@@ -441,7 +441,8 @@ namespace NemoClient
                 }
                 AppUtils.RunOnUIThread(new Action(() =>
                 {
-                    // Feedback is shown only if ProxySetWindow is not null.
+                    // The getter is never null: once the proxy window has closed it builds a new one,
+                    // never shown, which then shows the feedback without owning it.
                     if (getIntance().ProxySetWindow != null)
                     {
                         getIntance().ProxySetWindow.OpenTestFeedbackWindow(msg);

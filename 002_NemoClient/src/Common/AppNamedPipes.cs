@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Threading;
-using System.Windows;
 using System.Windows.Threading;
 using log4net;
 
@@ -112,7 +111,7 @@ namespace NemoClient.Common
                 {
                     // SchemeCall prepares the guest join at Render priority; the login window,
                     // already loaded, starts it after that.
-                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() => state.LoginWindow.JoinFromLink()));
+                    state.AppDispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() => state.LoginWindow.JoinFromLink()));
                 }
             }
             else if (data.Length > 0)

@@ -20,11 +20,6 @@ namespace NemoClient.View
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
         }
 
-        protected static string Res(string key)
-        {
-            return (string)Application.Current.FindResource(key);
-        }
-
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
@@ -37,7 +32,7 @@ namespace NemoClient.View
 
     public class UserPasswordErrorWindow : AccountNoticeWindow
     {
-        public UserPasswordErrorWindow() : base(Res("userPasswordErrorHint")) { }
+        public UserPasswordErrorWindow() : base(AppUIState.getIntance().GetStringFromResource("userPasswordErrorHint")) { }
     }
 
     /// <summary>
@@ -51,30 +46,37 @@ namespace NemoClient.View
         }
     }
 
+    /// <summary>
+    /// Shown by LoginViewModel.onLoginResult; its confirm opens the change-password window for the
+    /// account typed in the login window.
+    /// </summary>
     public class PasswordExpireWindow : AccountNoticeWindow
     {
-        public PasswordExpireWindow() : base(Res("passwordExpiredHint")) { }
+        public PasswordExpireWindow() : base(AppUIState.getIntance().GetStringFromResource("passwordExpiredHint"))
+        {
+            btn_Confirm.Click += (sender, e) => AppUIState.getIntance().OpenPasswordModifyWindow(false);
+        }
     }
 
     public class PasswordExpiredCountDownWindow : AccountNoticeWindow
     {
         public PasswordExpiredCountDownWindow()
-            : base(string.Format(Res("passwordExpireCountDownHint"), DataManager.GetInstance().PasswordExpiredDays)) { }
+            : base(string.Format(AppUIState.getIntance().GetStringFromResource("passwordExpireCountDownHint"), DataManager.GetInstance().PasswordExpiredDays)) { }
     }
 
     public class KickoutDialog : AccountNoticeWindow
     {
-        public KickoutDialog() : base(Res("kickoutHint")) { }
+        public KickoutDialog() : base(AppUIState.getIntance().GetStringFromResource("kickoutHint")) { }
     }
 
     public class LocalTimeErrorWindow : AccountNoticeWindow
     {
-        public LocalTimeErrorWindow() : base(Res("localTimeErrorHint"), true) { }
+        public LocalTimeErrorWindow() : base(AppUIState.getIntance().GetStringFromResource("localTimeErrorHint"), true) { }
     }
 
     public class EnterpriseGuideWindow : AccountNoticeWindow
     {
-        public EnterpriseGuideWindow() : base(Res("enterpriseGuideHint"), true) { }
+        public EnterpriseGuideWindow() : base(AppUIState.getIntance().GetStringFromResource("enterpriseGuideHint"), true) { }
     }
 
     /// <summary>
@@ -83,7 +85,7 @@ namespace NemoClient.View
     public class EmailVerifyWindow : AccountNoticeWindow
     {
         public EmailVerifyWindow(bool isModify)
-            : base(Res(isModify ? "emailModifySentHint" : "emailVerifySentHint") + " " + AppUIState.getIntance().UserProfile.email, true) { }
+            : base(AppUIState.getIntance().GetStringFromResource(isModify ? "emailModifySentHint" : "emailVerifySentHint") + " " + AppUIState.getIntance().UserProfile.email, true) { }
     }
 
     /// <summary>

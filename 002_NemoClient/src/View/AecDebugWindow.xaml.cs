@@ -4,6 +4,7 @@ using System.Windows;
 namespace NemoClient.View
 {
     /// <summary>
+    /// AecDebugWindow.xaml 的交互逻辑
     /// Turns the audio-enhancement dump of the next calls on or off; the call window records it
     /// into AEDumperPath when EnabledAEDumper is set.
     /// </summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using NemoClient.Locator;
 using NemoClient.ViewModel;
 using NemoFramework.Module.RestAPI;
 using NemoFramework.Service;
@@ -19,7 +20,8 @@ namespace NemoClient.View
 
         /// <summary>
         /// The new password follows the reset rule (6 to 16 characters) and must be typed twice
-        /// alike; the request carries the current password and no verification code.
+        /// alike; the request carries the current password and no verification code. Opened from
+        /// the login side (an expired password), it is for the account typed in the login window.
         /// </summary>
         private void btnConfirm_Click(object sender, RoutedEventArgs e)
         {
@@ -38,7 +40,8 @@ namespace NemoClient.View
             else
             {
                 errorHint.Text = string.Empty;
-                NemoServiceFactory.getNemoService().restModifyPassword(dm.CurrentPassword, dm.NewPassword, AppUIState.getIntance().LoginUserInfo.Name, string.Empty);
+                string account = AppUIState.getIntance().mIsMainwindowOpen ? AppUIState.getIntance().LoginUserInfo.Name : ViewModelLocator.Instance.LoginVM.UserName;
+                NemoServiceFactory.getNemoService().restModifyPassword(dm.CurrentPassword, dm.NewPassword, account, string.Empty);
             }
         }
 
@@ -63,7 +66,8 @@ namespace NemoClient.View
         }
 
         /// <summary>
-        /// Opened from the main window, which OpenPasswordModifyWindow dimmed.
+        /// Opened from the main window, which OpenPasswordModifyWindow dimmed; from the login side
+        /// nothing was dimmed.
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {

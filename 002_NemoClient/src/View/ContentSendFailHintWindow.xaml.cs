@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 
 namespace NemoClient.View
@@ -14,6 +15,14 @@ namespace NemoClient.View
         }
 
         private void btn_Confirm_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseContentSendFailHintWindow();
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4; CloseContentSendFailHintWindow drops it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseContentSendFailHintWindow();
         }

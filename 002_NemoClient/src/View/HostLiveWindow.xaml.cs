@@ -6,6 +6,7 @@ using NemoClient.View.Utils;
 namespace NemoClient.View
 {
     /// <summary>
+    /// HostLiveWindow.xaml 的交互逻辑
     /// The server's host-live page, opened by AppUIState.OpenHostLiveWindow, which hides the main
     /// window meanwhile. Like the in-call live page (liveInfoUrl with LiveInfoQuery), its address
     /// is Html5Urls.hostLiveUrl formatted with HostLiveQuery, plus the locale.
@@ -38,13 +39,20 @@ namespace NemoClient.View
             }
         }
 
-        /// <summary>
-        /// Brings back the main window that OpenHostLiveWindow hid.
-        /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
+            Close();
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4 and by the kick-out's CloseHostLiveWindow; CloseHostLiveWindow
+        /// drops it. The main window that OpenHostLiveWindow hid comes back afterwards as from the
+        /// tray icon, which shows the login window instead once a kick-out has closed it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
             AppUIState.getIntance().CloseHostLiveWindow();
-            AppUIState.getIntance().OpenMainControlWindow();
+            AppUIState.getIntance().ResponseDoubleClickIcon();
         }
     }
 }

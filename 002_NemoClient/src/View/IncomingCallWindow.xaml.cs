@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Input;
 using NemoClient.ViewModel;
@@ -5,6 +6,7 @@ using NemoClient.ViewModel;
 namespace NemoClient.View
 {
     /// <summary>
+    /// IncomingCallWindow.xaml 的交互逻辑
     /// The incoming-call notice shown by AppUIState.OpenIncomingCallWindow while a call is active
     /// or the main window is away. Name and image are DataManager's IncomingDeviceName and
     /// IncomingDeviceImage; answer and reject are its AnswerIncomingCall and DropIncomingCall.
@@ -30,6 +32,15 @@ namespace NemoClient.View
         /// answered or rejected; nothing else closes it after an answer.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseIncomingCallWindow();
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4; CloseIncomingCallWindow drops it, so the next invitation is
+        /// shown rather than rejected as unhandled.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseIncomingCallWindow();
         }

@@ -6,6 +6,7 @@ using NemoClient.ViewModel;
 namespace NemoClient.View
 {
     /// <summary>
+    /// InviteCallWindow.xaml 的交互逻辑
     /// The meeting's invitation details: DataManager.SharedConfInfo, which onRestShareConferenceInfo
     /// fills before AppUIState.OpenInviteCallWindow shows this window over the call window.
     /// </summary>

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -240,6 +241,16 @@ namespace NemoClient.View
         /// </summary>
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
+            Hide();
+        }
+
+        /// <summary>
+        /// Alt+F4 hides it as the close button does. While the application shuts down, WPF
+        /// ignores the cancel and the window closes.
+        /// </summary>
+        private void Window_Closing(object sender, CancelEventArgs e)
+        {
+            e.Cancel = true;
             Hide();
         }
     }

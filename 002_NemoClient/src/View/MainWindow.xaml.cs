@@ -20,6 +20,7 @@ using WinXYSDK;
 namespace NemoClient.View
 {
     /// <summary>
+    /// MainWindow.xaml 的交互逻辑
     /// Main window after login: dial page with call records and contacts, the cloud meeting room,
     /// the conference and folder web pages, and the settings pages. AppUIState hands it the SDK
     /// results it owns through the public methods below.

@@ -6,6 +6,7 @@ using NemoClient.View.Utils;
 namespace NemoClient.View
 {
     /// <summary>
+    /// MeetingManagerWindow.xaml 的交互逻辑
     /// The server's meeting-control page for the room that SetMeetingRoomNumber and
     /// SetMeetingMgrDisplayName chose, opened by AppUIState.OpenMeetingMgrWindow from the call
     /// window or from a meeting-manager dial.
@@ -50,6 +51,14 @@ namespace NemoClient.View
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseMeetingManagerWindow();
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4; CloseMeetingManagerWindow drops it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseMeetingManagerWindow();
         }

@@ -7,6 +7,7 @@ using WinXYSDK;
 namespace NemoClient.View
 {
     /// <summary>
+    /// NetTestWindow.xaml 的交互逻辑
     /// Bandwidth test against the current route. AppUIState.NetTestStart runs it and the SDK
     /// callbacks store the outcome in NetTestData, whose values raise no change events, so the
     /// window reads them on a timer.

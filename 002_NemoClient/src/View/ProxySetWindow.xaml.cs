@@ -10,6 +10,7 @@ using System.Windows;
 namespace NemoClient.View
 {
     /// <summary>
+    /// ProxySetWindow.xaml 的交互逻辑
     /// HTTP, UDP media and SOCKS5 proxy settings. The SOCKS5 fields are DataManager's, whose test
     /// command reports back through BeginLoading, TestSuccess, OpenTestFeedbackWindow and
     /// EndLoading. Saving stores the proxy, applies it and raises YesClicked.
@@ -62,7 +63,10 @@ namespace NemoClient.View
         {
             EndLoading();
             NotifyWindow feedback = new NotifyWindow((string)FindResource("proxyTest"), msg);
-            feedback.Owner = this;
+            // A test that ends after the window closed reaches a new one that was never shown and
+            // cannot own the feedback.
+            if (IsVisible)
+                feedback.Owner = this;
             feedback.WindowStartupLocation = WindowStartupLocation.CenterOwner;
             feedback.ShowDialog();
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Input;
 using NemoClient.Locator;
@@ -73,6 +74,14 @@ namespace NemoClient.View
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseRegisterWindow();
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4; CloseRegisterWindow drops it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseRegisterWindow();
         }

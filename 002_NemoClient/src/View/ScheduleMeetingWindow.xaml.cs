@@ -6,6 +6,7 @@ using NemoClient.View.Utils;
 namespace NemoClient.View
 {
     /// <summary>
+    /// ScheduleMeetingWindow.xaml 的交互逻辑
     /// The server's schedule-meeting page (Html5Urls.scheduleMeetingUrl plus the locale), shown by
     /// AppUIState.OpenScheduleMeetingWindow over the dimmed main window.
     /// </summary>

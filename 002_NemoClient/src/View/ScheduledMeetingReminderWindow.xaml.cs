@@ -6,6 +6,7 @@ using System.Windows.Input;
 namespace NemoClient.View
 {
     /// <summary>
+    /// ScheduledMeetingReminderWindow.xaml 的交互逻辑
     /// The reminder for a scheduled meeting's ring event. AppUIState.OpenScheduledMeetingReminderWindow
     /// makes one, keeps it in mScheduledMeetingReminderWindow and shows it again on the next ring:
     /// centred and modal over the main window, or at the bottom right when that window is away.

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 namespace NemoClient.View
 {
     /// <summary>
+    /// SettingsCloudMeetingPage.xaml 的交互逻辑
     /// Settings of the user's cloud meeting room: call and host passwords and HD recording. It
     /// registers itself with DataManager, which calls SetCloudMeetingConfig when the server turns
     /// HD recording off.

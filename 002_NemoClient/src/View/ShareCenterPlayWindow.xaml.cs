@@ -5,6 +5,7 @@ using System.Windows.Input;
 namespace NemoClient.View
 {
     /// <summary>
+    /// ShareCenterPlayWindow.xaml 的交互逻辑
     /// Plays a share-centre item: the page at AppUIState.ShareCenterUrl, opened by
     /// AppUIState.OpenShareCenterPlayWindow.
     /// </summary>
@@ -29,6 +30,14 @@ namespace NemoClient.View
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
+        {
+            AppUIState.getIntance().CloseShareCenterPlayWindow();
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4; CloseShareCenterPlayWindow drops it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
         {
             AppUIState.getIntance().CloseShareCenterPlayWindow();
         }

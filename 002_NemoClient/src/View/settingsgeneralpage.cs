@@ -690,7 +690,8 @@ namespace NemoClient.View
 
         /// <summary>
         /// Index to locale id: 0 maps to "1", 1 to "2" and 2 to "0". Any other index, including -1,
-        /// logs an error and uses "1".
+        /// logs an error and changes nothing: -1 is what a page of an earlier main window gets when
+        /// the new page's read of AppUIState.LanguageList refills the list they share.
         /// </summary>
         private void LanguageSelectList_OnSelectionChangedChangedEventHandle(object sender, SelectionChangedEventArgs e)
         {
@@ -710,8 +711,8 @@ namespace NemoClient.View
             }
             else
             {
-                localeId = "1";
                 log.Error("switch language  LanguageSelectIndex" + LanguageSelectList.SelectedIndex);
+                return;
             }
             AppUIState.getIntance().SwitchLanguage(localeId);
             UpdateLangByManuel();

@@ -8,9 +8,10 @@ using WinXYSDK;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// CallStatisticWindow.xaml 的交互逻辑: the statistics tables of the call, read again every
-    /// second while the window is shown: the streams of the current layout (content and
-    /// participants) and the result of the last network test.
+    /// CallStatisticWindow.xaml 的交互逻辑
+    /// The statistics tables of the call, read again every second while the window is shown: the
+    /// streams of the current layout (content and participants) and the result of the last network
+    /// test.
     /// </summary>
     public partial class CallStatisticWindow : Window
     {

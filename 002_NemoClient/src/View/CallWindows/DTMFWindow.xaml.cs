@@ -6,7 +6,8 @@ using NemoFramework.Service;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// DTMFWindow.xaml 的交互逻辑: a keypad that sends each key pressed as a DTMF tone in the call.
+    /// DTMFWindow.xaml 的交互逻辑
+    /// A keypad that sends each key pressed as a DTMF tone in the call.
     /// </summary>
     public partial class DTMFWindow : Window
     {

@@ -6,9 +6,9 @@ using NemoFramework.Service;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// FeccOpWindow.xaml 的交互逻辑: far-end camera control of the participant in the largest
-    /// tile, or of the tile maximised by double-click. Its size is fixed, since AppUIState docks it
-    /// by its Width and Height.
+    /// FeccOpWindow.xaml 的交互逻辑
+    /// Far-end camera control of the participant in the largest tile, or of the tile maximised by
+    /// double-click. Its size is fixed, since AppUIState docks it by its Width and Height.
     /// </summary>
     public partial class FeccOpWindow : Window
     {

@@ -5,8 +5,9 @@ using NemoFramework.Module.RestAPI;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// QuizTipWindow.xaml 的交互逻辑: tells of a quiz started or stopped, addressed to this user,
-    /// or of its published answer; its button opens the page in the quiz window.
+    /// QuizTipWindow.xaml 的交互逻辑
+    /// Tells of a quiz started or stopped, addressed to this user, or of its published answer; its
+    /// button opens the page in the quiz window.
     /// </summary>
     public partial class QuizTipWindow : Window
     {

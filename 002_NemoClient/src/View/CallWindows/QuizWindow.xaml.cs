@@ -5,7 +5,8 @@ using System.Windows;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// QuizWindow.xaml 的交互逻辑: the page of a quiz, opened from the quiz tip.
+    /// QuizWindow.xaml 的交互逻辑
+    /// The page of a quiz, opened from the quiz tip.
     /// </summary>
     public partial class QuizWindow : Window
     {

@@ -5,7 +5,8 @@ using NemoFramework.Module.RestAPI;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// RegistrationWindow.xaml 的交互逻辑: the sign-in page of a meeting vote, and its result.
+    /// RegistrationWindow.xaml 的交互逻辑
+    /// The sign-in page of a meeting vote, and its result.
     /// </summary>
     public partial class RegistrationWindow : Window
     {

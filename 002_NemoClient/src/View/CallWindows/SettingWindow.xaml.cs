@@ -9,7 +9,8 @@ using WinXYSDK;
 namespace NemoClient.View.CallWindows
 {
     /// <summary>
-    /// SettingWindow.xaml 的交互逻辑: the devices used in the call (camera, microphone, speaker).
+    /// SettingWindow.xaml 的交互逻辑
+    /// The devices used in the call (camera, microphone, speaker).
     /// </summary>
     public partial class SettingWindow : Window
     {

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -68,6 +69,14 @@ namespace NemoClient.View.CallWindows
         {
             if (mStarted) DialogResult = true;
             AppUIState.getIntance().SetCallWindowEnableStatus(true);
+        }
+
+        /// <summary>
+        /// Also reached by Alt+F4; CloseSharingCameraSettingWindow drops it.
+        /// </summary>
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            AppUIState.getIntance().CloseSharingCameraSettingWindow();
         }
     }
 }
