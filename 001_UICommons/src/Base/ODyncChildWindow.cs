@@ -276,16 +276,20 @@ namespace UICommons.Base
         private void OwnerStateChanged(object sender, EventArgs e)
         {
             var wnd = (sender as Window);
-            // Each branch calls Show, so every owner state change shows the popup.
+            // Hidden with a minimized owner or a host that is not visible; shown otherwise.
             if (wnd.WindowState == WindowState.Minimized)
             {
-                this.Show();
+                this.Hide();
             }
             else
             {
                 if ((mParentFe != null) && (mParentFe.Visibility == Visibility.Visible) && (!mParentFe.Name.Equals("")))
                 {
                     this.Show();
+                }
+                else if ((mParentFe != null) && (mParentFe.Visibility != Visibility.Visible))
+                {
+                    this.Hide();
                 }
                 else
                 {
