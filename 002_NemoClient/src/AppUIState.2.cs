@@ -221,7 +221,7 @@ namespace NemoClient
 
         public void onDBGetLoginUserListResult(List<DBLoginUserInfo> userList)
         {
-            log.Info("onGetLoginUserListResult size: " + userList.Count);
+            log.Info("onGetLoginUserListResult size: " + userList?.Count);
 
             // An empty list is not forwarded, and neither is any list when the login window is
             // closed.
@@ -681,10 +681,11 @@ namespace NemoClient
             mAppDispatcher.BeginInvoke(new Action(() =>
             {
                 //compose显示内容
-                Dictionary<string, bool> conponseInfo = (Dictionary<string, bool>)JsonUtil.toObject(uiStateInfo, typeof(Dictionary<string, bool>));
-                // The same JSON is parsed twice, once as bool values and once as string values.
-                // Only keys present in the message change a flag, and absent keys keep their
-                // current values.
+                Dictionary<string, bool> conponseInfo = ((Dictionary<string, object>)JsonUtil.toObject(uiStateInfo, typeof(Dictionary<string, object>)))
+                    ?.Where(kv => kv.Value is bool).ToDictionary(kv => kv.Key, kv => (bool)kv.Value);
+                // The same JSON is parsed twice: its bool values are the flags, and the string
+                // parse below gives the logo and the name. Only keys present in the message change
+                // a flag, and absent keys keep their current values.
                 if (conponseInfo != null)
                 {
                     if (conponseInfo.ContainsKey("showLive"))

@@ -86,12 +86,13 @@ namespace NemoClient
             {
                 // A null or empty list is ignored and the current entries stay. Items are
                 // relabelled in place, so every holder of these objects sees the new displayName.
-                // mNetTestList is only appended to here, never cleared, and passing the same items
-                // again stacks a second prefix.
+                // mNetTestList is emptied and rebuilt here; passing the same items again stacks a
+                // second prefix.
                 if (value == null || !(value.Count > 0))
                 {
                     return;
                 }
+                mNetTestList.Clear();
                 // Only public routes advance index, starting at 1, so the public numbering skips
                 // own routes.
                 int index = 1;

@@ -526,7 +526,8 @@ namespace NemoClient
                     addressInfo.mHttpsPort = (!string.IsNullOrEmpty(httpsPortStr) && int.TryParse(httpsPortStr, out int httpsprot)) ? httpsprot : addressInfo.mHttpsPort;
 
                 log.Info(addressInfo.ToString());
-                NemoServiceFactory.getNemoService().dbUpdateServerAddress(addressInfo);
+                // The link's server and ports serve this run only: the stored address stays the
+                // user's, which the next login and the next start read back.
                 NemoServiceFactory.getNemoService().setServerAddress(addressInfo);
 
                 if (!string.IsNullOrEmpty("autoAudioMute"))

@@ -858,10 +858,11 @@ namespace NemoClient
 				return;
 
 			// The stored record replaces the in-memory one. Nothing is recalled when there is none
-			// or when it belongs to a different logged-in user.
-			mAutoRecallInfo = NemoServiceFactory.getNemoService().dbGetAutoRecallInfo();
-			if(mAutoRecallInfo == null)
+			// (the in-memory one is kept) or when it belongs to a different logged-in user.
+			DBAutoRecallInfo storedRecallInfo = NemoServiceFactory.getNemoService().dbGetAutoRecallInfo();
+			if(storedRecallInfo == null)
 				return;
+			mAutoRecallInfo = storedRecallInfo;
 			if (mAutoRecallInfo.mCurrentUser != LoginUserInfo.Name)
 				return;
 
@@ -962,6 +963,8 @@ namespace NemoClient
             // The remote volume is synced twice a second.
             mSyncRemoteVolumeTimer.Interval = 500;//500毫秒为一个周期
             mSyncRemoteVolumeTimer.Enabled = true;
+            // Removed first, so a restarted timer does not run the handler twice per tick.
+            mSyncRemoteVolumeTimer.Elapsed -= new System.Timers.ElapsedEventHandler(onHandleSyncRemoteVolume);
             mSyncRemoteVolumeTimer.Elapsed += new System.Timers.ElapsedEventHandler(onHandleSyncRemoteVolume);
             mSyncRemoteVolumeTimer.Start();
         }

@@ -332,15 +332,18 @@ namespace NemoClient
         public void onRestGetMeetingNum(object resp, RestAPIResults result)
         {
             CloudMeetingNum cloudMeetingNum = resp as CloudMeetingNum;
+            // A failed request or a response of another type keeps the number shown so far.
+            if (result != RestAPIResults.OK || cloudMeetingNum == null)
+                return;
             DataManager.GetInstance().CloudMeetingNumVO = cloudMeetingNum;
-            // The response is cast with "as", so a response of another type gives null, and
-            // reading number then throws.
             DataManager.GetInstance().CloudMeetingNum = cloudMeetingNum.number;
         }
 
         public void onRestGetDefaultSite(object resp, RestAPIResults result)
         {
             AutonetTestServer autoServer = resp as AutonetTestServer;
+            if (result != RestAPIResults.OK || autoServer == null)
+                return;
             if (NetTestList != null && NetTestList.Count > 0)
             {
                 // The first net-test entry is pointed at the default site's server and its site

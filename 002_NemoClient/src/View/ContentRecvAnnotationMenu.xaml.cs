@@ -49,13 +49,13 @@ namespace NemoClient.View
                 {
                     if (managerBarMouseIn)
                     {
-                        // While hovered, the bar slides down 28 per tick; on passing 0 it snaps to
+                        // While hovered, the bar slides down 28 per tick; on reaching 0 it snaps to
                         // 10 and the idle count resets.
                         Thickness margin = this.ManagerBar.Margin;
                         if (margin.Top < 0)
                         {
                             margin.Top = margin.Top + 28;
-                            if (margin.Top > 0)
+                            if (margin.Top >= 0)
                             {
                                 margin.Top = 10;
                                 managerBarTimerCnt = 0;

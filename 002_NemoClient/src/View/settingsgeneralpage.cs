@@ -359,14 +359,13 @@ namespace NemoClient.View
             String defaultRote = null;
             try
             {
-                // The saved route is looked up by login Name. A missing key throws and is caught
-                // below, which leads to index 0.
-                if (dbConfig != null && dbConfig.mUserSelectedSiteCode.Count > 0 && AppUIState.getIntance().LoginUserInfo != null)
+                // The saved route is looked up by login Name. Without an entry for it the record
+                // is kept and the server's current site path is used.
+                if (dbConfig != null && AppUIState.getIntance().LoginUserInfo != null && dbConfig.mUserSelectedSiteCode.TryGetValue(AppUIState.getIntance().LoginUserInfo.Name, out defaultRote))
                 {
-                    // The saved route record is deleted before it is read; dbConfig already holds
+                    // The saved route record is deleted after it is read; dbConfig already holds
                     // the copy that is used.
                     NemoServiceFactory.getNemoService().dbDeleteServerRouteInfo();
-                    defaultRote = dbConfig.mUserSelectedSiteCode[AppUIState.getIntance().LoginUserInfo.Name];
 
                 }
                 else

@@ -334,11 +334,12 @@ namespace NemoClient.ViewModel
                             mAiMode = "lecture";
                             // In lecture mode only the first layout cell carries overlays. When
                             // its participant changes, all overlays are closed so none stay over
-                            // the previous speaker.
+                            // the previous speaker, and none of them is handed on for reuse.
                             if (mLecturePid != mStreamInfo.layoutInfos.ElementAt(0).participantId)
                             {
                                 mLecturePid = (int)mStreamInfo.layoutInfos.ElementAt(0).participantId;
                                 ClearAllAiPopWin();
+                                tmpPopList.Clear();
                             }
                             // An update for participant 0 leaves the shown overlays exactly as
                             // they were.
@@ -370,7 +371,8 @@ namespace NemoClient.ViewModel
 
         private void UpdateFacePopWin(WinXYSDK.AIParamManaged aiParam, ref List<View.Utils.AiDisplayPopWin> oldList)
         {
-            if(null == aiParam || aiParam.positionVec.Length ==0) return;
+            // With no faces the windows of this participant are hidden below, the others stay shown.
+            if(null == aiParam) return;
 
             var handleOldList = new List<View.Utils.AiDisplayPopWin>();
             // The loop stops at the first null entry. Windows for this participant are set aside

@@ -52,7 +52,7 @@ namespace NemoClient.ViewModel
                 }
                 else if (AppUIState.getIntance().ForceID > 0)
                 {
-                    if (info.layoutInfos[i].participantId == AppUIState.getIntance().ForceID)
+                    if (info.layoutInfos[i].participantId == AppUIState.getIntance().ForceID && !info.layoutInfos[0].isContent)
                     {
                         temp = info.layoutInfos[i];
                         info.layoutInfos[i] = info.layoutInfos[0];
@@ -97,9 +97,9 @@ namespace NemoClient.ViewModel
                 return;
             }
 
-            // An empty layout list resets MaxCell to -1 and MaxCellOri to 0, so no tile counts as
-            // the largest one.
-            if (info != null && info.layoutInfos.Length > 0)
+            // A missing or empty layout list resets MaxCell to -1 and MaxCellOri to 0, so no tile
+            // counts as the largest one.
+            if (info != null && info.layoutInfos != null && info.layoutInfos.Length > 0)
             {
                 AppUIState.getIntance().MaxCell = (int)info.layoutInfos[0].participantId;
                 AppUIState.getIntance().MaxCellOri = info.layoutInfos[0].feccOri;

@@ -371,7 +371,9 @@ namespace NemoClient.ViewModel
             else
             {
                 AppUIState.getIntance().IsConfMgrEnableFecc = true;
-                ViewModelLocator.Instance.CallSessionVM.IsFeccEnable = true;
+                // In chairman mode the chairman rule above has already decided.
+                if (!AppUIState.getIntance().IsChairmanMode)
+                    ViewModelLocator.Instance.CallSessionVM.IsFeccEnable = true;
 
             }
 

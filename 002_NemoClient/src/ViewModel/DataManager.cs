@@ -1472,12 +1472,13 @@ namespace NemoClient.ViewModel
         {
             get
             {
-                // Created once and cached. The port must parse as an integer, or Convert.ToInt32
-                // throws; an empty port throws as well.
+                // Created once and cached. A port that is not an integer is tested as 0, as the
+                // proxy window stores it, so the test reports a failure.
                 return mProxySocks5TestBtnCmd ?? (mProxySocks5TestBtnCmd = new RelayCommand(() =>
                 {
+                    int port;
                     AppUIState.getIntance().ProxySetWindow.BeginLoading();
-                    NemoServiceFactory.getNemoService().validateSocksProxy(Socks5Host.Trim(), Convert.ToInt32(Socks5Port), Socks5Username, Socks5Password);
+                    NemoServiceFactory.getNemoService().validateSocksProxy(Socks5Host.Trim(), int.TryParse(Socks5Port, out port) ? port : 0, Socks5Username, Socks5Password);
                 }));
             }
         }
@@ -2621,11 +2622,11 @@ namespace NemoClient.ViewModel
         {
             log.Info("DropIncomingCallExecute");
             CallSession session = IncomingCallSession;
-            // Unlike answering, this checks only the session and its index before reading
-            // mCallInfoManaged.remoteURI.
+            // Unlike answering, this checks only the session and its index; without call info the
+            // call is rejected with no remote URI, so no call record is sent.
             if (session != null && session.mCallIndex != -1)
             {
-                AppUIState.getIntance().RejectCall(session.mCallIndex, session.mCallInfoManaged.remoteURI);
+                AppUIState.getIntance().RejectCall(session.mCallIndex, session.mCallInfoManaged?.remoteURI ?? string.Empty);
             }
             else
             {

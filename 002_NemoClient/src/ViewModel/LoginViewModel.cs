@@ -728,6 +728,7 @@ namespace NemoClient.ViewModel
                     case "renledex":
                     case "Welratix":
                     case "melmerix":
+                        LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                         new UserPasswordErrorWindow().ShowDialog();
                         break;
                     default:
@@ -745,6 +746,7 @@ namespace NemoClient.ViewModel
                     case "renledex":
                     case "Welratix":
                     case "melmerix":
+                        LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                         new UserPasswordErrorWindow().ShowDialog();
                         break;
                     default:

@@ -163,7 +163,8 @@ namespace NemoClient.View.CallWindows
 	            }
 	        }
 
-            ((INotifyCollectionChanged)ListofApp.ItemsSource).CollectionChanged += new NotifyCollectionChangedEventHandler(List1CollectionChanged);
+            if (ListofApp.ItemsSource != null)
+                ((INotifyCollectionChanged)ListofApp.ItemsSource).CollectionChanged += new NotifyCollectionChangedEventHandler(List1CollectionChanged);
         }
         public void List1CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
@@ -214,7 +215,8 @@ namespace NemoClient.View.CallWindows
             log.Info(string.Format("Handle:{0},WindowTitle:{1},ExeName:{2},Operating:Create", e.WindowHandle, e.WindowTitle, e.ExeName));
             string ss = e.WindowTitle;
             // Windows with "word" in the title are listed again after a 2-second wait rather than
-            // straight away. The timer stops itself on the first tick, so it fires once.
+            // straight away and the page redrawn then. The timer stops itself on the first tick, so
+            // it fires once.
             if (ss.ToLower().Contains("word"))
             {
                 DispatcherTimer timer = new DispatcherTimer();
@@ -224,6 +226,7 @@ namespace NemoClient.View.CallWindows
                 {
                     timer.Stop();
                     UpdataApplist(null, null);
+                    CheckPreNextPage();
                 };
             }
             else
