@@ -326,10 +326,10 @@ namespace NemoClient
 
             mNotifyIcon = new NotifyIcon();
             mNotifyIcon.BalloonTipText = sTitle;
-            mNotifyIcon.ShowBalloonTip(2000);
             mNotifyIcon.Text = sTitle;
             mNotifyIcon.Icon = Icon.ExtractAssociatedIcon(System.Windows.Forms.Application.ExecutablePath);
             mNotifyIcon.Visible = true;
+            mNotifyIcon.ShowBalloonTip(2000);
             MenuItem openMainWindow = new MenuItem((string)Application.Current.FindResource("NotifyIconOpenTxt"));
             openMainWindow.Click += new EventHandler(NotifyIconShow);
             MenuItem exit = new MenuItem((string)Application.Current.FindResource("NotifyIconExitTxt"));
@@ -419,6 +419,7 @@ namespace NemoClient
             if (null != mNotifyIcon)
             {
                 mNotifyIcon.Visible = false;
+                mNotifyIcon.Dispose();
                 mNotifyIcon = null;
             }
         }

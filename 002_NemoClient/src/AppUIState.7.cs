@@ -602,9 +602,8 @@ namespace NemoClient
 
                     if (devConfig.config.allowNemoNumberCall != null)
                     {
-                        // string.Replace returns a new string, and the result is not assigned
-                        // here, so spaces stay in the value that is parsed below.
-                        devConfig.config.allowNemoNumberCall.Replace(" ", "");
+                        // Spaces are taken out before the value is parsed below.
+                        devConfig.config.allowNemoNumberCall = devConfig.config.allowNemoNumberCall.Replace(" ", "");
                         if (!string.IsNullOrEmpty(devConfig.config.allowNemoNumberCall))
                         {
                             try

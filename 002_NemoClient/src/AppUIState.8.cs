@@ -562,9 +562,11 @@ namespace NemoClient
         {
             try
             {
-                System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
-                System.Net.NetworkInformation.PingReply pingReply = ping.Send(strIP, 1000);
-                return true;
+                using (System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping())
+                {
+                    System.Net.NetworkInformation.PingReply pingReply = ping.Send(strIP, 1000);
+                    return true;
+                }
             }
             catch
             {

@@ -49,16 +49,16 @@ namespace NemoClient.View
                 {
                     if (managerBarMouseIn)
                     {
-                        // While hovered, the bar slides down 28 per tick; on reaching 0 it snaps to
-                        // 10 and the idle count resets.
+                        // While hovered, the bar slides down 28 per tick, restarting the idle count;
+                        // on reaching 0 it snaps to 10.
                         Thickness margin = this.ManagerBar.Margin;
                         if (margin.Top < 0)
                         {
                             margin.Top = margin.Top + 28;
+                            managerBarTimerCnt = 0;
                             if (margin.Top >= 0)
                             {
                                 margin.Top = 10;
-                                managerBarTimerCnt = 0;
                             }
                             this.ManagerBar.Margin = margin;
                         }

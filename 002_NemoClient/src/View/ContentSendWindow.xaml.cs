@@ -204,14 +204,15 @@ namespace NemoClient.View
                              Thickness tmp = ManagerBar.Margin;
                              // Each tick from a negative top adds 28. Any overshoot past 0 snaps
                              // to the resting margin of 10. For example, -82 → -54 → -26 → 2,
-                             // which snaps to 10, so the bar is shown in 3 ticks.
+                             // which snaps to 10, so the bar is shown in 3 ticks. Each step restarts
+                             // the idle count, so the hide step below does not undo it.
                              if (tmp.Top < 0)
                              {
                                  tmp.Top += 28;
+                                 this.managerBarTimerCnt = 0;
                                  if (tmp.Top > 0)
                                  {
                                      tmp.Top = 10;
-                                     this.managerBarTimerCnt = 0;
                                  }
                                  ManagerBar.Margin = tmp;
                              }

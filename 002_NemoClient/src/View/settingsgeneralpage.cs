@@ -573,8 +573,8 @@ namespace NemoClient.View
         }
 
         /// <summary>
-        /// Adds a YesClicked handler to a shared window on every click. After several opens, one
-        /// Yes raises LogoutClicked once per click.
+        /// Adds a YesClicked handler to the proxy window. The window is modal and AppUIState drops
+        /// it when it closes, so each open gets a new window with one handler.
         /// </summary>
         private void ProxyBtn_Click(object sender, RoutedEventArgs e)
         {

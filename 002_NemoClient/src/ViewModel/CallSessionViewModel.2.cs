@@ -198,7 +198,7 @@ namespace NemoClient.ViewModel
                 string firstmsg2 = (string)Application.Current.FindResource("firstJoinMeeting2");
 
                 PopupNotify popui = new PopupNotify();
-                popui.SetParameter(firstmsg1 + UserDisplayName , srcWin, 300, 3000, null, 14, 0.8, false);
+                popui.SetParameter(firstmsg1 + UserDisplayName + firstmsg2, srcWin, 300, 3000, null, 14, 0.8, false);
             };
             notifyTimer.Start();
         }

@@ -989,13 +989,14 @@ namespace NemoClient.ViewModel
                 }
             }
 
-            // The database is cleared and rewritten from the remaining list. The rewritten records
-            // have no date set, unlike the records written by updateUserList.
+            // The database is cleared and rewritten from the remaining list, each record with its
+            // login date, as updateUserList writes them.
             NemoServiceFactory.getNemoService().dbClearAllLoginUser();
             foreach (UserLoginInfo item in UsersInfo)
             {
                 DBLoginUserInfo loginUser = new DBLoginUserInfo();
                 loginUser.userID = item.Name;
+                loginUser.date = item.LoginDate;
                 loginUser.autoLogin = item.AutoLogin;
                 loginUser.storePassword = item.StorePassword;
 

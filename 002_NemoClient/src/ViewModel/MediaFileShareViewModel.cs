@@ -102,12 +102,12 @@ namespace NemoClient.ViewModel
                                     dsMode = DualStreamModeManaged.DSMODE_MIX;
                                     break;
                             }
-                            // When the mode already matches, the file is prepared here at half
-                            // volume; otherwise only the mode is stored and the file is not
-                            // prepared in this method.
+                            // When the mode already matches, the file is prepared here at the
+                            // slider's volume; otherwise only the mode is stored and the file is
+                            // not prepared in this method.
                             if (dsMode == AppUIState.getIntance().DualStreamMode)
                             {
-                                NemoServiceFactory.getNemoService().mediaFilePrepare(dialog.FileName, 0.5f);
+                                NemoServiceFactory.getNemoService().mediaFilePrepare(dialog.FileName, (float)(mVolumnValue/100.0f));
                             }
                             else
                             {
