@@ -188,7 +188,7 @@ namespace UICommons.Base
         /// The parameter is not used; the small-window check reads IsinSmallWindow, which callers
         /// set before calling.
         /// </summary>
-        private void UpdateDisplayNamePopWin(string displayname, bool ininSmall = true)
+        private void UpdateDisplayNamePopWin(string displayname, bool isinSmall = true)
         {
             // A null or empty name keeps the popup hidden even when names are enabled.
             this.CellDisplayNamePopWin.CanShow = !IsinSmallWindow && ShowDisplayNamePopWin && !string.IsNullOrEmpty(displayname);
@@ -200,7 +200,7 @@ namespace UICommons.Base
         private void UpdateMuteIconPopWin(bool isinSmall = false)
         {
             CellMuteIconPopWin.CanShow = ShowMutePic && !isinSmall;
-            CellMuteIconPopWin.UpdataPopWinDisplayname();
+            CellMuteIconPopWin.RefreshPopWinPosition();
             CellMuteIconPopWin.Show();
         }
 
@@ -356,7 +356,7 @@ namespace UICommons.Base
             {
                 mDisplayNameTb.Text = displayName;
             }
-            this.UpdataPopWinDisplayname();
+            this.RefreshPopWinPosition();
         }
 
         public void UpdateFontSize(double fontSize)

@@ -24,13 +24,13 @@ namespace UICommons.Base
             {
                 this.Content = content;
             }
-            UpdataPopWinDisplayname();
+            RefreshPopWinPosition();
         }
 
         /// <summary>
         /// Places the window again after its content changed while the cell did not move.
         /// </summary>
-        public void UpdataPopWinDisplayname()
+        public void RefreshPopWinPosition()
         {
             mUnChangedUpdate = 3;
             OnParentFeSizeChanged(null, null);

@@ -139,12 +139,9 @@ namespace UICommons.Base
         [Flags]
         public enum ExecutionFlag : uint
         {
-            System = 0x00000001,
-            SystemRequired = System,
-            Display = 0x00000002,
-            DisplayRequired = Display,
+            SystemRequired = 0x00000001,
+            DisplayRequired = 0x00000002,
             Continuous = 0x80000000,
-            ES_CONTINUOUS = Continuous,
         }
 
         [DllImport("kernel32.dll")]

@@ -888,7 +888,7 @@ namespace NemoClient.ViewModel
 
                         // Continuous together with System and Display keeps the machine and the
                         // screen awake until the execution state is changed again.
-                        Win32.SetThreadExecutionState(Win32.ExecutionFlag.System | Win32.ExecutionFlag.Display | Win32.ExecutionFlag.Continuous);
+                        Win32.SetThreadExecutionState(Win32.ExecutionFlag.SystemRequired | Win32.ExecutionFlag.DisplayRequired | Win32.ExecutionFlag.Continuous);
 
                         srcWin.SourceInitialized += new EventHandler(CallSessionWindow_SourceInitialized);
                         initVideoGrid();

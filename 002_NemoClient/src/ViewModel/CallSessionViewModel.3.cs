@@ -203,7 +203,7 @@ namespace NemoClient.ViewModel
                 }
                 // Passing only ES_CONTINUOUS clears any earlier system or display required flags,
                 // so the machine may sleep again once the call window is gone.
-                Win32.SetThreadExecutionState(Win32.ExecutionFlag.ES_CONTINUOUS);
+                Win32.SetThreadExecutionState(Win32.ExecutionFlag.Continuous);
 
                 if(DataManager.GetInstance().IsAEDump) {
                     // The flag is cleared before uploading, so a second close does not upload the

@@ -60,7 +60,7 @@ namespace NemoClient.View.Utils
         {
             FaceAreaPostion = info;
             expire = 3;
-            UpdataPopWinDisplayname();
+            RefreshPopWinPosition();
         }
 
         public override void OnParentFeSizeChanged(object sender, EventArgs e)
@@ -80,7 +80,7 @@ namespace NemoClient.View.Utils
             mNameTb.Text = name;
             mDetailTb.Text = details;
             mDetailTb.Visibility = string.IsNullOrEmpty(details) ? Visibility.Collapsed : Visibility.Visible;
-            UpdataPopWinDisplayname();
+            RefreshPopWinPosition();
         }
 
         /// <summary>
@@ -109,7 +109,7 @@ namespace NemoClient.View.Utils
             cell.Unloaded += OnParentFeUnloaded;
             cell.IsVisibleChanged += OnParentFeVisibleChanged;
             SetOwnerWin(Window.GetWindow(cell) as OWindow);
-            UpdataPopWinDisplayname();
+            RefreshPopWinPosition();
         }
     }
 }
