@@ -129,25 +129,25 @@ namespace NemoClient.ViewModel
                             
                             System.Windows.Forms.Integration.ElementHost elemhost = new System.Windows.Forms.Integration.ElementHost();
                             System.Windows.Forms.Integration.WindowsFormsHost winhost = new System.Windows.Forms.Integration.WindowsFormsHost();
-                            Window winTmp = null;
+                            Window smallWindow = null;
                             // The loop has no break, so if several windows are named "smallRoot"
                             // the last one found is used.
                             foreach (Window win1 in Application.Current.Windows)
                             {
                                 if (win1.Name.Equals("smallRoot"))
                                 {
-                                    winTmp = win1;
+                                    smallWindow = win1;
                                 }
 
                             }
-                            if (winTmp != null)
+                            if (smallWindow != null)
                             {
                                 if (element?.Parent != null)
                                 {
                                     // When the camera element is not in a Border, it may still be
                                     // inside the small window's ElementHost under "winVedio".
                                     // Clearing that host's Child frees the element for reuse here.
-                                    winhost = winTmp.FindName("winVedio") as System.Windows.Forms.Integration.WindowsFormsHost;
+                                    winhost = smallWindow.FindName("winVedio") as System.Windows.Forms.Integration.WindowsFormsHost;
                                     elemhost = winhost?.Child as System.Windows.Forms.Integration.ElementHost;
                                     if (elemhost != null)
                                     {

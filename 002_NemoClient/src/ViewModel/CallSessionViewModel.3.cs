@@ -600,7 +600,7 @@ namespace NemoClient.ViewModel
             // including that one with the rewritten structure.
             switch (msg)
             {
-                case 0x0024:
+                case Win32.WM_GETMINMAXINFO:
                     WmGetMinMaxInfo(hwnd, lParam);
                     break;
             }

@@ -108,10 +108,10 @@ namespace NemoClient.ViewModel
                 {
                     // ForceID is an int while participantId is cast, so the match compares the
                     // truncated int value.
-                    SDKLayoutInfoManaged info1 = info.layoutInfos.ToList().Find(item => (int)item.participantId == AppUIState.getIntance().ForceID);
-                    if (info1 != null)
+                    SDKLayoutInfoManaged forcedInfo = info.layoutInfos.ToList().Find(item => (int)item.participantId == AppUIState.getIntance().ForceID);
+                    if (forcedInfo != null)
                     {
-                        AppUIState.getIntance().ForceLayoutIsVideoMute = info1.isVideoMute;
+                        AppUIState.getIntance().ForceLayoutIsVideoMute = forcedInfo.isVideoMute;
                     }
                 }
             }
@@ -331,9 +331,9 @@ namespace NemoClient.ViewModel
             // ratio becomes about 1422x800. A zero grid height makes the ratio infinite, so the
             // width branch is taken.
             if (fScreenRatio > mRatioTemplate)
-                fCurtWidth = (float)fGridHeight * (float)mRatioTemplate;
+                fCurtWidth = (float)fGridHeight * mRatioTemplate;
             else
-                fCurtHeight = (float)fGridWidth / (float)mRatioTemplate;
+                fCurtHeight = (float)fGridWidth / mRatioTemplate;
 
             videoGrid.Width = (double)fCurtWidth;
             videoGrid.Height = (double)fCurtHeight;
@@ -389,8 +389,7 @@ namespace NemoClient.ViewModel
                 {
                     ClearRemoteElem(i);
                 }
-                string labName = "cameraCellName";
-                DeleteLayoutImageItem(labName);
+                DeleteLayoutImageItem("cameraCellName");
             }
         }
         /// <summary>
@@ -400,8 +399,7 @@ namespace NemoClient.ViewModel
 
         private void ClearRemoteElem(int i)
         {
-            string labName = "videoCell" + i;
-            DeleteLayoutImageItem(labName);
+            DeleteLayoutImageItem("videoCell" + i);
         }
 
         /// <summary>
@@ -415,8 +413,7 @@ namespace NemoClient.ViewModel
             {
                 ClearRemoteElem(i);
             }
-            string labName = "cameraCellName";
-            DeleteLayoutImageItem(labName);
+            DeleteLayoutImageItem("cameraCellName");
         }
 
         /// <summary>

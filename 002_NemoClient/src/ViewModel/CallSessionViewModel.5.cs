@@ -857,8 +857,8 @@ namespace NemoClient.ViewModel
                 // Remote names arrive Base64-encoded UTF-8. A malformed string throws
                 // FormatException from Convert.FromBase64String, which is not caught here.
                 byte[] bytes = Convert.FromBase64String(mStreamInfo.layoutInfos[i].remoteName);
-                UTF8Encoding nuft8 = new UTF8Encoding(false);
-                name = nuft8.GetString(bytes);
+                UTF8Encoding utf8 = new UTF8Encoding(false);
+                name = utf8.GetString(bytes);
             }
 
             // Cells are looked up by the name "videoCell" plus the stream index, so the cell names

@@ -213,8 +213,7 @@ namespace NemoClient.ViewModel
             }
             else
             {
-                String cameraCellName = "cameraCellName";
-                DeleteLayoutImageItem(cameraCellName);
+                DeleteLayoutImageItem("cameraCellName");
                 if (mlayoutAreaList.Count >= 2)
                 {
                     mlayoutAreaList[1] = new LayoutElemArea(0, 0, 24, 24);
@@ -371,7 +370,7 @@ namespace NemoClient.ViewModel
                 {
                     InviteCallUrlVisible = Visibility.Visible;
                     AppUIState.getIntance().IsMeeting = true;
-                    Object hostConfText = Application.Current.FindResource("CtlParticipatefBtnTxt");
+                    Object participantsText = Application.Current.FindResource("CtlParticipatefBtnTxt");
                     Object confText = Application.Current.FindResource("CtlConfBtnTxt");
                     Object liveText = Application.Current.FindResource("CtlLiveBtnTxt");
                     // 主持会议
@@ -382,7 +381,7 @@ namespace NemoClient.ViewModel
                     }
                     else  // 参加会议
                     {
-                        HostBtnTxt = String.Concat(hostConfText);
+                        HostBtnTxt = String.Concat(participantsText);
                         AppUIState.getIntance().IsMeetingOwner = false;
                     }
                     // Live mode overrides the host or join caption chosen above.
@@ -505,7 +504,7 @@ namespace NemoClient.ViewModel
             if (eDeviceType == EDeviceType.EDTCloudMeetingRoom)
             {
                 AppUIState.getIntance().IsMeeting = true;
-                Object hostConfText = Application.Current.FindResource("CtlParticipatefBtnTxt");
+                Object participantsText = Application.Current.FindResource("CtlParticipatefBtnTxt");
                 Object confText = Application.Current.FindResource("CtlConfBtnTxt");
                 // 主持会议
                 if (info.callNumber.Equals(DataManager.GetInstance().MyCloudMeetingNumber))
@@ -515,7 +514,7 @@ namespace NemoClient.ViewModel
                 }
                 else  // 参加会议
                 {
-                    HostBtnTxt = String.Concat(hostConfText);
+                    HostBtnTxt = String.Concat(participantsText);
                     AppUIState.getIntance().IsMeetingOwner = false;
                 }
             }

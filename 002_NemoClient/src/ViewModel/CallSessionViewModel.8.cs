@@ -90,15 +90,15 @@ namespace NemoClient.ViewModel
 
 
             var smallWinStatus = new WindowPositionStatus();
-            var duttyarea = SystemParameters.WorkArea;
+            var workArea = SystemParameters.WorkArea;
             smallWinStatus.window = "S";
             smallWinStatus.Width = 240;
             smallWinStatus.Height = 135;
             // The small window starts 100 pixels in from the bottom-right corner of the work area.
             // For example, with a 1920x1040 work area, Left = 1920 - 240 - 100 = 1580 and Top =
             // 1040 - 135 - 100 = 805.
-            smallWinStatus.Left = duttyarea.Right - 240 - 100;
-            smallWinStatus.Top = duttyarea.Bottom - 135 - 100;
+            smallWinStatus.Left = workArea.Right - 240 - 100;
+            smallWinStatus.Top = workArea.Bottom - 135 - 100;
             smallWinStatus.Topmost = true;
             // An empty WindowState marks a small-window entry that has not been set yet.
             smallWinStatus.WindowState = ""; //init
@@ -251,8 +251,7 @@ namespace NemoClient.ViewModel
         {
             foreach (KeyValuePair<string, LayoutCell> item in mLayoutCellList)
             {
-                var LayoutCell = item.Value;
-                LayoutCell.RefreshMic_Displayname(isinSmall);
+                item.Value.RefreshMic_Displayname(isinSmall);
             }
         }
 

@@ -185,8 +185,7 @@ namespace NemoClient.ViewModel
                     Directory.Delete(DataManager.GetInstance().AEDumperPath, true);
                     NemoServiceFactory.getNemoService().restUploadAudioEnhancement(DataManager.GetInstance().AEDumperUploadPath, LogType.AE_RESULT.ToString());
                     DataManager.GetInstance().LogUploadProgress = (string)Application.Current.FindResource("PrepareZipLog");
-                    PopupUpload pop = AppUIState.getIntance().PopUploadUC;
-                    pop.SetParameter(Application.Current.FindResource("PrepareZipLog").ToString(), AppUIState.getIntance().MainControlWindow, 250, 6 * 1000, null, 14, 0.8);
+                    AppUIState.getIntance().PopUploadUC.SetParameter(Application.Current.FindResource("PrepareZipLog").ToString(), AppUIState.getIntance().MainControlWindow, 250, 6 * 1000, null, 14, 0.8);
                 }
                 else
                 {
@@ -220,11 +219,11 @@ namespace NemoClient.ViewModel
                 AppUIState.getIntance().setContentSharingScreen(ScreenList.ElementAt(index).name);
                 NemoServiceFactory.getNemoService().setSeleteScreenRect(rc);
                 AppUIState.getIntance().UIDualStreamSharingType = UIDualStreamSharingType.Screen;
-                DualStreamModeManaged enumValue = DualStreamModeManaged.eDSM_Screen;
+                DualStreamModeManaged dualStreamMode = DualStreamModeManaged.eDSM_Screen;
                 // When content audio is enabled, system audio is shared along with the screen.
                 if (AppUIState.getIntance().EnableContentAudio)
-                    enumValue = DualStreamModeManaged.eDSM_ScreenAudio;
-                NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, enumValue, DualStreamTypeManaged.eDST_Meeting_Rate);
+                    dualStreamMode = DualStreamModeManaged.eDSM_ScreenAudio;
+                NemoServiceFactory.getNemoService().dualStreamStart(AppUIState.getIntance().CallIndex, dualStreamMode, DualStreamTypeManaged.eDST_Meeting_Rate);
             }
             else
             {
@@ -312,7 +311,7 @@ namespace NemoClient.ViewModel
             LayoutCell.LayoutCellBgImage = (BitmapImage)Application.Current.FindResource("imgLayoutCellBg");
             // Ten cells are prebuilt. Cell 0 is the local camera with pid 0, and cells 1 to 9 are
             // keyed videoCell0 to videoCell8.
-            for (int i = 0; i < 10; i++)
+            for (int i = 0; i < MAX_LAYOUT_CELL; i++)
             {
                 LayoutCell cell = new LayoutCell();
                 cell.Name = "borderIndex" + i;
@@ -403,15 +402,14 @@ namespace NemoClient.ViewModel
             LayoutCell cell = null;
             mLayoutCellList.TryGetValue(elemName, out cell);
 
-            LayoutCell aboutRmvCell = cell;
-            if (aboutRmvCell != null)
+            if (cell != null)
             {
                 log.Info("---video elemt--- DeleteLayoutImageItem elemtNam: " + elemName);
                 // Only a cell that is currently in videoGrid is hidden; an unknown key does
                 // nothing.
-                if (videoGrid != null && videoGrid.Children.Contains(aboutRmvCell))
+                if (videoGrid != null && videoGrid.Children.Contains(cell))
                 {
-                    HideLayoutCell(aboutRmvCell);
+                    HideLayoutCell(cell);
                 }
             }
         }
@@ -648,7 +646,7 @@ namespace NemoClient.ViewModel
               in scs)
             {
                 var sreenInfo = new ScreenInfo();
-                sreenInfo.Tag = 0;
+                sreenInfo.Tag = MoreOptionTag.SHARE_DOC;
                 sreenInfo.name = screen.Key;
                 sreenInfo.rect = screen.Value;
                 sreenInfo.IsOriginal = "1";
@@ -659,20 +657,20 @@ namespace NemoClient.ViewModel
             var mediaInfo = new ScreenInfo();
             mediaInfo.IsOriginal = "1";
             mediaInfo.name = (string)Application.Current.FindResource("MEDIA_SHARING_FILE");
-            mediaInfo.Tag = 1;
+            mediaInfo.Tag = MoreOptionTag.SHARE_MEDIA;
             ScreenList.Add(mediaInfo);
 
-            var bruceVideoInfo = new ScreenInfo();
-            bruceVideoInfo.IsOriginal = "1";
-            bruceVideoInfo.name = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO");
-            bruceVideoInfo.Tag = 3;
-            ScreenList.Add(bruceVideoInfo);
+            var cameraShareInfo = new ScreenInfo();
+            cameraShareInfo.IsOriginal = "1";
+            cameraShareInfo.name = (string)Application.Current.FindResource("OTHER_SHARING_VIDEO");
+            cameraShareInfo.Tag = MoreOptionTag.SHARE_CAMERA;
+            ScreenList.Add(cameraShareInfo);
             if (DataManager.GetInstance().ClientConfigs.enableWhiteboard && DataManager.GetInstance().ShowWhiteboard)
             {
-                var item1 = new ScreenInfo();
-                item1.Tag = 2;
-                item1.name = (string)Application.Current.FindResource("WHITE_BOARD");
-                ScreenList.Add(item1);
+                var whiteboardInfo = new ScreenInfo();
+                whiteboardInfo.Tag = MoreOptionTag.SHARE_WHITEBOARD;
+                whiteboardInfo.name = (string)Application.Current.FindResource("WHITE_BOARD");
+                ScreenList.Add(whiteboardInfo);
             }
         }
         #endregion //Meeting Operation
@@ -810,21 +808,19 @@ namespace NemoClient.ViewModel
             // marshalled to the dispatcher.
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                BitmapImage tmpImage = decodeImage(localFileName);
-
-                this.holdStateIconImg = tmpImage;
+                this.holdStateIconImg = decodeImage(localFileName);
             }));
         }
 
         private BitmapImage decodeImage(string fileName)
         {
-            BitmapImage tmpDao = null;
+            BitmapImage image = null;
             try
             {
-                tmpDao = new BitmapImage();
-                tmpDao.BeginInit();
-                tmpDao.UriSource = new Uri(fileName, UriKind.Absolute);
-                tmpDao.EndInit();
+                image = new BitmapImage();
+                image.BeginInit();
+                image.UriSource = new Uri(fileName, UriKind.Absolute);
+                image.EndInit();
             }
             catch (Exception e)
             {
@@ -832,9 +828,9 @@ namespace NemoClient.ViewModel
                 log.Warn("fail to decode image after download " + fileName, e);
                 // A file that cannot be decoded falls back to the default contact image, so the
                 // caller always receives an image.
-                tmpDao = (BitmapImage)Application.Current.FindResource("imageDefaulContact");
+                image = (BitmapImage)Application.Current.FindResource("imageDefaulContact");
             }
-            return tmpDao;
+            return image;
         }
 
 

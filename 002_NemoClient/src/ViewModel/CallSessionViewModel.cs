@@ -675,10 +675,10 @@ namespace NemoClient.ViewModel
             // must be stored as a double, or it throws InvalidCastException.
             set
             {
-                double myValue = (double)Application.Current.FindResource("minCallSessionWindowWidth");
-                if (value < myValue)
+                double minWidth = (double)Application.Current.FindResource("minCallSessionWindowWidth");
+                if (value < minWidth)
                 {
-                    value = myValue;
+                    value = minWidth;
                 }
                 width = value;
                 RaisePropertyChanged("Width");
@@ -715,16 +715,16 @@ namespace NemoClient.ViewModel
                 {
                     // This initial value is discarded, because TryGetValue always assigns its out
                     // argument.
-                    WindowPositionStatus myValue = new WindowPositionStatus();
-                    if (windowHistoryStatus.TryGetValue("N", out myValue) == false)
+                    WindowPositionStatus normalStatus = new WindowPositionStatus();
+                    if (windowHistoryStatus.TryGetValue("N", out normalStatus) == false)
                     {
                         log.Error(" get normal key from historyStatus failed");
                         return;
                     }
                     // The entry is written back to the dictionary so the saved normal-window state
                     // carries the new flag. Nothing is saved in other window modes.
-                    myValue.Topmost = Topmost;
-                    windowHistoryStatus["N"] = myValue;
+                    normalStatus.Topmost = Topmost;
+                    windowHistoryStatus["N"] = normalStatus;
                 }
             }
         }
