@@ -681,7 +681,7 @@ namespace NemoClient
                         MainControlWindow.SetKitoutFlag(true);
                         CloseMainControlWindow(); 
                         OpenLoginWindow();
-                        ((LoginViewModel)mLoginWindow.DataContext).onTickout();
+                        ((LoginViewModel)mLoginWindow.DataContext).onKickout();
                         break;
                     default:
                         if (mMainCtlWindow != null)

@@ -30,8 +30,7 @@ namespace NemoClient.ViewModel
                 return mLoadedCommand ??
                 (mLoadedCommand = new RelayCommand(() =>
                 {
-                    string str = (string)Application.Current.FindResource("version");
-                    Version = str + " " + VersionUtil.getSoftwareVersion();
+                    Version = (string)Application.Current.FindResource("version") + " " + VersionUtil.getSoftwareVersion();
                     // Checked in order and the first match wins; an unmatched key keeps the
                     // default logo.
                     if (VersionUtil.CustomerizedKey.Equals(VersionUtil.RENREDEXCustomizedName))

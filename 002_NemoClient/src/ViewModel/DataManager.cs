@@ -182,7 +182,7 @@ namespace NemoClient.ViewModel
         private bool mRecordSettingVisible = true;
 
         private bool mShowLive;
-        private Visibility showServerAddress = Visibility.Visible;
+        private Visibility showServerAddressBorder = Visibility.Visible;
         private bool mShowFeedbackServiceitem = true;
         private Visibility mShowServerAddress;
         private Visibility validateEmail = Visibility.Visible;
@@ -237,7 +237,7 @@ namespace NemoClient.ViewModel
         public Dictionary<int, AiUserInfoResponse> mAiUserInfo = new Dictionary<int, AiUserInfoResponse>();
         public Dictionary<uint, WinXYSDK.AIParamManaged> mAiParam = new Dictionary<uint, WinXYSDK.AIParamManaged>();
 
-        private List<View.Utils.AiDisplayPopWin> temp = new List<View.Utils.AiDisplayPopWin>();
+        private List<View.Utils.AiDisplayPopWin> expiredAiPopups = new List<View.Utils.AiDisplayPopWin>();
         #endregion
         #region WB
 
@@ -330,7 +330,7 @@ namespace NemoClient.ViewModel
         }
         private static ILog log = LogManager.GetLogger(typeof(DataManager).Name);
         private static DataManager mInstance = null;
-        private static volatile object obj = new object();
+        private static volatile object instanceLock = new object();
         /// <summary>
         /// Double-checked lock: the outer null test avoids taking the lock once the instance
         /// exists, and the inner test stops two threads that both passed the outer test from each
@@ -341,7 +341,7 @@ namespace NemoClient.ViewModel
             if (mInstance == null)
             {
                 //双if + lock 保证线程安全的同时提高效率
-                lock (obj)
+                lock (instanceLock)
                 {
                     if (mInstance == null)
                     {
@@ -601,9 +601,8 @@ namespace NemoClient.ViewModel
             string[] countryCodes = (string[])Application.Current.FindResource("CountryCodes");
             foreach (var item in countryCodes)
             {
-                string[] tmp = item.Split(',');
-                CountryCode code = new CountryCode(tmp[0], tmp[1]);
-                CountryCodeList.Add(code);
+                string[] parts = item.Split(',');
+                CountryCodeList.Add(new CountryCode(parts[0], parts[1]));
             }
             SelectedCountryCode = CountryCodeList.ElementAt(0);
         }
@@ -1043,14 +1042,13 @@ namespace NemoClient.ViewModel
             }
         }
 
-        private void onCustomizedLogoDownloadCompleted(string arg1, string localFileName)
+        private void onCustomizedLogoDownloadCompleted(string url, string localFileName)
         {
             // The download callback may arrive off the UI thread. The BitmapImage is built and
             // assigned on the app dispatcher, where bound images are used.
             AppUIState.getIntance().AppDispatcher.Invoke(delegate
             {
-                BitmapImage image = decodeImage(localFileName);
-                setLogo(image);
+                setLogo(decodeImage(localFileName));
             });
         }
 
@@ -1109,8 +1107,7 @@ namespace NemoClient.ViewModel
             // Same dispatcher hand-off as the logo callback, for the user's portrait.
             AppUIState.getIntance().AppDispatcher.Invoke(delegate
             {
-                BitmapImage image = decodeImage(localFileName);
-                setUserPortrait(image);
+                setUserPortrait(decodeImage(localFileName));
             });
         }
 
@@ -1488,7 +1485,7 @@ namespace NemoClient.ViewModel
             set
             {
                 mSocks5Host = value;
-                CheckTextBtnEnable();
+                CheckTestBtnEnable();
             }
             get
             {
@@ -1500,14 +1497,14 @@ namespace NemoClient.ViewModel
             set
             {
                 mSocks5Port = value;
-                CheckTextBtnEnable();
+                CheckTestBtnEnable();
             }
             get
             {
                 return mSocks5Port;
             }
         }
-        private void CheckTextBtnEnable()
+        private void CheckTestBtnEnable()
         {
 
             // Testing is enabled only when both host and port are non-empty.
@@ -1744,18 +1741,18 @@ namespace NemoClient.ViewModel
             // every '#' is removed after cutting, so the sent comment can be shorter than 1024.
             if (Feedback.Length > 0)
             {
-                string commit = Feedback;
+                string comment = Feedback;
 
                 if (Feedback.Length > 1024)
                 {
-                    commit = Feedback.Substring(0, 1024);
+                    comment = Feedback.Substring(0, 1024);
                 }
 
-                commit = commit.Replace("#", "");
+                comment = comment.Replace("#", "");
 
-                log.Info("send feedback with comment " + commit);
+                log.Info("send feedback with comment " + comment);
                 LogUploadProgress = (string)Application.Current.FindResource("PrepareZipLog");
-                NemoServiceFactory.getNemoService().restUploadLog(commit);
+                NemoServiceFactory.getNemoService().restUploadLog(comment);
             }
         }
         #endregion
@@ -1817,7 +1814,7 @@ namespace NemoClient.ViewModel
                     // time to open the call window by caller
                     if (mCallState == UserCallState.CAllStateFailToGetUrl)
                     {
-                        startFailureStartTimer();
+                        startFailureCleanTimer();
                         // In anonymous mode a failed URL lookup also ends the anonymous session
                         // and shows the call error hint.
                         if (AppUIState.getIntance().mAnonymousLogin)
@@ -1828,7 +1825,7 @@ namespace NemoClient.ViewModel
                     }
                     else
                     {
-                        stopFailureStartTimer();
+                        stopFailureCleanTimer();
                     }
                 }
             }
@@ -1838,7 +1835,7 @@ namespace NemoClient.ViewModel
             }
         }
 
-        private void startFailureStartTimer()
+        private void startFailureCleanTimer()
         {
             // The null check keeps a second failure from stacking another timer while one is
             // already pending.
@@ -1864,12 +1861,12 @@ namespace NemoClient.ViewModel
             CallState = UserCallState.CallStateInit;
         }
 
-        private void stopFailureStartTimer()
+        private void stopFailureCleanTimer()
         {
             if (failureCleanTimer != null)
             {
                 failureCleanTimer.Stop();
-                // Close releases the timer. Clearing the field lets startFailureStartTimer create
+                // Close releases the timer. Clearing the field lets startFailureCleanTimer create
                 // a fresh one next time.
                 failureCleanTimer.Close();
                 failureCleanTimer = null;
@@ -2114,17 +2111,17 @@ namespace NemoClient.ViewModel
                 // These two keys always collapse the border whatever value is passed.
                 if (VersionUtil.CustomerizedKey.Equals("Welratix")|| VersionUtil.CustomerizedKey.Equals("melmerix"))
                 {
-                    showServerAddress = Visibility.Collapsed;
+                    showServerAddressBorder = Visibility.Collapsed;
                 }
                 else
                 {
-                    showServerAddress = value;
+                    showServerAddressBorder = value;
                 }
                 RaisePropertyChanged("ShowServerAddressBorder");
             }
             get
             {
-                return showServerAddress;
+                return showServerAddressBorder;
             }
         }
 
@@ -2703,10 +2700,10 @@ namespace NemoClient.ViewModel
 
         public void CheckAiParamExpire()
         {
-            // temp is reused on every call and only used to collect the popups to remove. The
+            // expiredAiPopups is reused on every call and only used to collect the popups to remove. The
             // removal happens after the loop because removing from mCurShowAiDisplayPopList while
             // indexing it would shift later items and skip them.
-            temp.Clear();
+            expiredAiPopups.Clear();
             for (int i = 0; i < ViewModelLocator.Instance.CallSessionVM.mCurShowAiDisplayPopList.Count; i++)
             {
                 View.Utils.AiDisplayPopWin w = ViewModelLocator.Instance.CallSessionVM.mCurShowAiDisplayPopList[i];
@@ -2722,11 +2719,11 @@ namespace NemoClient.ViewModel
                     w.pid = -1;
                     w.FaceAreaPostion = null;
                     w.Hide();
-                    temp.Add(w);
+                    expiredAiPopups.Add(w);
                     ViewModelLocator.Instance.CallSessionVM.mCurHideAiDisplayPop.Add(w);
                 }
             }
-            foreach (View.Utils.AiDisplayPopWin w in temp)
+            foreach (View.Utils.AiDisplayPopWin w in expiredAiPopups)
             {
                 ViewModelLocator.Instance.CallSessionVM.mCurShowAiDisplayPopList.Remove(w);
             }
@@ -2752,11 +2749,11 @@ namespace NemoClient.ViewModel
                 // A faceId of -1 has no user to look up, so no request is sent for it.
                 if (f.faceId != -1)
                 {
-                    AiUserInfoResponse ApiInfo = FindAiUserInfo(f.faceId);
+                    AiUserInfoResponse aiUserInfo = FindAiUserInfo(f.faceId);
                     // Unknown or stale face ids trigger a server request. The overlay update below
                     // still runs with whatever user info is already cached; the reply is expected
                     // to arrive through UpdateAiUserInfo.
-                    if (ApiInfo == null || ApiInfo.needUpdate)
+                    if (aiUserInfo == null || aiUserInfo.needUpdate)
                     {
                         NemoServiceFactory.getNemoService().restGetAiUserInfo(f.faceId);
                         continue;
@@ -2850,10 +2847,10 @@ namespace NemoClient.ViewModel
                     if (!string.IsNullOrEmpty(wbinfo.ownerName))
                     {
                         string tempString;
-                        var endode = StringEncoding.DetectStringEncoding(wbinfo.ownerName, out tempString, 1000);
+                        var encoding = StringEncoding.DetectStringEncoding(wbinfo.ownerName, out tempString, 1000);
                         // The owner name is replaced only when its detected encoding differs from
                         // the system default. An empty owner name leaves the previous one shown.
-                        if (endode != Encoding.Default) //Ensure decode console print formart encoding to utf8
+                        if (encoding != Encoding.Default) //Ensure decode console print formart encoding to utf8
                         {
                             wbinfo.ownerName = tempString;
                         }
@@ -2882,8 +2879,7 @@ namespace NemoClient.ViewModel
                     if (!string.IsNullOrEmpty(value) && AppUtils.IsBase64Formatted(value))
                     {
                         HWPassword = value;
-                        string tempString = AppUtils.Base64ToString(value);
-                        _password = tempString;
+                        _password = AppUtils.Base64ToString(value);
                         RaisePropertyChanged("password");
                     }
                 }
@@ -2899,8 +2895,7 @@ namespace NemoClient.ViewModel
                     // Other values are kept as given.
                     if (!string.IsNullOrEmpty(value) && AppUtils.IsBase64Formatted(value))
                     {
-                        string tempString = AppUtils.Base64ToString(value);
-                        mHWPassword = "入会密码:"+tempString;
+                        mHWPassword = "入会密码:"+AppUtils.Base64ToString(value);
                     }
                     RaisePropertyChanged("HWPassword");
                 }

@@ -105,7 +105,7 @@ namespace NemoClient.ViewModel
         public Visibility SignUpVisible { get; set; } = AppUtils.s_IsPub ? Visibility.Visible : Visibility.Collapsed;
 
         private string mRegisterPasswordHint = (String)Application.Current.FindResource("inputPasswordHint");
-        private Visibility showServerAddress = Visibility.Visible;
+        private Visibility showServerAddressBorder = Visibility.Visible;
         public bool IsForgotStat = false;
 
         public LoginViewModel()
@@ -549,12 +549,12 @@ namespace NemoClient.ViewModel
                     // running.
                     if (mLoginState == ELoginState.E_LOGIN_FAIL_UNKNOWN)
                     {
-                        startFailureStartTimer();
+                        startFailureCleanTimer();
                     }
                     else if (mLoginState == ELoginState.E_LOGIN_LOGING
                         || mLoginState == ELoginState.E_LOGIN_INIT)
                     {
-                        stopFailureStartTimer();
+                        stopFailureCleanTimer();
                     }
                 }
             }
@@ -696,22 +696,19 @@ namespace NemoClient.ViewModel
             {
                 LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
 
-                PasswordExpireWindow windows = new PasswordExpireWindow();
-                windows.ShowDialog();
+                new PasswordExpireWindow().ShowDialog();
 
             }
             else if (RestAPIResults.PwdError == err)
             {
                 LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
 
-                UserPasswordErrorWindow windows = new UserPasswordErrorWindow();
-                windows.ShowDialog();
+                new UserPasswordErrorWindow().ShowDialog();
             }
 
             else if (RestAPIResults.AuthCodeVldFail == err){
                 LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
-                UserPasswordErrorWindow windows = new UserPasswordErrorWindow();
-                windows.ShowDialog();
+                new UserPasswordErrorWindow().ShowDialog();
             }
             else if (RestAPIResults.NEMO_RESULT_LOGIN_FAILURE_BY_UNKNOW == err)
             {
@@ -791,7 +788,7 @@ namespace NemoClient.ViewModel
                 LoginErrorText = (string)Application.Current.FindResource("anonCallFailHint");
         }
 
-        public void onTickout()
+        public void onKickout()
         {
             LoginState = ELoginState.E_LOGIN_INIT;
             KickoutDialog window = new KickoutDialog();
@@ -1013,7 +1010,7 @@ namespace NemoClient.ViewModel
             }
         }
 
-        private void startFailureStartTimer()
+        private void startFailureCleanTimer()
         {
             // A timer that is already pending is kept as it is. Repeated failures inside the 5 s
             // window do not restart the timer, so the window counts from the first failure.
@@ -1033,11 +1030,11 @@ namespace NemoClient.ViewModel
         private void OnTimedFailureCleanEvent(Object source, ElapsedEventArgs e)
         {
             // This runs on a System.Timers thread pool thread, not the UI thread, and sets
-            // LoginState from there. Setting E_LOGIN_INIT also calls stopFailureStartTimer, which
+            // LoginState from there. Setting E_LOGIN_INIT also calls stopFailureCleanTimer, which
             // disposes this timer and sets it to null.
             LoginState = ELoginState.E_LOGIN_INIT;
         }
-        private void stopFailureStartTimer()
+        private void stopFailureCleanTimer()
         {
             if (failureCleanTimer != null)
             {
@@ -1063,11 +1060,11 @@ namespace NemoClient.ViewModel
         {
             get
             {
-                return showServerAddress;
+                return showServerAddressBorder;
             }
             set
             {
-                showServerAddress = value;
+                showServerAddressBorder = value;
                 RaisePropertyChanged("ShowServerAddressBorder");
             }
         }
@@ -1290,8 +1287,7 @@ namespace NemoClient.ViewModel
             foreach(var item in countryCode)
             {
                 var codeItem = item.Split(',');
-                var code = new CountryCode(codeItem[0], codeItem[1]);
-                CountryCodeList.Add(code);
+                CountryCodeList.Add(new CountryCode(codeItem[0], codeItem[1]));
             }
 
             // The first entry in the CountryCodes resource is the default selection. Each entry
@@ -1438,8 +1434,7 @@ namespace NemoClient.ViewModel
             if (mRegisterName.Length > 0 && mRegisterPassword.Length > 0 && mRegisterEmail.Length > 0 && !isMatch)
             {
                 byte[] bytes = Encoding.Default.GetBytes(mRegisterEmail);
-                string str = Convert.ToBase64String(bytes);
-                NemoServiceFactory.getNemoService().restCheckRegisterFormat(0, str);
+                NemoServiceFactory.getNemoService().restCheckRegisterFormat(0, Convert.ToBase64String(bytes));
             }
         }
 

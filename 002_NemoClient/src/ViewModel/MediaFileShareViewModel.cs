@@ -121,10 +121,10 @@ namespace NemoClient.ViewModel
             }
         }
 
-        private void MessageHint(string v)
+        private void MessageHint(string message)
         {
             // Shows the hint over the media window for 3000 ms, which is three seconds.
-            AppUIState.getIntance().popupNotify(v, AppUIState.getIntance().ShareMediaWindow, 224, 3000, null);
+            AppUIState.getIntance().popupNotify(message, AppUIState.getIntance().ShareMediaWindow, 224, 3000, null);
         }
 
         public ICommand LoadedCommand
