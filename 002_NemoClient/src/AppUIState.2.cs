@@ -419,7 +419,7 @@ namespace NemoClient
                 getIntance().IsScheduledMeeetingControl = true;
                 getIntance().ScheduledMeeetingId = "";
 
-                onCallUrlInfo_priv(callInfo, 0);
+                onCallUrlInfo_priv(callInfo, RestAPIResults.OK);
             }));
         }
         /**

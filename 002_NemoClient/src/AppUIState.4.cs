@@ -145,13 +145,13 @@ namespace NemoClient
                 // position among own routes only. Example: input [A public, B own, C public, D
                 // own] gives B as own 1, D as own 2, then A and C as public 1 and 2, all below the
                 // default row added last.
-                List<SitePath> tmpList = new List<SitePath>(value).FindAll(v => !v.enterpriseid.Equals("default"));
+                List<SitePath> ownRoutes = new List<SitePath>(value).FindAll(v => !v.enterpriseid.Equals("default"));
                 
-                if (tmpList != null && tmpList.Count > 0)
+                if (ownRoutes != null && ownRoutes.Count > 0)
                 {
-                    for (int i = tmpList.Count - 1; i >= 0; i--)
+                    for (int i = ownRoutes.Count - 1; i >= 0; i--)
                     {
-                        SitePath v = tmpList.ElementAt(i);
+                        SitePath v = ownRoutes.ElementAt(i);
                         if (!v.enterpriseid.Equals("default"))
                         {
                             v.displayName = Application.Current.FindResource("自有线路") + string.Format("{0}:", i + 1) + v.displayName;
@@ -230,47 +230,47 @@ namespace NemoClient
                 string routePrefix = "";
 
                 mRouteItemList.Clear();
-                foreach (SiteItem path in value)
+                foreach (SiteItem site in value)
                 {
-                    if (path.enterpriseId.Equals("default"))
+                    if (site.enterpriseId.Equals("default"))
                     {
                         //增加公共线路显示标题
-                        if (path.displayName.Equals("CHN"))
+                        if (site.displayName.Equals("CHN"))
                         {
-                            path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("中国") + "";
+                            site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("中国") + "";
                         }
-                        else if (path.displayName.Equals("DEU"))
+                        else if (site.displayName.Equals("DEU"))
                         {
-                            path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("欧洲") + "";
+                            site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("欧洲") + "";
                         }
-                        else if (path.displayName.Equals("ARE"))
+                        else if (site.displayName.Equals("ARE"))
                         {
-                            path.displayName = path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("中东") + "";
+                            site.displayName = site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("中东") + "";
                         }
-                        else if (path.displayName.Equals("SGP"))
+                        else if (site.displayName.Equals("SGP"))
                         {
-                            path.displayName = path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("新加坡") + "";
+                            site.displayName = site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("新加坡") + "";
                         }
-                        else if (path.displayName.Equals("北美"))
+                        else if (site.displayName.Equals("北美"))
                         {
-                            path.displayName = path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("北美") + "";
+                            site.displayName = site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("北美") + "";
                         }
-                        else if (path.displayName.Equals("USA"))
+                        else if (site.displayName.Equals("USA"))
                         {
-                            path.displayName = path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("美国") + "";
+                            site.displayName = site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + Application.Current.FindResource("美国") + "";
                         }
                         else
                         {
-                            path.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + path.displayName + "";
+                            site.displayName = "" + Application.Current.FindResource("公共线路") + "" + index + ":" + site.displayName + "";
                         }
 
-                        // A public site with paths yields one route per path, suffixed by network
+                        // A public site with paths yields one route per site, suffixed by network
                         // type. A site without paths yields a single route with no
                         // currentSitePathId.
-                        if (path.pathList.Count > 0)
+                        if (site.pathList.Count > 0)
                         {
-                            routePrefix = path.displayName;
-                            foreach (PathItem p in path.pathList)
+                            routePrefix = site.displayName;
+                            foreach (PathItem p in site.pathList)
                             {
                                 RouteItem ri = new RouteItem();
 
@@ -285,7 +285,7 @@ namespace NemoClient
                                     ri.displayName = routePrefix + Application.Current.FindResource("外网");
                                 }
                                 ri.currentSitePathId = p.sitePathId;
-                                ri.locationOfSiteCode = path.locationOfSiteCode;
+                                ri.locationOfSiteCode = site.locationOfSiteCode;
                                 mRouteItemList.Add(ri);
                             }
 
@@ -294,8 +294,8 @@ namespace NemoClient
                         else
                         {
                             RouteItem ri = new RouteItem();
-                            ri.displayName = path.displayName;
-                            ri.locationOfSiteCode = path.locationOfSiteCode;
+                            ri.displayName = site.displayName;
+                            ri.locationOfSiteCode = site.locationOfSiteCode;
                             mRouteItemList.Add(ri);
                         }
                         index++;
@@ -306,13 +306,13 @@ namespace NemoClient
                 // input order ahead of the public routes. The paths of one site are also inserted
                 // one by one at 0, so they come out reversed: pathList [p1, p2] shows p2 before
                 // p1.
-                List<SiteItem> tmpList = new List<SiteItem>(value).FindAll(v => !v.enterpriseId.Equals("default"));
+                List<SiteItem> ownSites = new List<SiteItem>(value).FindAll(v => !v.enterpriseId.Equals("default"));
 
-                if (tmpList != null && tmpList.Count > 0)
+                if (ownSites != null && ownSites.Count > 0)
                 {
-                    for (int i = tmpList.Count - 1; i >= 0; i--)
+                    for (int i = ownSites.Count - 1; i >= 0; i--)
                     {
-                        SiteItem v = tmpList.ElementAt(i);
+                        SiteItem v = ownSites.ElementAt(i);
 
                         if (!v.enterpriseId.Equals("default"))
                         {
@@ -592,21 +592,7 @@ namespace NemoClient
                 mHostLiveQuery = value;
             }
         }
-        /// <summary>
-        /// NemoLiveId reads and writes mLiveNumber, while LiveNumber below uses mLiveId; keep this
-        /// pairing in mind when touching either field.
-        /// </summary>
         public String NemoLiveId
-        {
-            get { return mLiveNumber; }
-            set
-            {
-                if (value == null)
-                    value = string.Empty;
-                mLiveNumber = value;
-            }
-        }
-        public String LiveNumber
         {
             get { return mLiveId; }
             set
@@ -614,6 +600,16 @@ namespace NemoClient
                 if (value == null)
                     value = string.Empty;
                 mLiveId = value;
+            }
+        }
+        public String LiveNumber
+        {
+            get { return mLiveNumber; }
+            set
+            {
+                if (value == null)
+                    value = string.Empty;
+                mLiveNumber = value;
             }
         }
         public String ShareCenterUrl

@@ -440,9 +440,9 @@ namespace NemoClient
             {
                 // The log records only whether each window existed, to show which state the failed
                 // open happened in.
-                string mCallSessionWindowb = mCallSessionWindow == null ? "null" : "not null";
-                string mContentRecvWindow = mContentOnlyWindow == null ? " null" : "not null";
-                log.Error(String.Format("devuser--> open CaptureContentWindow failed ! mCallSessionWindow : {0}  mContenRecvWindow : {1}", mCallSessionWindowb, mContentRecvWindow), ex);
+                string callSessionWindowState = mCallSessionWindow == null ? "null" : "not null";
+                string contentOnlyWindowState = mContentOnlyWindow == null ? " null" : "not null";
+                log.Error(String.Format("devuser--> open CaptureContentWindow failed ! mCallSessionWindow : {0}  mContenRecvWindow : {1}", callSessionWindowState, contentOnlyWindowState), ex);
             }
         }
 

@@ -343,9 +343,9 @@ namespace NemoClient
                 };
         }
 
-        public void SwitchLanguage(string desc)
+        public void SwitchLanguage(string localeId)
         {
-            if (string.IsNullOrEmpty(desc))
+            if (string.IsNullOrEmpty(localeId))
                 return;
             if (Application.Current.Resources.MergedDictionaries.Contains(mLanguageDict))
             {
@@ -353,21 +353,21 @@ namespace NemoClient
             }
             ResourceDictionary rd = new ResourceDictionary();
             string langCode = string.Empty;
-            if (desc.Equals("1", StringComparison.OrdinalIgnoreCase))
+            if (localeId.Equals("1", StringComparison.OrdinalIgnoreCase))
             {
                 langCode = "1";
                 rd.Source = new Uri("..\\Resources\\string\\string.zh-CN.xaml", UriKind.Relative);
                 AppUtils.slanguage = "CN";
                 AppUtils.sH5Locale = "zh-CN";
             }
-            else if (desc.Equals("0", StringComparison.OrdinalIgnoreCase))
+            else if (localeId.Equals("0", StringComparison.OrdinalIgnoreCase))
             {
                 langCode = "0";
                 rd.Source = new Uri("..\\Resources\\string\\string.zh-EN.xaml", UriKind.Relative);
                 AppUtils.slanguage = "EN";
                 AppUtils.sH5Locale = "en-US";
             }
-            else if (desc.Equals("2", StringComparison.OrdinalIgnoreCase))
+            else if (localeId.Equals("2", StringComparison.OrdinalIgnoreCase))
             {
                 langCode = "2";
                 rd.Source = new Uri("..\\Resources\\string\\string.zh-TW.xaml", UriKind.Relative);

@@ -637,9 +637,7 @@ namespace NemoClient
         /// </summary>
         private DateTime ConvertIntDateTime(double d)
         {
-            DateTime time = DateTime.MinValue;
-            time = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1)).AddMilliseconds(d);
-            return time;
+            return System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1)).AddMilliseconds(d);
         }
         #endregion
 
@@ -743,13 +741,13 @@ namespace NemoClient
             if (result == RestAPIResults.SUCCESS)
             {
                 mLoginWindow.Hide();
-                bool needToOpenMainWins = false;
-                if (null != mUpgradeWindow) needToOpenMainWins = mUpgradeWindow.IsActive;
+                bool upgradeWindowActive = false;
+                if (null != mUpgradeWindow) upgradeWindowActive = mUpgradeWindow.IsActive;
                 /*
-                 * if needToOpenMainWins == true, it means that login is triggered by upgrade, therefore there is no need to show main window 
+                 * if upgradeWindowActive == true, it means that login is triggered by upgrade, therefore there is no need to show main window 
                  * otherwise, the main window will popup immediately when user login in
                  */ 
-                if (!needToOpenMainWins)
+                if (!upgradeWindowActive)
                 {
                     OpenMainControlWindow();
                 }

@@ -362,7 +362,7 @@ namespace NemoClient
                     // For a selected item with category 4, the app's main window is restored if it
                     // is minimized and brought to the front. Its handle is then passed to the
                     // capture.
-                    if (ShareAppSelectedItem?.category == 4)
+                    if (ShareAppSelectedItem?.category == (int)ShareCategory.ShareAppWindow)
                     {
                         if (Win32.IsIconic(ShareAppSelectedItem.HAppMainWnd))
                         {
@@ -682,8 +682,7 @@ namespace NemoClient
             mAppDispatcher.BeginInvoke(
                 new Action(() =>
                 {
-                    BitmapImage image = decodeImage(localFileName);
-                    setUserPortrait(image);
+                    setUserPortrait(decodeImage(localFileName));
                 }),
                 new Object[] { });
         }
@@ -743,8 +742,7 @@ namespace NemoClient
         {
             if (url != null && url.Length > 0)
             {
-                BitmapImage image = PortraitMgr.getInstance().getPortait(url, onUserIamgeDownloadCompleted, true);
-                setMeetingUserImage(key,image);
+                setMeetingUserImage(key, PortraitMgr.getInstance().getPortait(url, onUserIamgeDownloadCompleted, true));
             }
         }
 

@@ -137,12 +137,12 @@ namespace NemoClient
 
                     // Assumes WhiteBoardData.data deserializes to WhiteboardUrlData with a
                     // non-null action.
-                    WhiteboardUrlData value = JsonUtil.toObject(WhiteBoardData.data, typeof(WhiteboardUrlData)) as WhiteboardUrlData;
-                    if (value.action.Equals("start", StringComparison.InvariantCultureIgnoreCase))
+                    WhiteboardUrlData urlData = JsonUtil.toObject(WhiteBoardData.data, typeof(WhiteboardUrlData)) as WhiteboardUrlData;
+                    if (urlData.action.Equals("start", StringComparison.InvariantCultureIgnoreCase))
                     {
                         isStartSharing = true;
                     }
-                    else if (value.action.Equals("stop", StringComparison.InvariantCultureIgnoreCase))
+                    else if (urlData.action.Equals("stop", StringComparison.InvariantCultureIgnoreCase))
                     {
                         isStartSharing = false;
                     }

@@ -177,13 +177,13 @@ namespace NemoClient
                         }
                         else if (null != mCallSessionWindow && evtParam.devEvent == MediaDevEventManaged.DESELECTED && evtParam.devType == MediaDevTypeManaged.MDT_VIDEO_CAPTURE)
                         {
-                            MediaDevInfoManaged[] dd =  NemoFramework.Service.NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MDT_VIDEO_CAPTURE);
+                            MediaDevInfoManaged[] videoCaptureDevices =  NemoFramework.Service.NemoServiceFactory.getNemoService().GetMediaDevList(MediaDevTypeManaged.MDT_VIDEO_CAPTURE);
                             ChooseDevParamManaged param = new ChooseDevParamManaged();
-                            if (dd == null || dd.Length == 0)
+                            if (videoCaptureDevices == null || videoCaptureDevices.Length == 0)
                             {
                                 return;
                             }
-                            AppSettingsInfo.videoInID = dd.First().symbolicLink;
+                            AppSettingsInfo.videoInID = videoCaptureDevices.First().symbolicLink;
 
                             param.devType = MediaDevTypeManaged.MDT_VIDEO_CAPTURE;
                             param.symbolicLink = AppSettingsInfo.videoInID;
@@ -217,7 +217,7 @@ namespace NemoClient
         {
             log.Info(string.Format("Find MediaDevInfoManaged when Device arrived, evtParam.devInstancePath is:{0}", evtParam.devInstancePath));
             MediaDevInfoManaged mediaDevInfoManaged = new MediaDevInfoManaged();
-            bool Flag = false;
+            bool found = false;
             string arrivedDevice = evtParam.devInstancePath.RemoveSpecialCharacters();
             for (int i = 0; i < VideoCaptureInfos.Length; i++)
             {
@@ -225,28 +225,28 @@ namespace NemoClient
                 string destination = VideoCaptureInfos[i].deviceId.RemoveSpecialCharacters();
                 if (arrivedDevice.ToLower().Contains(destination.ToLower()))
                 {
-                    Flag = true;
+                    found = true;
                     mediaDevInfoManaged = VideoCaptureInfos[i];
                     return mediaDevInfoManaged;
                 }
             }
-            if (!Flag)
+            if (!found)
             {
                 for (int i = 0; i < VideoCaptureInfos.Length; i++)
                 {
                     // This second pass allows ids whose prefix differs from the instance path.
                     // Only the tail is compared, so the first camera whose tail appears in the
                     // path wins, even if an earlier camera would also match.
-                    string cutta = VideoCaptureInfos[i].deviceId.GetLast(17).RemoveSpecialCharacters();
-                    if (arrivedDevice.ToLower().Contains(cutta.ToLower()))
+                    string deviceIdTail = VideoCaptureInfos[i].deviceId.GetLast(17).RemoveSpecialCharacters();
+                    if (arrivedDevice.ToLower().Contains(deviceIdTail.ToLower()))
                     {
-                        Flag = true;
+                        found = true;
                         mediaDevInfoManaged = VideoCaptureInfos[i];
                         return mediaDevInfoManaged;
                     }
                 }
             }
-            if (!Flag)
+            if (!found)
             {
                 // This fallback assumes the newest device is listed last. It always returns some
                 // camera, so the caller never gets an empty result.
@@ -293,8 +293,7 @@ namespace NemoClient
                     {
                         if (LogType.AE_RESULT == type)
                         {
-                            PopupUpload popupUpload = AppUIState.getIntance().PopUploadUC;
-                            popupUpload.setFinished();
+                            AppUIState.getIntance().PopUploadUC.setFinished();
                         }
                     }));
                 }
@@ -321,10 +320,9 @@ namespace NemoClient
             {
                 if (LogType.AE_RESULT == type)
                 {
-                    PopupUpload popupUpload = AppUIState.getIntance().PopUploadUC;
                     // Progress arrives on the uploader's thread, so the popup is updated only
                     // through the dispatcher.
-                    popupUpload.setProgress(progress);
+                    AppUIState.getIntance().PopUploadUC.setProgress(progress);
                 }
             }));
         }
@@ -557,12 +555,12 @@ namespace NemoClient
         {
             if (!string.IsNullOrEmpty(netTestServerResp.netTestServer))
             {
-                string[] tmp = netTestServerResp.netTestServer.Split(':');
-                if (tmp.Length < 2)
+                string[] hostAndPort = netTestServerResp.netTestServer.Split(':');
+                if (hostAndPort.Length < 2)
                     return;
                 mNetTestServer_auto.name = "nettest";
-                mNetTestServer_auto.ip = tmp[0];
-                mNetTestServer_auto.port = ushort.Parse(tmp[1]);
+                mNetTestServer_auto.ip = hostAndPort[0];
+                mNetTestServer_auto.port = ushort.Parse(hostAndPort[1]);
             }
         }
 
