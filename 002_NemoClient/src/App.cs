@@ -230,22 +230,22 @@ namespace NemoClient
 
             // The default language key is read first; the three customized builds replace it with
             // their own registry key.
-            string str = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\torrera", "Language");
+            string language = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\torrera", "Language");
             if(VersionUtil.CustomerizedKey.Equals("renledex"))
             {
-                str = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\BeldaNia", "Language");
+                language = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\BeldaNia", "Language");
             }
             else if(VersionUtil.CustomerizedKey.Equals("Welratix"))
             {
-                str = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\WelraTixClient", "Language");
+                language = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\WelraTixClient", "Language");
             }
             else if (VersionUtil.CustomerizedKey.Equals("melmerix"))
             {
-                str = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\melmerix", "Language");
+                language = Utils.ReadRegedit(Registry.CurrentUser, @"SOFTWARE\Classes\melmerix", "Language");
             }
             // Chinese is also the fallback for a missing or unknown value; "0" selects English and
             // "2" Traditional Chinese.
-            switch (str)
+            switch (language)
             {
                 case "zh-CN":
                 case "zh-Hans":

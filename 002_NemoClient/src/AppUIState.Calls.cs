@@ -667,7 +667,7 @@ namespace NemoClient
                         //上次连接的会话窗口都关闭，回到登录界面，显示Token失效消息
                         CloseCallSessionWindow();
                         CloseContentRecvWindow();
-                        MainControlWindow.SetKitoutFlag(true);
+                        MainControlWindow.SetKickoutFlag(true);
                         CloseMainControlWindow(); 
                         OpenLoginWindow();
                         break;
@@ -676,7 +676,7 @@ namespace NemoClient
                         CloseHostLiveWindow();
                         CloseCallSessionWindow();
                         CloseContentRecvWindow();
-                        MainControlWindow.SetKitoutFlag(true);
+                        MainControlWindow.SetKickoutFlag(true);
                         CloseMainControlWindow(); 
                         OpenLoginWindow();
                         ((LoginViewModel)mLoginWindow.DataContext).onKickout();

@@ -17,16 +17,16 @@ namespace NemoClient.Common
         {
             string strAppDataPath = string.Empty;
 
-            System.Reflection.Assembly ass = System.Reflection.Assembly.GetEntryAssembly();
+            System.Reflection.Assembly entryAssembly = System.Reflection.Assembly.GetEntryAssembly();
             Type type = typeof(System.Reflection.AssemblyCompanyAttribute);
-            object[] objs = ass.GetCustomAttributes(type, false);
-            System.Reflection.AssemblyCompanyAttribute ascAtt = (System.Reflection.AssemblyCompanyAttribute)objs[0];
+            object[] companyAttributes = entryAssembly.GetCustomAttributes(type, false);
+            System.Reflection.AssemblyCompanyAttribute companyAttribute = (System.Reflection.AssemblyCompanyAttribute)companyAttributes[0];
 
             // Path is %APPDATA%\<Company>\<entry assembly name>, and the portrait and log folders
             // sit directly under it. Nothing here creates the folders.
             strAppDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
-            strAppDataPath = strAppDataPath + "\\" + ascAtt.Company;
-            strAppDataPath = strAppDataPath + "\\" + ass.GetName().Name.ToString();
+            strAppDataPath = strAppDataPath + "\\" + companyAttribute.Company;
+            strAppDataPath = strAppDataPath + "\\" + entryAssembly.GetName().Name;
             return strAppDataPath;
         }
         

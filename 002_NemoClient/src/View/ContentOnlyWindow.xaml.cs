@@ -81,7 +81,7 @@ namespace NemoClient.View
             Win32.SetThreadExecutionState(Win32.ExecutionFlag.Continuous | Win32.ExecutionFlag.SystemRequired | Win32.ExecutionFlag.DisplayRequired);
         }
 
-        public void dealWithScreenList(ObservableCollection<ScreenInfo> mScreenList)
+        public void dealWithScreenList(ObservableCollection<ScreenInfo> screenList)
         {
             // Restrictions are applied only in chairman mode. Otherwise the list and the buttons
             // are left as they are.
@@ -92,7 +92,7 @@ namespace NemoClient.View
             bool isCanUseWhiteboard = false;
             if (mConfInfo.contentIsDisabled)
             {
-                foreach (ScreenInfo info in mScreenList)
+                foreach (ScreenInfo info in screenList)
                 {
                     // IsOriginal is compared as the string "1". Any other value, including empty,
                     // leaves the entry untouched.
@@ -105,7 +105,7 @@ namespace NemoClient.View
             else
             {
                 isCanUseOriginal = true;
-                foreach (ScreenInfo info in mScreenList)
+                foreach (ScreenInfo info in screenList)
                 {
                     if (info.IsOriginal.Equals("1"))
                     {
@@ -116,7 +116,7 @@ namespace NemoClient.View
 
             if (mConfInfo.whiteboardIsDisabled)
             {
-                foreach (ScreenInfo info in mScreenList)
+                foreach (ScreenInfo info in screenList)
                 {
                     if (info.name.Equals("白板"))
                     {
@@ -127,7 +127,7 @@ namespace NemoClient.View
             else
             {
                 isCanUseWhiteboard = true;
-                foreach (ScreenInfo info in mScreenList)
+                foreach (ScreenInfo info in screenList)
                 {
                     if (info.name.Equals("白板"))
                     {
@@ -231,8 +231,7 @@ namespace NemoClient.View
                 // decoded. Any other state shows a requesting hint instead.
                 if (contentInfo.layoutVideoState == LayoutVideoStateManaged.SDK_VIDEO_STATE_RECEIVING_AND_DECODED)
                 {
-                    FrameworkElement element = NemoServiceFactory.getNemoService().getVideoElement(contentInfo.dataSourceID);
-                    this.videoCell.Child = element;
+                    this.videoCell.Child = NemoServiceFactory.getNemoService().getVideoElement(contentInfo.dataSourceID);
                 }
                 else
                 {
@@ -308,11 +307,11 @@ namespace NemoClient.View
 
             // A row height of zero gives an infinite or NaN ratio in float arithmetic rather than
             // an exception.
-            float scale = (float)windowWidth / (float)gridHeight;
+            float ratio = (float)windowWidth / (float)gridHeight;
             float width = (float)windowWidth;
             float height = (float)gridHeight;
 
-            if (scale > mRatioTemplate)//maximum width
+            if (ratio > mRatioTemplate)//maximum width
             {
                 width = (float)gridHeight * mRatioTemplate;
             }
@@ -586,7 +585,7 @@ namespace NemoClient.View
         {
             Win32.POINT currentCursorPos;
             Win32.GetCursorPos(out currentCursorPos);
-            //获取主显示器信息，存入structPrimary
+            //获取主显示器信息，存入monitorInfoPrimary
             IntPtr monitorPrimary = Win32.MonitorFromPoint(new Win32.POINT(0, 0), Win32.MonitorOptions.MONITOR_DEFAULTTOPRIMARY);//1 主屏幕
             Win32.MONITORINFO monitorInfoPrimary = new Win32.MONITORINFO();
             // If the monitor query fails, lParam is left untouched and Windows keeps its default
@@ -596,7 +595,7 @@ namespace NemoClient.View
                 return;
             }
 
-            //获取当前屏幕信息，存到structCurrent 
+            //获取当前屏幕信息，存到monitorCurrent 
             IntPtr monitorCurrent = Win32.MonitorFromPoint(currentCursorPos, Win32.MonitorOptions.MONITOR_DEFAULTTONEAREST); //2 鼠标最近的屏幕
             // The structure is copied out, changed, and written back with StructureToPtr. Changes
             // to mmi have no effect until that write.

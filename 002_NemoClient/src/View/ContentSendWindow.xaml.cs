@@ -62,7 +62,7 @@ namespace NemoClient.View
         /// EnumWindows is called with a GCHandle to this window as its parameter. The handle stays
         /// allocated until Window_Closed frees it, so Close must run exactly once.
         /// </summary>
-        public ContentSendWindow(bool mIsContentOnly = false)
+        public ContentSendWindow(bool isContentOnly = false)
         {
             gch = GCHandle.Alloc(this);
             CallBack myCallBack = new CallBack(CaptureEnumWindowsProc);
@@ -70,11 +70,11 @@ namespace NemoClient.View
 
             InitializeComponent();
 
-            IsContentOnly = mIsContentOnly;
+            IsContentOnly = isContentOnly;
 
             // The Tag value tells the toolbar which kind of window hosts it: "1" for content-only,
             // "0" for a call session. The DataContext view model is chosen to match.
-            if (mIsContentOnly)
+            if (isContentOnly)
             {
                 uc_toolbar.Tag = "1"; // 用于标记窗口类型
                 this.DataContext = ViewModelLocator.Instance.ContentRecvVM;
@@ -201,20 +201,20 @@ namespace NemoClient.View
                          {
                          if (this.managerBarMouseIn || AppUIState.getIntance().bActiveUCToolBar)
                          {
-                             Thickness tmp = ManagerBar.Margin;
+                             Thickness margin = ManagerBar.Margin;
                              // Each tick from a negative top adds 28. Any overshoot past 0 snaps
                              // to the resting margin of 10. For example, -82 → -54 → -26 → 2,
                              // which snaps to 10, so the bar is shown in 3 ticks. Each step restarts
                              // the idle count, so the hide step below does not undo it.
-                             if (tmp.Top < 0)
+                             if (margin.Top < 0)
                              {
-                                 tmp.Top += 28;
+                                 margin.Top += 28;
                                  this.managerBarTimerCnt = 0;
-                                 if (tmp.Top > 0)
+                                 if (margin.Top > 0)
                                  {
-                                     tmp.Top = 10;
+                                     margin.Top = 10;
                                  }
-                                 ManagerBar.Margin = tmp;
+                                 ManagerBar.Margin = margin;
                              }
                              else
                              {
@@ -226,19 +226,19 @@ namespace NemoClient.View
 
                          if (this.managerBarTimerCnt >= showBartoolTimesCnt)
                          {
-                             Thickness tmp = ManagerBar.Margin;
-                             if (tmp.Top > toolBarTopMargin)
+                             Thickness margin = ManagerBar.Margin;
+                             if (margin.Top > toolBarTopMargin)
                              {
                                  this.uc_toolbar.HidePop();
 
                                  // The hide step is half the show step, so hiding is slower. For
                                  // example, 10 → -4 → … → -74 → -88, which is clamped to -82.
-                                 tmp.Top -= 14;
-                                 if (tmp.Top < toolBarTopMargin)
+                                 margin.Top -= 14;
+                                 if (margin.Top < toolBarTopMargin)
                                  {
-                                     tmp.Top = toolBarTopMargin;
+                                     margin.Top = toolBarTopMargin;
                                  }
-                                 ManagerBar.Margin = tmp;
+                                 ManagerBar.Margin = margin;
                              }
                              else
                              {
@@ -376,13 +376,13 @@ namespace NemoClient.View
         /// This does nothing before Loaded. Before then, Window_Loaded positions the window from
         /// DataManager's rectangle instead.
         /// </summary>
-        public void SetLocation(System.Drawing.Rectangle mRect)
+        public void SetLocation(System.Drawing.Rectangle rect)
         {
             if (this.IsLoaded)
             {
                 WindowState = WindowState.Minimized;
-                Left = mRect.Left;
-                Top = mRect.Top;
+                Left = rect.Left;
+                Top = rect.Top;
                 if (WindowState != WindowState.Maximized)
                 {
                     WindowState = WindowState.Maximized;
@@ -479,8 +479,8 @@ namespace NemoClient.View
                     proc, NativeMethods.GetModuleHandle(curModule.ModuleName), 0);
                         if (hookID == IntPtr.Zero)
                         {
-                            uint ncode = NativeMethods.GetLastError();
-                            log.Error(String.Format("SetWindowsHookEx return error code:{0} ", ncode));
+                            uint errorCode = NativeMethods.GetLastError();
+                            log.Error(String.Format("SetWindowsHookEx return error code:{0} ", errorCode));
                         }
                     }
                 }
@@ -517,10 +517,10 @@ namespace NemoClient.View
         /// <summary>
         /// 上下文控制中,检测alt键是否按下
         /// </summary>
-        /// <param name="lParam"></param>
-        private void CheckModifiersUp(KBDLLHOOKSTRUCT lParam)
+        /// <param name="hookStruct"></param>
+        private void CheckModifiersUp(KBDLLHOOKSTRUCT hookStruct)
         {
-            if (lParam.vkCode == VK_ALT || lParam.vkCode == VK_ALT2)
+            if (hookStruct.vkCode == VK_ALT || hookStruct.vkCode == VK_ALT2)
             {
                 uc_toolbar.btnResume_Click(null, null);
                 log.Info("call uc_toolbar.btnResume_Click");
@@ -529,12 +529,12 @@ namespace NemoClient.View
         }
 
         //上下文控制中,检测alt键是否被按着
-        private void CheckModifiersDown(KBDLLHOOKSTRUCT lParam)
+        private void CheckModifiersDown(KBDLLHOOKSTRUCT hookStruct)
         {
             if ((NativeMethods.GetKeyState(VK_MENU) & 0x8000) != 0)
             {
 
-                if (lParam.vkCode == VK_TAB)
+                if (hookStruct.vkCode == VK_TAB)
                 {
                     uc_toolbar.btnPause_Click(null, null);
                     log.Info("call uc_toolbar.btnPause_Click()");
@@ -542,7 +542,7 @@ namespace NemoClient.View
             }
             else if ((NativeMethods.GetKeyState(VK_ALT) & 0x8000) != 0 || (NativeMethods.GetKeyState(VK_ALT2) & 0x8000) != 0)
             {
-                if (lParam.vkCode == VK_TAB)
+                if (hookStruct.vkCode == VK_TAB)
                 {
                     uc_toolbar.btnPause_Click(null, null);
                     log.Info("call uc_toolbar.btnPause_Click()");

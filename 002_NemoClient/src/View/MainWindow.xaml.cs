@@ -30,7 +30,7 @@ namespace NemoClient.View
         private static ILog log = LogManager.GetLogger(typeof(MainWindow).Name);
         public bool mIsShow = false;
         public bool mIsClosed = false;
-        private bool mKitout = false;
+        private bool mKickout = false;
         private bool mFillingDevices = false;
         private SettingsGeneralPage mGeneralPage = new SettingsGeneralPage();
         private SettingsCloudMeetingPage mCloudMeetingPage = new SettingsCloudMeetingPage();
@@ -147,9 +147,9 @@ namespace NemoClient.View
         /// Set before AppUIState closes this window for a kick-out or a logout, so the close is not
         /// turned into a hide.
         /// </summary>
-        public void SetKitoutFlag(bool kitout)
+        public void SetKickoutFlag(bool kickout)
         {
-            mKitout = kitout;
+            mKickout = kickout;
         }
 
         public void ReleaseLocalCamera()
@@ -350,7 +350,7 @@ namespace NemoClient.View
         #region window
         private void GeneralPage_LogoutClicked()
         {
-            SetKitoutFlag(true);
+            SetKickoutFlag(true);
             AppUIState.getIntance().Logout();
         }
 
@@ -361,7 +361,7 @@ namespace NemoClient.View
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            if (!mKitout)
+            if (!mKickout)
             {
                 e.Cancel = true;
                 AppUIState.getIntance().ClientWindowStat = ClientWindowState.MainwindowHide;

@@ -548,7 +548,7 @@ namespace NemoClient.ViewModel
          * update share list
          * 
          */
-        public void dealWithScreenList(ObservableCollection<ScreenInfo> mScreenList)
+        public void dealWithScreenList(ObservableCollection<ScreenInfo> screenList)
         {
 
             // App visibility and the content button are only adjusted in chairman mode. Otherwise

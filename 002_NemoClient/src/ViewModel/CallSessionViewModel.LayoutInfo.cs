@@ -202,7 +202,7 @@ namespace NemoClient.ViewModel
             if (DataManager.GetInstance().IsLocalParallelSession
                 && mLayoutNumber > 2
                 && !DataManager.GetInstance().IsContentSnd
-                && mCustomLayoutMgr.GetainVenuesRosterElemId() != -1)
+                && mCustomLayoutMgr.GetMainVenueRosterElemId() != -1)
             {
                 bNeedClearTempElem = true;
                 mLayoutNumber = DataManager.GetInstance().IsContentRecv ? 3 : 2;

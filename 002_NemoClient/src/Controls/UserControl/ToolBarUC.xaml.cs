@@ -110,7 +110,7 @@ namespace NemoClient.Controls.UserControl
                 AppUIState.getIntance().StartAnnotation();
 
                 System.Drawing.Rectangle r1 = DataManager.GetInstance().RectAnotation;
-                Rect r = new Rect((double)r1.Left, (double)r1.Top, (double)r1.Width, (double)r1.Height);
+                Rect r = new Rect(r1.Left, r1.Top, r1.Width, r1.Height);
 
                 AppUIState.getIntance().AnnotationWindow.SetWindowSize(r);
             }
@@ -207,11 +207,11 @@ namespace NemoClient.Controls.UserControl
         /// Annotation sits in c2 in the content-only layout (Tag "1") and in c1 otherwise, because
         /// the content-only layout shifts every column by one. Tag must be set, or Equals throws.
         /// </summary>
-        public void DisplayAnotation(bool b)
+        public void DisplayAnotation(bool show)
         {
             if (this.Tag.Equals("1"))
             {
-                if (b)
+                if (show)
                     this.c2.Width = new GridLength(1, GridUnitType.Star);
                 else
                     this.c2.Width = new GridLength(0, GridUnitType.Pixel);
@@ -219,7 +219,7 @@ namespace NemoClient.Controls.UserControl
             }
             else
             {
-                if (b)
+                if (show)
                     this.c1.Width = new GridLength(1, GridUnitType.Star);
                 else
                     this.c1.Width = new GridLength(0, GridUnitType.Pixel);

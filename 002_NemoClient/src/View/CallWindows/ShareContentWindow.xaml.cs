@@ -29,7 +29,7 @@ namespace NemoClient.View.CallWindows
         private bool IsContentOnly = false;
         SystemProcessHook systemHook = new SystemProcessHook();
 
-        public ShareContentWindow(bool mIsContentOnly = false)
+        public ShareContentWindow(bool isContentOnly = false)
         {
             InitializeComponent();
             // Restores the audio option chosen in the last session.
@@ -41,7 +41,7 @@ namespace NemoClient.View.CallWindows
             {
                 cbShareAudio.IsChecked = false;
             }
-            IsContentOnly = mIsContentOnly;
+            IsContentOnly = isContentOnly;
             // Content-only mode binds to the content-receive view model; otherwise the
             // call-session view model is used.
             if (IsContentOnly)
@@ -158,15 +158,14 @@ namespace NemoClient.View.CallWindows
 		            }
 		            listBox.SelectedIndex = index;
 
-		            var Browser = listBox.ItemsSource as ObservableCollection<AppInfoManagedWrapped>;
-		            RefreashWindow(Browser);
+		            RefreashWindow(listBox.ItemsSource as ObservableCollection<AppInfoManagedWrapped>);
 	            }
 	        }
 
             if (ListofApp.ItemsSource != null)
-                ((INotifyCollectionChanged)ListofApp.ItemsSource).CollectionChanged += new NotifyCollectionChangedEventHandler(List1CollectionChanged);
+                ((INotifyCollectionChanged)ListofApp.ItemsSource).CollectionChanged += new NotifyCollectionChangedEventHandler(AppListCollectionChanged);
         }
-        public void List1CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        public void AppListCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
         }
         private void RefreashWindow(ObservableCollection<AppInfoManagedWrapped> box)
@@ -184,18 +183,18 @@ namespace NemoClient.View.CallWindows
         {
             if (IsContentOnly)
             {
-                ContentOnlyViewModel mCallSessionViewModel = ViewModelLocator.Instance.ContentRecvVM;
-                if (mCallSessionViewModel != null)
+                ContentOnlyViewModel contentOnlyViewModel = ViewModelLocator.Instance.ContentRecvVM;
+                if (contentOnlyViewModel != null)
                 {
-                    mCallSessionViewModel.DetermineApplist();
+                    contentOnlyViewModel.DetermineApplist();
                 }
             }
             else
             {
-                CallSessionViewModel mCallSessionViewModel = ViewModelLocator.Instance.CallSessionVM;
-                if (mCallSessionViewModel != null)
+                CallSessionViewModel callSessionViewModel = ViewModelLocator.Instance.CallSessionVM;
+                if (callSessionViewModel != null)
                 {
-                    mCallSessionViewModel.DetermineApplist();
+                    callSessionViewModel.DetermineApplist();
                 }
             }
         }
@@ -213,11 +212,10 @@ namespace NemoClient.View.CallWindows
         private void WindowRefeashed(object sender, WindowEventArg e)
         {
             log.Info(string.Format("Handle:{0},WindowTitle:{1},ExeName:{2},Operating:Create", e.WindowHandle, e.WindowTitle, e.ExeName));
-            string ss = e.WindowTitle;
             // Windows with "word" in the title are listed again after a 2-second wait rather than
             // straight away and the page redrawn then. The timer stops itself on the first tick, so
             // it fires once.
-            if (ss.ToLower().Contains("word"))
+            if (e.WindowTitle.ToLower().Contains("word"))
             {
                 DispatcherTimer timer = new DispatcherTimer();
                 timer.Interval = TimeSpan.FromSeconds(2);
@@ -261,26 +259,26 @@ namespace NemoClient.View.CallWindows
         {
             if (ListofApp.ItemsSource != null)
             {
-                var Browser = ListofApp.ItemsSource as ObservableCollection<AppInfoManagedWrapped>;
+                var appList = ListofApp.ItemsSource as ObservableCollection<AppInfoManagedWrapped>;
                 // Walks backwards so that removing an item does not shift the ones still to be
                 // checked.
-                for (int i = Browser.Count - 1; i >= 0; i--)
+                for (int i = appList.Count - 1; i >= 0; i--)
                 {
                     //remove some application
-                    AppInfoManagedWrapped winapp = Browser[i];
+                    AppInfoManagedWrapped winapp = appList[i];
 
                     StringBuilder builder = new StringBuilder(256);
                     Win32.GetClassName(winapp.HAppMainWnd, builder, builder.Capacity);
 
                     int iLength = Win32.GetWindowTextLength(winapp.HAppMainWnd);
                     // The buffer holds the title plus its terminating null.
-                    StringBuilder sb = new StringBuilder(iLength + (int)1);
+                    StringBuilder sb = new StringBuilder(iLength + 1);
 
                     Win32.GetWindowText(winapp.HAppMainWnd, sb, sb.Capacity);
 
                     if (builder.ToString().Contains("ApplicationFrameWindow") || sb.ToString().ToLower().Contains("speedball"))
                     {
-                        Browser.Remove(Browser[i]);
+                        appList.Remove(appList[i]);
                     }
                 }
             }
@@ -348,10 +346,10 @@ namespace NemoClient.View.CallWindows
                     // The share button's colour lives on the templated Border, so it is changed
                     // there. The template may not be applied yet, which is why a null result is
                     // allowed.
-                    Border template = (Border)btnShareStart.Template.FindName("border", btnShareStart);
-                    if (template != null)
+                    Border border = (Border)btnShareStart.Template.FindName("border", btnShareStart);
+                    if (border != null)
                     {
-                        template.Background = (SolidColorBrush)this.FindResource("loginButtonBG");
+                        border.Background = (SolidColorBrush)this.FindResource("loginButtonBG");
                     }
                     tbUseVoiceTip.Opacity = 0.5;
 
@@ -361,10 +359,10 @@ namespace NemoClient.View.CallWindows
                 {
                     cbShareAudio.IsEnabled = false;
                     btnShareStart.IsEnabled = false;
-                    Border template = (Border)btnShareStart.Template.FindName("border", btnShareStart);
-                    if (template != null)
+                    Border border = (Border)btnShareStart.Template.FindName("border", btnShareStart);
+                    if (border != null)
                     {
-                        template.Background = (SolidColorBrush)this.FindResource("disableButtonBG");
+                        border.Background = (SolidColorBrush)this.FindResource("disableButtonBG");
                     }
                     tbUseVoiceTip.Opacity = 0.3;
 
@@ -460,8 +458,7 @@ namespace NemoClient.View.CallWindows
                 int num = SelectedHandles.Count - 1;
                 IntPtr thumbnailHandle = SelectedHandles?[num].ThumbnailHandle ?? IntPtr.Zero;
                 var currentThumbnail = SelectedHandles?[num].ThumbnailHandle;
-                IntPtr zero = IntPtr.Zero;
-                bool needUnregister = (currentThumbnail.HasValue ? currentThumbnail.HasValue ? currentThumbnail.GetValueOrDefault() != zero : false : true);
+                bool needUnregister = (currentThumbnail.HasValue ? currentThumbnail.HasValue ? currentThumbnail.GetValueOrDefault() != IntPtr.Zero : false : true);
                 if (needUnregister) Win32.DwmUnregisterThumbnail(thumbnailHandle);
 
                 SelectedHandles.RemoveAt(num);
@@ -479,28 +476,28 @@ namespace NemoClient.View.CallWindows
         {
             get
             {
-                CommonViewModel _thumb = (CommonViewModel)this.DataContext;
-                if (_thumb == null)
+                CommonViewModel model = (CommonViewModel)this.DataContext;
+                if (model == null)
                 {
                     log.Info("Thumbnail: The viewmodel is null get CurrentPage");
                 }
                 else
                 {
-                    currentPage = _thumb.CurrentPage;
+                    currentPage = model.CurrentPage;
                 }
                 return currentPage;
             }
             set
             {
                 currentPage = value;
-                CommonViewModel _thumb = (CommonViewModel)this.DataContext;
-                if (_thumb == null)
+                CommonViewModel model = (CommonViewModel)this.DataContext;
+                if (model == null)
                 {
                     log.Info("Thumbnail: The viewmodel is null set currentPage");
                 }
                 else
                 {
-                    _thumb.CurrentPage=currentPage;
+                    model.CurrentPage=currentPage;
                 }
             }
         }
@@ -545,12 +542,12 @@ namespace NemoClient.View.CallWindows
         /// </summary>
         public double GetSystemScale()
         {
-            double fDpix = 1;
+            double scale = 1;
             using (System.Drawing.Graphics graphics = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
             {
-                fDpix = graphics.DpiX / 96d;
+                scale = graphics.DpiX / 96d;
             }
-            return fDpix;
+            return scale;
         }
         private void HandleRefreshAll()
         {
@@ -653,14 +650,14 @@ namespace NemoClient.View.CallWindows
                     // the canvas uses DIPs, so each edge is multiplied by the scale. The 15 px
                     // inset keeps the live image inside the white border. At scale 1 the box is
                     // (200-30) x (135-30) = 170 x 105.
-                    int Top = (int)((preset[win.Id].Top + 32) * scale) + 15;
-                    int left111 = (int)(Canvas.GetLeft(lstRectangle[win.Id]) * scale) + 15;
+                    int top = (int)((preset[win.Id].Top + 32) * scale) + 15;
+                    int left = (int)(Canvas.GetLeft(lstRectangle[win.Id]) * scale) + 15;
                     int bottom = (int)((Canvas.GetTop(lstRectangle[win.Id]) + 135 + 32) * scale) - 15;
 
                     int right = (int)((Canvas.GetLeft(lstRectangle[win.Id]) + 200) * scale) - 15;
                     Win32.RectThumbnail VisibleBound = new Win32.RectThumbnail();
-                    VisibleBound.Top = Top;
-                    VisibleBound.Left = left111;
+                    VisibleBound.Top = top;
+                    VisibleBound.Left = left;
                     VisibleBound.Bottom = bottom;
                     VisibleBound.Right = right;
                     int DwmToNewWidth = VisibleBound.Right - VisibleBound.Left;
@@ -673,20 +670,20 @@ namespace NemoClient.View.CallWindows
                     // 1.78, which is above 170/105 = 1.62, so it is fitted by width.
                     if (DwmRatio > DwmToNewRatio)
                     {
-                        int Dwhieht = DwmToNewWidth * size.y / size.x;
+                        int fittedHeight = DwmToNewWidth * size.y / size.x;
                         // Wider source (example above): the height shrinks to 170*1080/1920 = 95
                         // and (105-95)/2 = 5 px is trimmed from the top and the bottom. Integer
                         // division can leave the box one pixel off centre.
-                        int HeightZy = (DwmToNewHeight - Dwhieht) / 2;
-                        VisibleBound.Top += HeightZy;
-                        VisibleBound.Bottom -= HeightZy;
+                        int verticalTrim = (DwmToNewHeight - fittedHeight) / 2;
+                        VisibleBound.Top += verticalTrim;
+                        VisibleBound.Bottom -= verticalTrim;
                     }
                     else
                     {
-                        int Dwhieht = size.x * DwmToNewHeight / size.y;
-                        int WidthZy = (DwmToNewWidth - Dwhieht) / 2;
-                        VisibleBound.Left += WidthZy;
-                        VisibleBound.Right -= WidthZy;
+                        int fittedWidth = size.x * DwmToNewHeight / size.y;
+                        int horizontalTrim = (DwmToNewWidth - fittedWidth) / 2;
+                        VisibleBound.Left += horizontalTrim;
+                        VisibleBound.Right -= horizontalTrim;
                     }
                     // Only the flagged fields are applied. The destination, opacity, visibility
                     // and whole-window source are set together, so a thumbnail registered just
@@ -907,30 +904,30 @@ namespace NemoClient.View.CallWindows
                 Win32.DwmUnregisterThumbnail(templateSelected.ThumbnailHandle);
             }
             SelectedHandles.Clear();
-            int Num = 1;
+            int firstPosition = 1;
             // First 1-based position among visible apps on this page. Page 2 starts at 13.
-            Num = (CurrentPage - 1) * 12 + 1;
-            int indexTest = 0;
-            int ResetId = 0;
+            firstPosition = (CurrentPage - 1) * 12 + 1;
+            int position = 0;
+            int cellId = 0;
             foreach (AppInfoManagedWrapped view in (this.DataContext as CommonViewModel).AppList)
             {
-                indexTest++;
+                position++;
                 if (view.IsVisible.Equals("hide"))
                 {
                     // Hidden apps are not counted, so the positions match PageCount, which also
                     // ignores them.
-                    indexTest--;
+                    position--;
                     continue;
                 }
-                if (indexTest < Num)
+                if (position < firstPosition)
                 {
                     continue;
                 }
                 if (SelectedHandles.Count < 12)
                 {
-                    // ResetId runs 0..11 per page and indexes the 12-cell preset and lstRectangle.
-                    SelectedHandles.Add(new ListItemTemplate(ResetId, view.HAppMainWnd, view.AppName, view.Thumbnail, view));
-                    ResetId++;
+                    // cellId runs 0..11 per page and indexes the 12-cell preset and lstRectangle.
+                    SelectedHandles.Add(new ListItemTemplate(cellId, view.HAppMainWnd, view.AppName, view.Thumbnail, view));
+                    cellId++;
                 }
                 else
                 {

@@ -42,7 +42,7 @@ namespace NemoClient.View.Utils
         /// Participant id of the main venue (the chairman) in the current layout; -1 when there is
         /// none.
         /// </summary>
-        public int GetainVenuesRosterElemId()
+        public int GetMainVenueRosterElemId()
         {
             string chairmanUri = DataManager.GetInstance().ChairmanUri;
             SDKLayoutInfoManaged venue = string.IsNullOrEmpty(chairmanUri) ? null

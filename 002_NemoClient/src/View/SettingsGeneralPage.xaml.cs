@@ -173,7 +173,7 @@ namespace NemoClient.View
                 // value is used for every dialog this page opens.
                 AppUIState.getIntance().SetMainWindowShadow(0.7);
                 EmailVerifyWindow emailWindow = new EmailVerifyWindow(this.mIsModifyEmail);
-                emailWindow.Owner = (Window)AppUIState.getIntance().MainControlWindow;
+                emailWindow.Owner = AppUIState.getIntance().MainControlWindow;
                 emailWindow.Show();
             }
             else if (result == RestAPIResults.ERROR_EMAIL_EXIST)
@@ -226,19 +226,18 @@ namespace NemoClient.View
             // nothing.
             if (!this.DisplayNameTB.Text.Equals(AppUIState.getIntance().DisplayName))
             {
-                String tmpDisplayNameStr = this.DisplayNameTB.Text;
+                String displayName = this.DisplayNameTB.Text;
 
                 // Rejects a name containing any of ; : , = - ( ) @ # * \ [ ] { } or CR, LF or tab.
-                Boolean bModified = System.Text.RegularExpressions.Regex.IsMatch(tmpDisplayNameStr, "[\\;\\:\\,\\=\\-\\(\\)\\@\\#*\\\\\\r\\n\\t\\]\\[\\}\\{]+");
+                Boolean isInvalid = System.Text.RegularExpressions.Regex.IsMatch(displayName, "[\\;\\:\\,\\=\\-\\(\\)\\@\\#*\\\\\\r\\n\\t\\]\\[\\}\\{]+");
 
-                string str = @"[^ ]{1,}";
                 // A name made only of spaces, or an empty one, has no run of non-space characters.
                 // For example, "   " fails, while " a " passes.
-                Boolean bIsSpace = System.Text.RegularExpressions.Regex.IsMatch(tmpDisplayNameStr, str);
+                Boolean hasNonSpace = System.Text.RegularExpressions.Regex.IsMatch(displayName, @"[^ ]{1,}");
 
-                bModified |= (bIsSpace == false);
+                isInvalid |= (hasNonSpace == false);
 
-                if (bModified)
+                if (isInvalid)
                 {
                     this.DisplayNameInputErrorHint.Visibility = Visibility.Visible;
 
@@ -246,7 +245,7 @@ namespace NemoClient.View
                 else
                 {
                     this.DisplayNameInputErrorHint.Visibility = Visibility.Hidden;
-                    AppUIState.getIntance().DisplayName = tmpDisplayNameStr;
+                    AppUIState.getIntance().DisplayName = displayName;
                     setDeskDisplayName();
                 }
             }
@@ -325,19 +324,19 @@ namespace NemoClient.View
                 LanguageSelectList.ItemsSource = AppUIState.getIntance().LanguageList;
             }
 
-            string temp = UICommons.Base.Utils.ReadRegedit(Registry.CurrentUser, "SOFTWARE\\Classes\\torrera", "Language");
+            string language = UICommons.Base.Utils.ReadRegedit(Registry.CurrentUser, "SOFTWARE\\Classes\\torrera", "Language");
             // Registry Language value to list index: "1" maps to 0, "2" to 1 and "0" to 2. Any
             // other value leaves the selection unchanged. This must mirror the map in the language
             // handler.
-            if (temp.Equals("1"))
+            if (language.Equals("1"))
             {
                 LanguageSelectList.SelectedIndex = 0;
             }
-            else if (temp.Equals("2"))
+            else if (language.Equals("2"))
             {
                 LanguageSelectList.SelectedIndex = 1;
             }
-            else if (temp.Equals("0"))
+            else if (language.Equals("0"))
             {
                 LanguageSelectList.SelectedIndex = 2;
             }
@@ -562,7 +561,7 @@ namespace NemoClient.View
             AppUIState.getIntance().SetMainWindowShadow(0.7);
             LogoutWindow yesNoDialog = new LogoutWindow();
             yesNoDialog.YesClicked += LogoutDlgYesClicked;
-            yesNoDialog.Owner = (Window)AppUIState.getIntance().MainControlWindow;
+            yesNoDialog.Owner = AppUIState.getIntance().MainControlWindow;
             yesNoDialog.Show();
         }
 
@@ -580,7 +579,7 @@ namespace NemoClient.View
         {
             AppUIState.getIntance().SetMainWindowShadow(0.7);
             ProxySetWindow proxySetWindow = AppUIState.getIntance().ProxySetWindow;
-            proxySetWindow.Owner = (Window)AppUIState.getIntance().MainControlWindow;
+            proxySetWindow.Owner = AppUIState.getIntance().MainControlWindow;
             proxySetWindow.YesClicked += LogoutDlgYesClicked;
             AppUIState.getIntance().OpenProxySetWindow();
         }
@@ -589,7 +588,7 @@ namespace NemoClient.View
         {
             AppUIState.getIntance().SetMainWindowShadow(0.7);
             NetTestWindow netTestWindow = new NetTestWindow();
-            netTestWindow.Owner = (Window)AppUIState.getIntance().MainControlWindow;
+            netTestWindow.Owner = AppUIState.getIntance().MainControlWindow;
             netTestWindow.Show();
         }
 
@@ -599,9 +598,9 @@ namespace NemoClient.View
         /// </summary>
         private void modifyEmail_Click(object sender, RoutedEventArgs e)
         {
-            String tmpEmailStr = this.tbEmail.Text;
+            String email = this.tbEmail.Text;
 
-            if (tmpEmailStr.Length <= 0 || tmpEmailStr.IndexOf("@") == -1)
+            if (email.Length <= 0 || email.IndexOf("@") == -1)
             {
                 this.emailInputErrorHint.Text = (String)Application.Current.FindResource("TBEmailInputErrorHint");
             }
@@ -609,9 +608,9 @@ namespace NemoClient.View
             {
                 this.emailInputErrorHint.Text = "";
 
-                if (this.mUserProfile.email == null || this.mUserProfile.email.Equals(tmpEmailStr) == false)
+                if (this.mUserProfile.email == null || this.mUserProfile.email.Equals(email) == false)
                 {
-                    Byte[] bytes = Encoding.Default.GetBytes(tmpEmailStr);
+                    Byte[] bytes = Encoding.Default.GetBytes(email);
                     String encodeEmailStr = Convert.ToBase64String(bytes);
 
                     this.mIsModifyEmail = true;
@@ -647,30 +646,30 @@ namespace NemoClient.View
 
             // The server expects autoAnswer as the string "1" or "0", while the other device
             // options use "true" or "false".
-            String encodeStr = "{\"autoAnswer\":\"" + (enables == true ? "1" : "0") + "\"}";
+            String configJson = "{\"autoAnswer\":\"" + (enables == true ? "1" : "0") + "\"}";
 
             ViewModel.DataManager.GetInstance().ClientConfigs.enableAutoAnswer = enables;
-            NemoServiceFactory.getNemoService().restSetDeviceConfig(encodeStr);
+            NemoServiceFactory.getNemoService().restSetDeviceConfig(configJson);
         }
 
         private void cbCallNoDisturbance_Click(object sender, RoutedEventArgs e)
         {
             bool enables = this.cbCallNoDisturbance.IsChecked.Value;
 
-            String encodeStr = "{\"noDisturbIncall\":\"" + (enables == true ? "true" : "false") + "\"}";
+            String configJson = "{\"noDisturbIncall\":\"" + (enables == true ? "true" : "false") + "\"}";
 
             ViewModel.DataManager.GetInstance().ClientConfigs.enableNotDisturbIncall = enables;
-            NemoServiceFactory.getNemoService().restSetDeviceConfig(encodeStr);
+            NemoServiceFactory.getNemoService().restSetDeviceConfig(configJson);
         }
 
         private void cbCallRecovery_Click(object sender, RoutedEventArgs e)
         {
             bool enables = this.cbCallRecovery.IsChecked.Value;
 
-            String encodeStr = "{\"enableCallRecovery\":\"" + (enables == true ? "true" : "false") + "\"}";
+            String configJson = "{\"enableCallRecovery\":\"" + (enables == true ? "true" : "false") + "\"}";
 
             ViewModel.DataManager.GetInstance().ClientConfigs.enableCallRecovery = enables;
-            NemoServiceFactory.getNemoService().restSetDeviceConfig(encodeStr);
+            NemoServiceFactory.getNemoService().restSetDeviceConfig(configJson);
         }
 
         private void border_MouseEnter(object sender, MouseEventArgs e)

@@ -37,8 +37,7 @@ namespace NemoClient.View
         /// </summary>
         public void InitClearLayout()
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.InitClearLayout();
+            ViewModelLocator.Instance.CallSessionVM.InitClearLayout();
         }
 
         /// <summary>
@@ -46,8 +45,7 @@ namespace NemoClient.View
         /// </summary>
         public void ShowToolBar()
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.ShowToolBar();
+            ViewModelLocator.Instance.CallSessionVM.ShowToolBar();
         }
 
         /// <summary>
@@ -55,8 +53,7 @@ namespace NemoClient.View
         /// </summary>
         public void StartTimer() {
 
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.StartTimer();
+            ViewModelLocator.Instance.CallSessionVM.StartTimer();
         }
 
         public void NormalWindow() {
@@ -74,34 +71,29 @@ namespace NemoClient.View
         /// 启用分享状态
         /// </summary>
         public void EnableSharingStatus() {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.EnableSharingStatus();
+            ViewModelLocator.Instance.CallSessionVM.EnableSharingStatus();
         }
 
         public void SetWindowEnableStatus(bool isEnable) {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.SetWindowEnableStatus(isEnable);
+            ViewModelLocator.Instance.CallSessionVM.SetWindowEnableStatus(isEnable);
         }
 
         /// <summary>
         /// 布局模式改变
         /// </summary>
         public void LayoutModeChanged() {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.LayoutModeChanged();
+            ViewModelLocator.Instance.CallSessionVM.LayoutModeChanged();
         }
 
         public Boolean GetCameraStatus() {
-            var vmLoca = ViewModelLocator.Instance;
             // The camera counts as on when the close-camera button is visible.
-            return vmLoca.CallSessionVM.CloseCameraVisible == System.Windows.Visibility.Visible ? true : false;
+            return ViewModelLocator.Instance.CallSessionVM.CloseCameraVisible == System.Windows.Visibility.Visible ? true : false;
         }
 
         #region
 
         public void RecordControl(bool isStart) {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.RecordControl(isStart);
+            ViewModelLocator.Instance.CallSessionVM.RecordControl(isStart);
         }
 
         public void SetContentSendLayout(bool isContentSend)
@@ -126,52 +118,44 @@ namespace NemoClient.View
 
         public void OnRosterChanged(RosterInfoManaged rosterInfo)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.OnRosterChanged(rosterInfo);
+            ViewModelLocator.Instance.CallSessionVM.OnRosterChanged(rosterInfo);
         }
 
         public void onIMNotification(IMNotificationManaged info)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onIMNotification(info);
+            ViewModelLocator.Instance.CallSessionVM.onIMNotification(info);
         }
 
         public void OnCaptionNotify(CaptionNotify caption)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.OnCaptionNotify(caption);
+            ViewModelLocator.Instance.CallSessionVM.OnCaptionNotify(caption);
         }
 
         public void onRestRecordAuthResult(RecordAuthor recordAuthor, RestAPIResults result)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onRestRecordAuthResult(recordAuthor, result);
+            ViewModelLocator.Instance.CallSessionVM.onRestRecordAuthResult(recordAuthor, result);
         }
 
         public void onRestChargeStorageResult(ChargeStorage chargeStorage, RestAPIResults result)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onRestChargeStorageResult(chargeStorage, result);
+            ViewModelLocator.Instance.CallSessionVM.onRestChargeStorageResult(chargeStorage, result);
         }
 
         public void onRecordingStateChanged(RecordStateChangedManaged info)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onRecordingStateChanged(info);
+            ViewModelLocator.Instance.CallSessionVM.onRecordingStateChanged(info);
         }
 
         public void onRecordingStateNotification(RecordStateNotifyManaged info)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onRecordingStateNotification(info);
+            ViewModelLocator.Instance.CallSessionVM.onRecordingStateNotification(info);
         }
 
 
         public void onIncomingCallUrlInfo(CallUrlInfoResponse urlInfo,
                                     RestAPIResults result)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onIncomingCallUrlInfo(urlInfo, result);
+            ViewModelLocator.Instance.CallSessionVM.onIncomingCallUrlInfo(urlInfo, result);
         }
 
 
@@ -181,8 +165,7 @@ namespace NemoClient.View
         public void onCalling(int callIndex,
                                       DeviceInfo target)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onCalling(callIndex, target);
+            ViewModelLocator.Instance.CallSessionVM.onCalling(callIndex, target);
         }
 
 
@@ -191,43 +174,37 @@ namespace NemoClient.View
                                             string vcNumber,
                                             DeviceInfo target)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onCallConnected(callIndex,vcNumber, target);
+            ViewModelLocator.Instance.CallSessionVM.onCallConnected(callIndex,vcNumber, target);
         }
 
         public void onCallUrlInfo(CallUrlInfoResponse info,
                                                 RestAPIResults err)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onCallUrlInfo(info, err);
+            ViewModelLocator.Instance.CallSessionVM.onCallUrlInfo(info, err);
         }
 
 
 
         public void onCallEventReport(CallEventReportInfoManaged info)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onCallEventReport(info);
+            ViewModelLocator.Instance.CallSessionVM.onCallEventReport(info);
         }
 
 
 
         public void onConfMgmtStateChanged(ConfMgmtInfoManaged info)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onConfMgmtStateChanged(info);
+            ViewModelLocator.Instance.CallSessionVM.onConfMgmtStateChanged(info);
         }
 
         public void onVideoLayoutChanged(LayoutChangedInfoManaged info)
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.onVideoLayoutChanged(info);
+            ViewModelLocator.Instance.CallSessionVM.onVideoLayoutChanged(info);
         }
 
         public void UpdateLayoutAudioValume()
         {
-            var vmLoca = ViewModelLocator.Instance;
-            vmLoca.CallSessionVM.UpdateLayoutAudioVolume();
+            ViewModelLocator.Instance.CallSessionVM.UpdateLayoutAudioVolume();
         }
 
         #endregion
